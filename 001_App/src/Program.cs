@@ -1,0 +1,21 @@
+using System;
+
+using System.Windows.Forms;
+using System.Media;
+
+namespace App
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// 應用程式的主要進入點。
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Main_Control());
+        }
+    }
+}

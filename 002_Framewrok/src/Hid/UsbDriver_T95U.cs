@@ -1,0 +1,954 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+using System.Diagnostics;
+using System.Threading;
+using Framewrok.Tools;
+using System.Drawing;
+using GalaxyManager.Language;
+using Framewrok.Hid.Struct_T95U;
+
+namespace Framewrok.Hid
+{
+    [System.ComponentModel.DesignerCategory("code")]
+    public partial class UsbDriver : ContainerControl
+    {
+        /// <summary>
+        /// FW_T95U
+        /// </summary>
+        public FWProfileInfo_T95U m_fwProfileInfo_T95U = new FWProfileInfo_T95U();
+        /// <summary>
+        /// Serialised by SetPerKeyColor through OutData.
+        /// </summary>
+        public FWPerKeyInfo_T95U m_fwPerKeyInfo_T95U = new FWPerKeyInfo_T95U();
+        /// <summary>
+        /// Reloaded from the settings file before each profile update in the callback.
+        /// </summary>
+        private ProfileData_T95U m_profileData_T95U = new ProfileData_T95U();
+        private UseData_T95U useData_T95U = new UseData_T95U();
+
+        /// <summary>
+        /// Milliseconds slept after most T95U transfers.
+        /// </summary>
+        public int CMD_DELAY_T95U = 10;
+
+        /// <summary>
+        /// True from the start of a default, macro or key-matrix write until ProcessCallBack_T95U
+        /// sees the echo.
+        /// </summary>
+        public bool IsBusy_T95U
+        {
+            get { return m_busy_T95U; }
+        }
+
+        /// <summary>
+        /// Cleared only by ProcessCallBack_T95U; the senders that raise it wait with no time limit.
+        /// </summary>
+        private bool m_busy_T95U = false;
+
+        /// <summary>
+        /// Read callback shared by T95U and T95U_B. It handles the echo of a busy-tracked command,
+        /// game-mode and Win-lock changes, and the on-device lighting report, which reads up to
+        /// tmpData[6].
+        /// </summary>
+        internal void ProcessCallBack_T95U(int ID, IntPtr pBuffer, int Length)
+        {
+
+            Byte[] tmpData = new Byte[Length];
+            System.Runtime.InteropServices.Marshal.Copy(pBuffer, tmpData, 0, Length);
+
+            System.Diagnostics.Debug.WriteLine("ID:" + Convert.ToString(ID) +
+                ",pBuffer=" + Convert.ToString(pBuffer) +
+                "Length=" + Convert.ToString(Length));
+            Console.WriteLine("ID:" + Convert.ToString(ID) +
+                ",pBuffer=" + Convert.ToString(pBuffer) +
+                "Length=" + Convert.ToString(Length));
+            String str = "";
+            // The log shows at most the first 8 bytes.
+            int ioutMaxLen = (Length < 8) ? Length : 8;
+            for (int i = 0; i < ioutMaxLen; i++)
+            {
+                str = str + "0x" + Convert.ToString(tmpData[i], 16) + " ";
+
+            }
+            Debug.WriteLine(str + "\n");
+            Console.WriteLine(str + "\n");
+
+            // Any echo of these four commands clears the flag; byte 3 is not examined.
+            if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
+               (tmpData[1] == (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_KEY_MARTIX_SETTING ||
+               tmpData[1] == (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_MACRO_SETTING ||
+               tmpData[1] == (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_DEFAULT ||
+               tmpData[1] == (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_PER_KEY))
+            {
+                m_busy_T95U = false;
+            }
+            else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
+                tmpData[1] == (Byte)0xff &&
+                tmpData[2] == (Byte)0x0c)
+            {
+                // Game-mode report; any non-zero byte 3 counts as on.
+                Byte bval = tmpData[3];
+
+                useData_T95U.Load();
+                m_profileData_T95U.FullFilePathName = StructDefine_T95U.ProfilePath + useData_T95U.CurProfileName + ".xml";
+                m_profileData_T95U.LoadProfile();
+
+                m_profileData_T95U.settingData.bGamemode = Convert.ToBoolean(bval);
+                m_profileData_T95U.Save();
+                // The UI tag for this device is "MK95".
+                FormFrame.RunUIMessage((UInt32)CmdFun_T95U.CmdID_HidToUI.UM_FW_SET_KB_MOD_GMODE_INFO, 0, 0, "MK95");
+
+
+            }
+            else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
+                tmpData[1] == (Byte)0xff &&
+                tmpData[2] == (Byte)0x0b)
+            {
+                // Win-lock report; any non-zero byte 3 counts as locked.
+                Byte bval = tmpData[3];
+
+                useData_T95U.Load();
+                m_profileData_T95U.FullFilePathName = StructDefine_T95U.ProfilePath + useData_T95U.CurProfileName + ".xml";
+                m_profileData_T95U.LoadProfile();
+
+                m_profileData_T95U.settingData.bLockWin = Convert.ToBoolean(bval);
+                m_profileData_T95U.Save();
+                FormFrame.RunUIMessage((UInt32)CmdFun_T95U.CmdID_HidToUI.UM_FW_SET_KB_MOD_LKWIN_INFO, 0, 0, "MK95");
+
+
+            }
+            else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
+                tmpData[1] == (Byte)0xff &&
+                tmpData[2] == (Byte)0xff)
+            {
+                // Lighting report: bytes 3 to 6 are brightness step, colour index, effect and
+                // tempo.
+                Byte iBri = tmpData[3];
+                Byte icolor = tmpData[4];
+                Byte iEffect = tmpData[5];
+                Byte iTempo = tmpData[6];
+
+
+                // useData has to load first, because it names the profile file.
+                useData_T95U.Load();
+                m_profileData_T95U.FullFilePathName = StructDefine_T95U.ProfilePath + useData_T95U.CurProfileName + ".xml";
+                m_profileData_T95U.LoadProfile();
+
+                // Steps are scaled by 25, so 4 becomes 100.
+                int ibrightness = iBri * 25;
+                m_profileData_T95U.lightData.iBrightness = ibrightness;
+
+                bool isOneCol = false;
+                Color colVal = new Color();
+                switch ((FWDefine_T95U.ColorType)icolor)
+                {
+                    case FWDefine_T95U.ColorType.Red:
+
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0xff, 0x00, 0x00);
+                        break;
+                    case FWDefine_T95U.ColorType.Orange:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0xff, 0xa5, 0x00);
+                        break;
+                    case FWDefine_T95U.ColorType.Yellow:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0xff, 0xff, 0x00);
+                        break;
+                    case FWDefine_T95U.ColorType.Green:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0x00, 0xff, 0x00);
+                        break;
+                    case FWDefine_T95U.ColorType.Aquamarine:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0x00, 0x7f, 0xff);
+                        break;
+                    case FWDefine_T95U.ColorType.Bule:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0x00, 0x00, 0xff);
+                        break;
+                    case FWDefine_T95U.ColorType.Violet:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0x8b, 0x00, 0xff);
+                        break;
+                    case FWDefine_T95U.ColorType.White:
+
+                        isOneCol = true;
+                        colVal = Color.FromArgb(0xff, 0xff, 0xff);
+                        break;
+                    case FWDefine_T95U.ColorType.Custom:
+
+
+                        isOneCol = true;
+                        // GetColor here is the T95U reader: two feature transfers and two
+                        // CMD_DELAY_T95U pauses inside the callback.
+                        colVal = GetColor();
+                        break;
+                    default:
+
+                        isOneCol = true;
+                        // An unknown index keeps the selected colour, so only RectColor can
+                        // change.
+                        colVal = m_profileData_T95U.lightData.CircleColor[m_profileData_T95U.lightData.iSelColor];
+                        break;
+                }
+                m_profileData_T95U.lightData.CircleColor[m_profileData_T95U.lightData.iSelColor] = colVal;
+                m_profileData_T95U.lightData.RectColor = colVal;
+
+
+                if (isOneCol)
+                    m_profileData_T95U.lightData.effColorType = LightingData_T95U.EffectColorType.OneColor;
+                else
+                    m_profileData_T95U.lightData.effColorType = LightingData_T95U.EffectColorType.Rainbow;
+
+                // Unlisted codes, LedOff included, leave Static. LedOff is flagged through
+                // bDisableLed below.
+                LightingData_T95U.EffectModeKind ieffMode = LightingData_T95U.EffectModeKind.Static;
+                switch ((FWDefine_T95U.EffectType)iEffect)
+                {
+                    case FWDefine_T95U.EffectType.Static:
+                        ieffMode = LightingData_T95U.EffectModeKind.Static;
+                        break;
+                    case FWDefine_T95U.EffectType.Breathing:
+                        ieffMode = LightingData_T95U.EffectModeKind.Breathing;
+                        break;
+                    case FWDefine_T95U.EffectType.RainbowWave:
+                        ieffMode = LightingData_T95U.EffectModeKind.RainbowWave;
+                        break;
+                    case FWDefine_T95U.EffectType.PiLi3:
+                        ieffMode = LightingData_T95U.EffectModeKind.PiLi3;
+                        break;
+                    case FWDefine_T95U.EffectType.Neon:
+                        ieffMode = LightingData_T95U.EffectModeKind.Neon;
+                        break;
+                    case FWDefine_T95U.EffectType.RainDrop:
+                        ieffMode = LightingData_T95U.EffectModeKind.RainDrop;
+                        break;
+                    case FWDefine_T95U.EffectType.Rotate:
+                        ieffMode = LightingData_T95U.EffectModeKind.Rotate;
+                        break;
+                    case FWDefine_T95U.EffectType.Scanner:
+                        ieffMode = LightingData_T95U.EffectModeKind.Scanner;
+                        break;
+                    // Runs after the colour-type assignment above, so PerKey overrides OneColor.
+                    case FWDefine_T95U.EffectType.PerKey:
+                        ieffMode = LightingData_T95U.EffectModeKind.Static;
+                        m_profileData_T95U.lightData.effColorType = LightingData_T95U.EffectColorType.PerKey;
+                        break;
+                    default:
+                        break;
+                }
+                m_profileData_T95U.lightData.effMode = ieffMode;
+
+                // Inverted tempo: 1 becomes 4 and 5 becomes 0, while values above 5 go negative.
+                int itemp = 5 - iTempo;
+                m_profileData_T95U.lightData.iTempo = itemp;
+
+                //LEDEnable
+                if (iEffect == (int)FWDefine_T95U.EffectType.LedOff)
+                    m_profileData_T95U.lightData.bDisableLed = true;
+                else
+                    m_profileData_T95U.lightData.bDisableLed = false;
+
+                // Saved before the UI message, so the UI reads the new values.
+                m_profileData_T95U.Save();
+                FormFrame.RunUIMessage((UInt32)CmdFun_T95U.CmdID_HidToUI.UM_FW_SET_ENTER_INFO, 0, 0, "MK95");
+
+
+            }
+        }
+
+
+
+
+
+
+        /* Drive */
+        //Default
+        public bool SetDefault()
+        {
+            // Returns the error flag: true when closed or when the send fails.
+            if (!m_bOpen) return true;
+
+            // Raised before the send, so an early echo cannot be overwritten.
+            m_busy_T95U = true;
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_DEFAULT;
+            hData[2] = 0xff;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            // No pause follows. The loop below has no time limit and blocks the calling thread
+            // until ProcessCallBack_T95U sees the echo.
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+
+
+            while (m_busy_T95U) Thread.Sleep(1);
+
+
+            return bResult;
+        }
+
+        //SetKBMode
+        public bool SetKbMode(byte byKbMode, byte byWin, byte byLshift, byte byTab, byte byApp, byte byAlt)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // The six caller bytes fill bytes 2 to 7 unchanged, and the checksum keeps only the
+            // low 8 bits of their sum.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_KB_MOD;
+            hData[2] = byKbMode;
+            hData[3] = byWin;
+            hData[4] = byLshift;
+            hData[5] = byTab;
+            hData[6] = byApp;
+            hData[7] = byAlt;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+
+
+        //SetLedSleep
+        public bool SetLedSleep(byte byEnable, byte Time)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // byEnable and Time go out unchanged in bytes 2 and 3.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_SLEEP;
+            hData[2] = byEnable;
+            hData[3] = Time;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //Enable
+        public bool SetLedPower(byte byEnable)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // byEnable goes out unchanged in byte 2.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_LED_OFF;
+            hData[2] = byEnable;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                     , hData                          // Report
+                                                     , 9                             // ReportLength
+                                                     , (UInt32)m_pDevContent.DeviceID  // ID
+                                                     );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //SetColor
+        public bool SetColor(Byte byR, Byte byG, Byte byB)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // RGB sits in bytes 4 to 6, with zeros in bytes 2, 3 and 7.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_RGB_SETTING;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            hData[4] = byR;
+            hData[5] = byG;
+            hData[6] = byB;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //SetColorType
+        public bool SetColorType(byte byEffect, byte byLight, byte bySpeed, byte byType)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_LED_SETTING;
+            hData[2] = byEffect;
+            // Effect 51 sends 10 in place of the caller's byType.
+            if (byEffect == 51)
+            {
+                hData[3] = 10;
+            }
+            else
+            {
+
+                hData[3] = byType;
+            }
+            hData[4] = byLight;
+            hData[5] = bySpeed;
+            // Only effect 12 sets byte 6; all others send 0.
+            if (byEffect == 12)
+                hData[6] = 1;
+            else
+                hData[6] = 0;
+            hData[7] = 1;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //SetProfileNotice
+        public bool SetProfileNotice()
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // Command byte only; the checksum reduces to 255 minus byte 1.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_COLOR;
+            hData[2] = 0;
+            hData[3] = 0;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //SetMacroRecordNotice
+        public bool SetMacroRecordNotice(byte byState)
+        {
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // byState goes out unchanged in byte 2.
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_MACRO_RECORD;
+            hData[2] = byState;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+        }
+
+        //SetMacro
+        public bool SetMacroKey(byte[] macroArr, byte byindex)
+        {
+            // macroArr must hold at least 256 bytes, or Array.Copy throws.
+            if (!m_bOpen) return true;
+
+            // Raised before the header; the final loop waits with no time limit for the echo.
+            m_busy_T95U = true;
+            bool bResult = false;
+            byte[] hData = new byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_MACRO_SETTING;
+            hData[2] = 0x00;
+            hData[3] = byindex;
+            // Byte 4 equals the number of 64-byte writes that follow.
+            hData[4] = 0x04;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+
+            byte[] tmpData = new byte[64];
+            // Each chunk is a fresh zeroed array copied from macroArr[i*64]; failures are ORed in
+            // without retry.
+            for (int i = 0; i < 4; i++)
+            {
+                tmpData = new byte[64];
+                Array.Copy(macroArr, i * 64, tmpData, 0, tmpData.Length);
+
+                bResult |= !HidDevice.HidDevice_Write(dwDeviceID                           // Handle
+                                                  , tmpData                          // Report
+                                                  , 64                              // ReportLength
+                                                  , (UInt32)m_pDevContent.DeviceID  // ID
+                                                  );
+
+            }
+
+            while (m_busy_T95U) Thread.Sleep(1);
+            return bResult;
+
+        }
+
+        //SetKeyMatrix
+        public bool SetKeyMatrix()
+        {
+            // Sends m_fwProfileInfo_T95U as a header plus eight 64-byte writes, then waits with no
+            // time limit for the echo.
+            if (!m_bOpen) return true;
+
+            // Raised before sending, so the echo cannot arrive before the flag is set.
+            m_busy_T95U = true;
+            bool bResult = false;
+            byte[] hData = new byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_KEY_MARTIX_SETTING;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            // Byte 4 is 8, matching the eight writes below.
+            hData[4] = 0x08;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            // Zeroed first, so bytes that OutData does not write are sent as zero; only 512 bytes
+            // are sent.
+            Array.Clear(hData, 0, hData.Length);
+            //reset Keymartix
+            m_fwProfileInfo_T95U.OutData(hData);
+            byte[] tmpData = new byte[64];
+
+            // Chunk i covers hData[i*64] to hData[i*64+63].
+            for (int i = 0; i < 8; i++)
+            {
+                tmpData = new byte[64];
+                Array.Copy(hData, i * 64, tmpData, 0, tmpData.Length);
+
+                bResult |= !HidDevice.HidDevice_Write(dwDeviceID                           // Handle
+                                                    , tmpData                          // Report
+                                                    , 64                              // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            }
+            while (m_busy_T95U) Thread.Sleep(1);
+
+            return bResult;
+
+        }
+
+        //SetPerKeyColor
+        public bool SetPerKeyColor()
+        {
+            // Same framing as SetKeyMatrix, with data from m_fwPerKeyInfo_T95U. The busy flag is
+            // not raised, and a fixed pause replaces the wait.
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            byte[] hData = new byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_PER_KEY;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            // Byte 4 is 8, matching the eight writes below.
+            hData[4] = 0x08;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            // Zeroed first, so bytes that OutData leaves alone are sent as zero.
+            Array.Clear(hData, 0, hData.Length);
+            //reset perKey
+            m_fwPerKeyInfo_T95U.OutData(hData);
+            byte[] tmpData = new byte[64];
+
+            for (int i = 0; i < 8; i++)
+            {
+                tmpData = new byte[64];
+                Array.Copy(hData, i * 64, tmpData, 0, tmpData.Length);
+
+                bResult |= !HidDevice.HidDevice_Write(dwDeviceID                           // Handle
+                                                    , tmpData                          // Report
+                                                    , 64                              // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            }
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            return bResult;
+
+        }
+
+        //GetKeyMatrix
+        public bool GetKeyMatrix()
+        {
+            // Requests the key map and stores it in m_fwProfileInfo_T95U. Returns the error flag;
+            // on failure the stored map is unchanged.
+            if (!m_bOpen) return true;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            // The command byte here comes from CmdByte rather than ProFunByte.
+            hData[1] = (Byte)FWDefine_T95U.CmdByte.FW_DESK_STATE_BIT_SYNC_GET;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            // A 504-byte feature read into the 1 KB buffer.
+            bResult |= !HidDevice.HidDevice_GetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 504                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            if (!bResult)
+            {
+                // The field is public, so it may have been set to null elsewhere.
+                if (m_fwProfileInfo_T95U == null) m_fwProfileInfo_T95U = new FWProfileInfo_T95U();
+
+                byte[] tmpData = new byte[504];
+                // Skips the first 8 bytes; the copy reaches index 511, so hData must hold at least
+                // 512 bytes.
+                Array.Copy(hData, 8, tmpData, 0, tmpData.Length);
+
+                m_fwProfileInfo_T95U.SetData(tmpData);
+
+            }
+
+            return bResult;
+        }
+
+        //get LedPower
+        public byte GetLedPower()
+        {
+            // Returns reply byte 2. It returns 0 when closed and 0xff when a transfer fails.
+            if (!m_bOpen) return 0;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_GET_LED_ON_OFF;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+            bResult |= !HidDevice.HidDevice_GetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+            Byte byte_ret = 0xff;
+            if (!bResult)
+            {
+                byte_ret = hData[2];
+            }
+            return byte_ret;
+
+        }
+
+        /// <summary>
+        /// No m_bOpen check. Returns Color.Empty if a transfer fails, otherwise an opaque colour
+        /// from reply bytes 4 to 6.
+        /// </summary>
+        public Color GetColor()
+        {
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_RGB_GET;
+            hData[2] = 0;
+            hData[3] = 0;
+            hData[4] = 0;
+            hData[5] = 0;
+            hData[6] = 0;
+            hData[7] = 0;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            bResult |= !HidDevice.HidDevice_GetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            Color tmpColor = new Color();
+            if (!bResult)
+            {
+                byte byr = hData[4];
+                byte byg = hData[5];
+                byte byb = hData[6];
+                tmpColor = Color.FromArgb(byr, byg, byb);
+            }
+            return tmpColor;
+        }
+        //get fw ver
+        public int GetFWver()
+        {
+            // Returns reply byte 3, or 0 when closed or when a transfer fails.
+            if (!m_bOpen) return 0;
+
+            bool bResult = false;
+            Byte[] hData = new Byte[1024];
+
+            hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_VER_GET;
+            hData[2] = 0x00;
+            hData[3] = 0x00;
+            hData[4] = 0x00;
+            hData[5] = 0x00;
+            hData[6] = 0x00;
+            hData[7] = 0x00;
+
+            m_msgEvent.Reset();
+            Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
+
+            UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
+                                             m_pDevContent.UsageDevice[0].UsagePage,
+                                             m_pDevContent.ProductID,
+                                             m_pDevContent.VendorID);
+            bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+
+            bResult |= !HidDevice.HidDevice_GetFeature(dwDeviceID                           // Handle
+                                                    , hData                          // Report
+                                                    , 9                             // ReportLength
+                                                    , (UInt32)m_pDevContent.DeviceID  // ID
+                                                    );
+            Thread.Sleep(CMD_DELAY_T95U);
+
+            int ret = 0;
+            if (!bResult)
+            {
+                ret = hData[3];
+            }
+
+            return ret;
+        }
+
+    }
+}
