@@ -28,6 +28,11 @@ namespace Framewrok
         /// -1 means no device is selected. Values 0..6 index bConnectDevice and the device list.
         /// </summary>
         public static int m_CurrentDevice = -1;
+        /// <summary>
+        /// Models that m_UpdateDevice names, numbered as their DeviceID slots.
+        /// </summary>
+        public const int TM_95U = (int)DeviceID.DEVICE_T95U, TM_99U = (int)DeviceID.DEVICE_T99U, FLX900 = (int)DeviceID.DEVICE_FLX900,
+            MQ0U5 = (int)DeviceID.DEVICE_MQ0U5, MQ0G3 = (int)DeviceID.DEVICE_MQ0G3_USB, MQ0G3_V3 = (int)DeviceID.DEVICE_MQ0G3_DONGLE;
         public static int m_CurrentDevice_old = -1;
         public static int m_UpdateDevice = -1;
         /// <summary>

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Framewrok.Tools;
 using System.Threading;
-using GalaxyManager.Language;
 
 namespace Framewrok.Hid
 {

@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.Threading;
 using Framewrok.Tools;
 using System.Drawing;
-using GalaxyManager.Language;
 using Framewrok.Hid.Struct_FLX900;
 
 namespace Framewrok.Hid
 {
-    [System.ComponentModel.DesignerCategory("code")]
     public partial class UsbDriver : ContainerControl
     {
         /// <summary>
@@ -81,9 +79,9 @@ namespace Framewrok.Hid
                 Color colVal = new Color();
                 // Chooses one mode and one colour type, which are applied below to both lighting
                 // zones, indexes 0 and 1.
-                switch ((FWDefine_FLX900.EffectType)iEffect)
+                switch ((FWDefine_FLX900.EffectMode)iEffect)
                 {
-                    case FWDefine_FLX900.EffectType.Static:
+                    case FWDefine_FLX900.EffectMode.Static:
                         ieffMode = LightingData_FLX900.EffectModeKind.Static;
                         ieffColType = LightingData_FLX900.EffectColorType.OneColor;
 
@@ -98,19 +96,19 @@ namespace Framewrok.Hid
 
                         break;
                     // The animated effects switch to Rainbow and keep the stored colours.
-                    case FWDefine_FLX900.EffectType.Breathing:
+                    case FWDefine_FLX900.EffectMode.Breathing:
                         ieffMode = LightingData_FLX900.EffectModeKind.Breathing;
                         ieffColType = LightingData_FLX900.EffectColorType.Rainbow;
                         break;
-                    case FWDefine_FLX900.EffectType.Neon:
+                    case FWDefine_FLX900.EffectMode.Neon:
                         ieffMode = LightingData_FLX900.EffectModeKind.Neon;
                         ieffColType = LightingData_FLX900.EffectColorType.Rainbow;
                         break;
-                    case FWDefine_FLX900.EffectType.Scanner:
+                    case FWDefine_FLX900.EffectMode.Scanner:
                         ieffMode = LightingData_FLX900.EffectModeKind.Scanner;
                         ieffColType = LightingData_FLX900.EffectColorType.Rainbow;
                         break;
-                    case FWDefine_FLX900.EffectType.DIY:
+                    case FWDefine_FLX900.EffectMode.DIY:
                         ieffMode = LightingData_FLX900.EffectModeKind.DIY;
                         ieffColType = LightingData_FLX900.EffectColorType.Rainbow;
                         break;

@@ -5,12 +5,10 @@ using System.Drawing;
 using System.Diagnostics;
 using System.Threading;
 using Framewrok.Tools;
-using GalaxyManager.Language;
 using Framewrok.Hid.Struct_MQ0G3;
 
 namespace Framewrok.Hid
 {
-    [System.ComponentModel.DesignerCategory("code")]
     public partial class UsbDriver : ContainerControl
     {
         public FWProfileInfo_MQ0G3  m_fwProfileInfo_MQ0G3 = new FWProfileInfo_MQ0G3();
@@ -183,15 +181,15 @@ namespace Framewrok.Hid
                 // Effect codes not listed here, LedOff included, leave Static. LedOff is recorded
                 // separately through bDisableLed below.
                 LightingData_MQ0G3.EffectModeKind ieffMode = LightingData_MQ0G3.EffectModeKind.Static;
-                switch ((FWDefine_MQ0G3.EffectType)iEffect)
+                switch ((FWDefine_MQ0G3.EffectMode)iEffect)
                 {
-                    case FWDefine_MQ0G3.EffectType.Static:
+                    case FWDefine_MQ0G3.EffectMode.Static:
                         ieffMode = LightingData_MQ0G3.EffectModeKind.Static;
                         break;
-                    case FWDefine_MQ0G3.EffectType.Breathing:
+                    case FWDefine_MQ0G3.EffectMode.Breathing:
                         ieffMode = LightingData_MQ0G3.EffectModeKind.Breathing;
                         break;
-                    case FWDefine_MQ0G3.EffectType.Neon:
+                    case FWDefine_MQ0G3.EffectMode.Neon:
                         ieffMode = LightingData_MQ0G3.EffectModeKind.Neon;
                         break;
                 }
@@ -203,7 +201,7 @@ namespace Framewrok.Hid
                 m_profileData_MQ0G3.lightData.iTempo = itemp;
 
                 //LEDEnable
-                if (iEffect==(int)FWDefine_MQ0G3.EffectType.LedOff)
+                if (iEffect==(int)FWDefine_MQ0G3.EffectMode.LedOff)
                     m_profileData_MQ0G3.lightData.bDisableLed = true;
                 else
                     m_profileData_MQ0G3.lightData.bDisableLed = false;

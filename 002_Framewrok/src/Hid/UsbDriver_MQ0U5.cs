@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.Threading;
 using Framewrok.Tools;
 using System.Drawing;
-using GalaxyManager.Language;
 using Framewrok.Hid.Struct_MQ0U5;
 
 namespace Framewrok.Hid
 {
-    [System.ComponentModel.DesignerCategory("code")]
     public partial class UsbDriver : ContainerControl
     {
         /// <summary>
@@ -175,15 +173,15 @@ namespace Framewrok.Hid
                 // LedOff and unlisted effect codes leave Static; LedOff is flagged through
                 // bDisableLed below.
                 LightingData_MQ0U5.EffectModeKind ieffMode = LightingData_MQ0U5.EffectModeKind.Static;
-                switch ((FWDefine_MQ0U5.EffectType)iEffect)
+                switch ((FWDefine_MQ0U5.EffectMode)iEffect)
                 {
-                    case FWDefine_MQ0U5.EffectType.Static:
+                    case FWDefine_MQ0U5.EffectMode.Static:
                         ieffMode = LightingData_MQ0U5.EffectModeKind.Static;
                         break;
-                    case FWDefine_MQ0U5.EffectType.Breathing:
+                    case FWDefine_MQ0U5.EffectMode.Breathing:
                         ieffMode = LightingData_MQ0U5.EffectModeKind.Breathing;
                         break;
-                    case FWDefine_MQ0U5.EffectType.Neon:
+                    case FWDefine_MQ0U5.EffectMode.Neon:
                         ieffMode = LightingData_MQ0U5.EffectModeKind.Neon;
                         break;
                 }
@@ -195,7 +193,7 @@ namespace Framewrok.Hid
                 m_profileData_MQ0U5.lightData.iTempo = itemp;
 
                 //LEDEnable
-                if (iEffect == (int)FWDefine_MQ0U5.EffectType.LedOff)
+                if (iEffect == (int)FWDefine_MQ0U5.EffectMode.LedOff)
                     m_profileData_MQ0U5.lightData.bDisableLed = true;
                 else
                     m_profileData_MQ0U5.lightData.bDisableLed = false;

@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.Threading;
 using Framewrok.Tools;
 using System.Drawing;
-using GalaxyManager.Language;
 using Framewrok.Hid.Struct_T95U;
 
 namespace Framewrok.Hid
 {
-    [System.ComponentModel.DesignerCategory("code")]
     public partial class UsbDriver : ContainerControl
     {
         /// <summary>
@@ -212,34 +210,34 @@ namespace Framewrok.Hid
                 // Unlisted codes, LedOff included, leave Static. LedOff is flagged through
                 // bDisableLed below.
                 LightingData_T95U.EffectModeKind ieffMode = LightingData_T95U.EffectModeKind.Static;
-                switch ((FWDefine_T95U.EffectType)iEffect)
+                switch ((FWDefine_T95U.EffectMode)iEffect)
                 {
-                    case FWDefine_T95U.EffectType.Static:
+                    case FWDefine_T95U.EffectMode.Static:
                         ieffMode = LightingData_T95U.EffectModeKind.Static;
                         break;
-                    case FWDefine_T95U.EffectType.Breathing:
+                    case FWDefine_T95U.EffectMode.Breathing:
                         ieffMode = LightingData_T95U.EffectModeKind.Breathing;
                         break;
-                    case FWDefine_T95U.EffectType.RainbowWave:
+                    case FWDefine_T95U.EffectMode.RainbowWave:
                         ieffMode = LightingData_T95U.EffectModeKind.RainbowWave;
                         break;
-                    case FWDefine_T95U.EffectType.PiLi3:
+                    case FWDefine_T95U.EffectMode.PiLi3:
                         ieffMode = LightingData_T95U.EffectModeKind.PiLi3;
                         break;
-                    case FWDefine_T95U.EffectType.Neon:
+                    case FWDefine_T95U.EffectMode.Neon:
                         ieffMode = LightingData_T95U.EffectModeKind.Neon;
                         break;
-                    case FWDefine_T95U.EffectType.RainDrop:
+                    case FWDefine_T95U.EffectMode.RainDrop:
                         ieffMode = LightingData_T95U.EffectModeKind.RainDrop;
                         break;
-                    case FWDefine_T95U.EffectType.Rotate:
+                    case FWDefine_T95U.EffectMode.Rotate:
                         ieffMode = LightingData_T95U.EffectModeKind.Rotate;
                         break;
-                    case FWDefine_T95U.EffectType.Scanner:
+                    case FWDefine_T95U.EffectMode.Scanner:
                         ieffMode = LightingData_T95U.EffectModeKind.Scanner;
                         break;
                     // Runs after the colour-type assignment above, so PerKey overrides OneColor.
-                    case FWDefine_T95U.EffectType.PerKey:
+                    case FWDefine_T95U.EffectMode.DIY:
                         ieffMode = LightingData_T95U.EffectModeKind.Static;
                         m_profileData_T95U.lightData.effColorType = LightingData_T95U.EffectColorType.PerKey;
                         break;
@@ -253,7 +251,7 @@ namespace Framewrok.Hid
                 m_profileData_T95U.lightData.iTempo = itemp;
 
                 //LEDEnable
-                if (iEffect == (int)FWDefine_T95U.EffectType.LedOff)
+                if (iEffect == (int)FWDefine_T95U.EffectMode.LedOff)
                     m_profileData_T95U.lightData.bDisableLed = true;
                 else
                     m_profileData_T95U.lightData.bDisableLed = false;

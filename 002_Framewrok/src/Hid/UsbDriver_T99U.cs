@@ -5,12 +5,10 @@ using System.Diagnostics;
 using System.Threading;
 using Framewrok.Tools;
 using System.Drawing;
-using GalaxyManager.Language;
 using Framewrok.Hid.Struct_T99U;
 
 namespace Framewrok.Hid
 {
-    [System.ComponentModel.DesignerCategory("code")]
     public partial class UsbDriver : ContainerControl
     {
         /// <summary>
@@ -217,35 +215,35 @@ namespace Framewrok.Hid
                 // Unlisted codes, LedOff included, leave Static. LedOff is recorded through
                 // bDisableLed below.
                 LightingData_T99U.EffectModeKind ieffMode = LightingData_T99U.EffectModeKind.Static;
-                switch ((FWDefine_T99U.EffectType)iEffect)
+                switch ((FWDefine_T99U.EffectMode)iEffect)
                 {
-                    case FWDefine_T99U.EffectType.Static:
+                    case FWDefine_T99U.EffectMode.Static:
                         ieffMode = LightingData_T99U.EffectModeKind.Static;
                         break;
-                    case FWDefine_T99U.EffectType.Breathing:
+                    case FWDefine_T99U.EffectMode.Breathing:
                         ieffMode = LightingData_T99U.EffectModeKind.Breathing;
                         break;
-                    case FWDefine_T99U.EffectType.RainbowWave:
+                    case FWDefine_T99U.EffectMode.RainbowWave:
                         ieffMode = LightingData_T99U.EffectModeKind.RainbowWave;
                         break;
-                    case FWDefine_T99U.EffectType.PiLi3:
+                    case FWDefine_T99U.EffectMode.PiLi3:
                         ieffMode = LightingData_T99U.EffectModeKind.PiLi3;
                         break;
-                    case FWDefine_T99U.EffectType.Neon:
+                    case FWDefine_T99U.EffectMode.Neon:
                         ieffMode = LightingData_T99U.EffectModeKind.Neon;
                         break;
-                    case FWDefine_T99U.EffectType.RainDrop:
+                    case FWDefine_T99U.EffectMode.RainDrop:
                         ieffMode = LightingData_T99U.EffectModeKind.RainDrop;
                         break;
-                    case FWDefine_T99U.EffectType.Rotate:
+                    case FWDefine_T99U.EffectMode.Rotate:
                         ieffMode = LightingData_T99U.EffectModeKind.Rotate;
                         break;
-                    case FWDefine_T99U.EffectType.Scanner:
+                    case FWDefine_T99U.EffectMode.Scanner:
                         ieffMode = LightingData_T99U.EffectModeKind.Scanner;
                         break;
                     // This switch runs after the colour-type assignment above, so PerKey overrides
                     // the OneColor set there.
-                    case FWDefine_T99U.EffectType.PerKey:
+                    case FWDefine_T99U.EffectMode.DIY:
                         ieffMode = LightingData_T99U.EffectModeKind.Static;
                         m_profileData_T99U.lightData.effColorType = LightingData_T99U.EffectColorType.PerKey;
                         break;
@@ -259,7 +257,7 @@ namespace Framewrok.Hid
                 m_profileData_T99U.lightData.iTempo = itemp;
 
                 //LEDEnable
-                if (iEffect == (int)FWDefine_T99U.EffectType.LedOff)
+                if (iEffect == (int)FWDefine_T99U.EffectMode.LedOff)
                     m_profileData_T99U.lightData.bDisableLed = true;
                 else
                     m_profileData_T99U.lightData.bDisableLed = false;

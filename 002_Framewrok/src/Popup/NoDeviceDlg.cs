@@ -39,7 +39,7 @@ namespace Framewrok.Popup
             UpdateStyles();
             // Loaded from the application folder; the Icon constructor throws if the file is
             // missing.
-            this.Icon = new Icon(Framewrok.Tools.Commdefines.CurrentFolder + "QPad.ico");
+            this.Icon = new Icon(Framewrok.Commdefines.CurrentFolder + "QPad.ico");
             LoadSkin();
             this.MouseMove += new MouseEventHandler(Main_Control_MouseMove);
         }

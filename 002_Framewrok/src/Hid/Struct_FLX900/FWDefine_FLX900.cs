@@ -81,5 +81,22 @@ namespace Framewrok.Hid.Struct_FLX900
 
 
 
+        /// <summary>
+        /// Protocol numbering shared by every model and by the device stand-in: command bytes
+        /// are distinct and none is 0xFF, which marks a report the device sends by itself.
+        /// </summary>
+        public enum CmdByte : byte
+        {
+            FW_CMD_BYTE_ENTER = 0x32,
+        }
+
+        public enum ProFunByte : byte
+        {
+            FW_PS_BYTE_DEFAULT = 0x01,
+            FW_PS_BYTE_LED_OFF = 0x02,
+            FW_PS_BYTE_LED_SETTING = 0x03,
+            FW_PS_BYTE_RGB_SETTING = 0x04,
+            FW_PS_BYTE_VER_GET = 0x0E,
+        }
     }
 }

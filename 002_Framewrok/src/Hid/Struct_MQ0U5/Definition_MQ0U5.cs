@@ -479,18 +479,18 @@ namespace Framewrok.Hid.Struct_MQ0U5
             {
                 System.Xml.XmlNode rootNode = root as System.Xml.XmlNode;
 
-                bFWUpdate = Tools.PublicObj.GetXmlChildNodeValueBool(rootNode, "FWUpdate");
+                bFWUpdate = PublicObj.GetXmlChildNodeValueBool(rootNode, "FWUpdate");
 
-                bSWUpdate = Tools.PublicObj.GetXmlChildNodeValueBool(rootNode, "SWUpdate");
+                bSWUpdate = PublicObj.GetXmlChildNodeValueBool(rootNode, "SWUpdate");
 
-                curProfileName = Tools.PublicObj.GetXmlChildNodeValueStr(rootNode, "CurrentProfileName");
+                curProfileName = PublicObj.GetXmlChildNodeValueStr(rootNode, "CurrentProfileName");
 
-                bBootMode = Tools.PublicObj.GetXmlChildNodeValueBool(rootNode, "BootMode");
+                bBootMode = PublicObj.GetXmlChildNodeValueBool(rootNode, "BootMode");
 
                 for (int i = 0; i < TotalProfileName.Length; ++i)
                 {
                     String nodeName = String.Format("TotalProfileName{0}", i);
-                    totalProfileName[i] = Tools.PublicObj.GetXmlChildNodeValueStr(rootNode, nodeName);
+                    totalProfileName[i] = PublicObj.GetXmlChildNodeValueStr(rootNode, nodeName);
                 }
 
                 Commdefines.CreatePath(StructDefine_MQ0U5 .ProfilePath);
@@ -509,18 +509,18 @@ namespace Framewrok.Hid.Struct_MQ0U5
             {
                 System.Xml.XmlNode rootNode = root as System.Xml.XmlNode;
 
-                Tools.PublicObj.SetDataNode(rootNode, "FWUpdate", bFWUpdate.ToString(), rootXml);
+                PublicObj.SetDataNode(rootNode, "FWUpdate", bFWUpdate.ToString(), rootXml);
 
-                Tools.PublicObj.SetDataNode(rootNode, "SWUpdate", bSWUpdate.ToString(), rootXml);
+                PublicObj.SetDataNode(rootNode, "SWUpdate", bSWUpdate.ToString(), rootXml);
 
-                Tools.PublicObj.SetDataNode(rootNode, "CurrentProfileName", curProfileName, rootXml);
+                PublicObj.SetDataNode(rootNode, "CurrentProfileName", curProfileName, rootXml);
 
-                Tools.PublicObj.SetDataNode(rootNode, "BootMode", bBootMode.ToString(), rootXml);
+                PublicObj.SetDataNode(rootNode, "BootMode", bBootMode.ToString(), rootXml);
 
                 for (int i = 0; i < TotalProfileName.Length; ++i)
                 {
                     String nodeName = String.Format("TotalProfileName{0}", i);
-                    Tools.PublicObj.SetDataNode(rootNode, nodeName, TotalProfileName[i], rootXml);
+                    PublicObj.SetDataNode(rootNode, nodeName, TotalProfileName[i], rootXml);
                 }
 
             }

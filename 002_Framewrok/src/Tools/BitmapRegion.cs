@@ -1,0 +1,68 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Windows.Forms;
+
+namespace Framewrok.Tools
+{
+    /// <summary>
+    /// Gives a control the shape of a bitmap.
+    /// </summary>
+    public static class BitmapRegion
+    {
+        /// <summary>
+        /// A form is also sized to the bitmap, loses its border and shows the bitmap as its
+        /// background; any other control only gets the shape.
+        /// </summary>
+        public static void CreateControlRegion(Control control, Bitmap bitmap)
+        {
+            CreateControlRegion(control, bitmap, bitmap);
+        }
+
+        /// <summary>
+        /// The shape is the opaque pixels of the mask.
+        /// </summary>
+        public static void CreateControlRegion(Control control, Bitmap bitmap, Bitmap mask)
+        {
+            if (bitmap == null)
+                return;
+            Form form = control as Form;
+            if (form != null)
+            {
+                form.FormBorderStyle = FormBorderStyle.None;
+                form.BackgroundImage = bitmap;
+                form.ClientSize = bitmap.Size;
+            }
+            control.Region = GetRegion(mask ?? bitmap);
+        }
+
+        static Region GetRegion(Bitmap mask)
+        {
+            Region region = new Region(Rectangle.Empty);
+            BitmapData data = mask.LockBits(new Rectangle(Point.Empty, mask.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                int[] row = new int[mask.Width];
+                for (int y = 0; y < mask.Height; y++)
+                {
+                    System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, mask.Width);
+                    int x = 0;
+                    while (x < mask.Width)
+                    {
+                        while (x < mask.Width && (row[x] >> 24) == 0)
+                            x++;
+                        int start = x;
+                        while (x < mask.Width && (row[x] >> 24) != 0)
+                            x++;
+                        if (x > start)
+                            region.Union(new Rectangle(start, y, x - start, 1));
+                    }
+                }
+            }
+            finally
+            {
+                mask.UnlockBits(data);
+            }
+            return region;
+        }
+    }
+}
