@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The program's windows live on one thread, as they do under Application.Run: every test
+    /// runs its steps there and pumps that thread's messages while it waits.
+    /// </summary>
+    static class Ui
+    {
+        static readonly BlockingCollection<Action> s_queue = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            Thread thread = new Thread(() => { foreach (Action action in s_queue.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static void Run(Action action)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                s_queue.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null)
+                ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>
+        /// Pumps messages until the condition holds; false after the timeout.
+        /// </summary>
+        public static bool Pump(Func<bool> condition, int timeoutMs = 10000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > timeoutMs)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// The simulated devices of the HidDevice stand-in: what it logged, and its control file.
+    /// </summary>
+    static class Device
+    {
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "hidsim-" + Process.GetCurrentProcess().Id);
+        public static readonly string Log = Path.Combine(Folder, "device.log");
+        public static readonly string Control = Path.Combine(Folder, "control");
+
+        /// <summary>
+        /// Set before the stand-in is first called: the MK95 (slot 0) plugged in, ISO layout.
+        /// </summary>
+        public static void Setup()
+        {
+            Directory.CreateDirectory(Folder);
+            Environment.SetEnvironmentVariable("HIDSIM_DEVICES", "0");
+            Environment.SetEnvironmentVariable("HIDSIM_LOG", Log);
+            Environment.SetEnvironmentVariable("HIDSIM_CONTROL", Control);
+        }
+
+        public static void Send(string line)
+        {
+            File.AppendAllText(Control, line + "\n");
+        }
+
+        public static string[] Lines()
+        {
+            if (!File.Exists(Log))
+                return new string[0];
+            using (FileStream stream = new FileStream(Log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (StreamReader reader = new StreamReader(stream))
+                return reader.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+    }
+}
