@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Xml;
 using Framewrok.Hid;
+using Framewrok.Tools;
 
 namespace Framewrok
 {
@@ -32,8 +33,14 @@ namespace Framewrok
             m_onDownloadComplete = onDownloadComplete;
         }
 
+        /// <summary>
+        /// Builds the slots, then reports each device that is plugged in already, so the frame
+        /// knows it before it first shows.
+        /// </summary>
         public void Init()
         {
+            HidDeviceInfo devices = new HidDeviceInfo();
+            devices.InitDevice();
             devInfoList.Clear();
             foreach (string name in ProductNames)
             {
@@ -42,6 +49,13 @@ namespace Framewrok
                 devinfo.CallbackOnUIComplete = m_onUIComplete;
                 devinfo.CallbackOnDownloadSWComplete = m_onDownloadComplete;
                 devInfoList.Add(devinfo);
+            }
+            for (int index = 0; index < devInfoList.Count; index++)
+            {
+                DeviceContent content = devices.GetDeviceContent((DeviceID)index);
+                int version = 0;
+                if (HID_Tool.Get_Device_Version(content.VendorID, content.ProductID, ref version))
+                    HidDeviceChange(1, index);
             }
         }
 

@@ -71,7 +71,8 @@ namespace Framewrok
             // A missing file is not cached, so a later call tries again.
             if (File.Exists(bmpFileName))
             {
-                Bitmap bitmap = new Bitmap(bmpFileName);
+                // GDI+ opens the file itself, so the path gets this system's separator.
+                Bitmap bitmap = new Bitmap(bmpFileName.Replace('\\', Path.DirectorySeparatorChar));
                 imageList.Add(bmpFileName, bitmap);
                 return bitmap;
             }

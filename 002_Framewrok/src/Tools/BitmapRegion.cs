@@ -10,8 +10,8 @@ namespace Framewrok.Tools
     public static class BitmapRegion
     {
         /// <summary>
-        /// A form is also sized to the bitmap, loses its border and shows the bitmap as its
-        /// background; any other control only gets the shape.
+        /// The control is sized to the bitmap and shows it as its background; a form also loses
+        /// its border.
         /// </summary>
         public static void CreateControlRegion(Control control, Bitmap bitmap)
         {
@@ -27,11 +27,9 @@ namespace Framewrok.Tools
                 return;
             Form form = control as Form;
             if (form != null)
-            {
                 form.FormBorderStyle = FormBorderStyle.None;
-                form.BackgroundImage = bitmap;
-                form.ClientSize = bitmap.Size;
-            }
+            control.BackgroundImage = bitmap;
+            control.ClientSize = bitmap.Size;
             control.Region = GetRegion(mask ?? bitmap);
         }
 
