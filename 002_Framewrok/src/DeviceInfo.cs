@@ -543,7 +543,9 @@ namespace Framewrok
             Debug.WriteLine("Ori path = " + strDllPath);
             try
             {
-                Assembly assemFrame = Assembly.LoadFile(strDllPath);
+                // The runtime looks for App.dll's own config beside the path it is given, so the
+                // path gets this system's separator.
+                Assembly assemFrame = Assembly.LoadFile(strDllPath.Replace('\\', Path.DirectorySeparatorChar));
                 Type typeFrame = assemFrame.GetType(strFrameProcess);
                 hidInfo.hidType = typeFrame;
                 object instanceHID = assemFrame.CreateInstance(typeFrame.FullName, true);
