@@ -339,7 +339,7 @@ namespace App
 				disAbled = App.PublicObj.GetImageFile("root/LIGHTINGPANEL/DISABLE", xmlConfig, tmpSkinCur);
 			}
 
-            Tools.BitmapRegion.CreateControlRegion(this, bmpFrmNormal);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, bmpFrmNormal);
             Tools.ButtonInfo buttonInfo = new Tools.ButtonInfo(bmpFrmNormal, bmpFrmOver, bmpFrmDown, disAbled, bmpFrmDown, null);
 
             buttonInfo.xmlNode = xmlBtn.SelectSingleNode("root/LIGHTING");
@@ -2772,6 +2772,12 @@ namespace App
 
         protected override void Dispose(bool disposing)
         {
+            // The Neon multimedia timer calls back into this panel, so it must not outlive it.
+            if (timerId != 0)
+            {
+                timeKillEvent(timerId);
+                timerId = 0;
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();

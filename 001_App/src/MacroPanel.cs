@@ -233,7 +233,7 @@ namespace App
             }
 
             // The panel's window region follows the normal frame image.
-            BitmapRegion.CreateControlRegion(this, bmpFrmNormal);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, bmpFrmNormal);
 
             ButtonInfo button_info = new ButtonInfo(bmpFrmNormal, bmpFrmOver, bmpFrmDown, bmpFrmDisable, bmpFrmDown, (Bitmap)null);
             button_info.xmlNode = docBtn.SelectSingleNode("root/MACRO");
@@ -803,6 +803,19 @@ namespace App
             }
             RefreshBtnStatusREC();
             RefreshBtnStatus();
+        }
+
+        /// <summary>
+        /// Ends a running recording the way selecting another row does: the recorder, the hook and
+        /// the keyboard's recording notice follow, and the recorded steps are kept.
+        /// </summary>
+        public void EndRecord()
+        {
+            if (bREC)
+            {
+                bREC = false;
+                M_nameList_RecStatus(this, new EventArgs());
+            }
         }
 
         /// <summary>

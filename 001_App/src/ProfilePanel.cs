@@ -95,7 +95,7 @@ namespace App
 			disableImage = PublicObj.GetImageFile("root/PROFILEPANEL/DISABLE", dskin, path);
 
 			// Define <ProfilePanel Object> this panel's background.
-			BitmapRegion.CreateControlRegion(this, norImage);
+			Framewrok.Tools.BitmapRegion.CreateControlRegion(this, norImage);
 
 			// Add basic button struct which access access to <XML File>.
 			ButtonInfo btnInfo = new ButtonInfo(norImage, overImage, downImage, disableImage, downImage, null);

@@ -80,7 +80,8 @@ namespace App
             }
             else if (File.Exists(bmpFileName))
             {
-                Bitmap bmp = new Bitmap(bmpFileName);
+                // GDI+ opens the file itself, so the path gets this system's separators.
+                Bitmap bmp = new Bitmap(bmpFileName.Replace('\\', Path.DirectorySeparatorChar));
                 // Bitmap keeps the file locked while it lives, so a cached file cannot be
                 // overwritten until exit.
                 imageList.Add(bmpFileName, bmp);

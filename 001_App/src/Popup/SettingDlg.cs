@@ -156,7 +156,7 @@ namespace App.Popup
 
 
 
-            BitmapRegion.CreateControlRegion(this, normalImg);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg);
 
 
 

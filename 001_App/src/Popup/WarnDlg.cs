@@ -80,7 +80,7 @@ namespace App.Popup
             mouseDownImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/DOWN", xmlInfo, strPath);
 
 
-            BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
 
             // No disabled image is given. The pressed image is also passed in the fifth slot.
             ButtonInfo buttoninfo = new ButtonInfo(normalImg, mouseOverImg, mouseDownImg, null, mouseDownImg, null);

@@ -62,7 +62,7 @@ namespace App.Popup
 
             normalImg = PublicObj.GetImageFile("root/" + "WELCOMEDLG/NORMAL", xmlInfo, strPath);
 
-            BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
 
             // Only the normal image is given, so these buttons have no hover or pressed look.
             ButtonInfo buttoninfo = new ButtonInfo(normalImg, null, null, null, null, null);

@@ -254,14 +254,26 @@ namespace App.Struct
 		{
 			PrivateFontCollection privateFonts;
 			privateFonts = new PrivateFontCollection();
-			privateFonts.AddFontFile(Application.StartupPath + "\\Font\\GOTHIC.TTF");
-			FontGOTHIC = privateFonts.Families[0];
+			privateFonts.AddFontFile((Application.StartupPath + "\\Font\\GOTHIC.TTF").Replace('\\', Path.DirectorySeparatorChar));
+			FontGOTHIC = UsableFamily(privateFonts.Families[0]);
 			privateFonts.Dispose();
 
 			privateFonts = new PrivateFontCollection();
-			privateFonts.AddFontFile(Application.StartupPath + "\\Font\\GOTHICB.TTF");
-			FontGOTHICB = privateFonts.Families[0];
+			privateFonts.AddFontFile((Application.StartupPath + "\\Font\\GOTHICB.TTF").Replace('\\', Path.DirectorySeparatorChar));
+			FontGOTHICB = UsableFamily(privateFonts.Families[0]);
 			privateFonts.Dispose();
+		}
+
+		/// <summary>
+		/// Mono's GDI+ (libgdiplus) cannot make a font from a family of a private collection, so
+		/// there the installed family of the same name is used instead; the fonts in Font\ must then
+		/// be installed as well.
+		/// </summary>
+		private static FontFamily UsableFamily(FontFamily family)
+		{
+			if (Type.GetType("Mono.Runtime") != null)
+				return new FontFamily(family.Name);
+			return family;
 		}
 
 		public bool CurResolution()
@@ -383,6 +395,15 @@ namespace App.Struct
 		
 		public const uint WM_SET_LED_COLOR_SYNC = WM_USER + 0x1037;
 		public const uint WM_LED_SYNC = WM_USER + 0x1038;
+
+		/// <summary>
+		/// The page the settings and welcome dialogs return in iSelPage; -1 there means none.
+		/// </summary>
+		public enum PAGETABRESULT
+		{
+			PAGE_LIGHTING,
+			PAGE_MACRO,
+		}
 		
 		
 		public void RefreshData(EventArgs args)
@@ -403,6 +424,8 @@ namespace App.Struct
 			MSG_REFRESH_LIGHTING,
 			MSG_REFRESH_MACRO,
 			OnRefreshSetting,
+			MSG_INIT,
+			MSG_INIT_SUCESS,
 		}
 
 		MSG_LIST msg;

@@ -1,4 +1,3 @@
-using LighttingNameSpace;
 using System;
 using System.Collections;
 using System.IO;
@@ -460,7 +459,7 @@ namespace App.Struct
                 map = 0x5C;
             else
             {
-                fwmap = App.Tools.KBHook.FWCodeToVK(fwmap);
+                fwmap = Framewrok.Tools.KBHook.FWCodeToVK(fwmap);
 
                 map = (byte)fwmap;
             }
@@ -572,7 +571,7 @@ namespace App.Struct
             else if (map == 0x5b)
                 fwmap = (IsKeyup == true) ? fwmap = 243 : fwmap = 115;
             else
-                fwmap = App.Tools.KBHook.VKToFWCode(map);
+                fwmap = Framewrok.Tools.KBHook.VKToFWCode(map);
             return fwmap;
         }
 

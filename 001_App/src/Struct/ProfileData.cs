@@ -383,10 +383,10 @@ namespace App.Struct
         {
             if (bInit)
             {
-                ushort Pid = 0;
+                int Pid = 0;
                 // When no keyboard is found, KB_Layout keeps its previous value, and that value
                 // decides which colour table is used.
-                if (HID_Tool.Find_KB(3426, 0xd95E, out Pid))
+                if (Framewrok.Tools.HID_Tool.Get_Device_Version(3426, 0xd95E, ref Pid))
                 {
                     if (Pid >> 8 == 0x33)
                     {

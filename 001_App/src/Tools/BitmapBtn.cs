@@ -532,7 +532,7 @@ namespace App.Tools
             Cursor = Cursors.Hand;
 
             if (btnInfo.bmpMask != null)
-                BitmapRegion.CreateControlRegion(this, btnInfo.bmpNormal, btnInfo.bmpMask);
+                Framewrok.Tools.BitmapRegion.CreateControlRegion(this, btnInfo.bmpNormal, btnInfo.bmpMask);
 
             BackgroundImage = BmpNormal;
 
