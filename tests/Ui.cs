@@ -70,7 +70,21 @@ namespace Tests
         /// </summary>
         public static void Setup()
         {
+            // The test runner's domain has its base folder without the trailing separator that a
+            // program's own domain has, and the program appends file names to it.
+            string appBase = AppDomain.CurrentDomain.BaseDirectory;
+            if (!appBase.EndsWith("/", StringComparison.Ordinal))
+            {
+                object setup = typeof(AppDomain).GetMethod("getSetup", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(AppDomain.CurrentDomain, null);
+                ((AppDomainSetup)setup).ApplicationBase = appBase + "/";
+            }
             Directory.CreateDirectory(Folder);
+            // The program's settings and profiles go to a fresh folder (%APPDATA% under Mono), in
+            // which the welcome dialog was seen already.
+            string config = Path.Combine(Folder, "config");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Directory.CreateDirectory(Path.Combine(config, "RALDARO Qontrol Panel"));
+            File.WriteAllText(Path.Combine(config, "RALDARO Qontrol Panel", "use.ini"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><USE><Welcome>True</Welcome></USE>");
             Environment.SetEnvironmentVariable("HIDSIM_DEVICES", "0");
             Environment.SetEnvironmentVariable("HIDSIM_LOG", Log);
             Environment.SetEnvironmentVariable("HIDSIM_CONTROL", Control);

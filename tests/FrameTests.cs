@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Framewrok;
+using Framewrok.Hid;
+using Framewrok.Hid.Struct_T95U;
+using Xunit;
+
+namespace Tests
+{
+    public class FrameTests
+    {
+        public FrameTests()
+        {
+            Frame.Start();
+        }
+
+        static string[] Bytes(string line)
+        {
+            return line.Substring(line.IndexOf(" SetFeature ", StringComparison.Ordinal) + 12).Split(' ');
+        }
+
+        static XmlDocument CurrentProfile()
+        {
+            HidProcess.useData_T95U.Load();
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(StructDefine_T95U.ProfilePath, HidProcess.useData_T95U.CurProfileName + ".xml"));
+            return doc;
+        }
+
+        [Fact]
+        public void DevicePluggedInAtStartReachesDeviceList()
+        {
+            Assert.True(FormFrame.m_devList.GetDevInfo(0).plugIn);
+            Assert.False(FormFrame.m_devList.GetDevInfo(1).plugIn);
+            Assert.Equal(0, FormFrame.m_CurrentDevice);
+            Assert.Equal(2, Device.Lines().Count(l => l.Contains("slot=0 Notify bOpen=1")));
+        }
+
+        [Fact]
+        public void LedColourReachesDeviceAsNineByteReport()
+        {
+            string[] lines = Frame.SendToHid(0x1421, 0, 0, l => l.Any(x => x.Contains("slot=0 SetFeature 00 04")));
+            string[] b = Bytes(lines.First(x => x.Contains("slot=0 SetFeature 00 04")));
+            Assert.Equal(9, b.Length);
+            Assert.Equal(0xFF, b.Skip(1).Sum(x => Convert.ToInt32(x, 16)) & 0xFF);
+
+            XmlNode lighting = CurrentProfile().SelectSingleNode("Profile/Lighting");
+            int sel = int.Parse(lighting["SelColor"].InnerText);
+            System.Drawing.Color colour = System.Drawing.ColorTranslator.FromWin32(int.Parse(lighting["CircleColor_" + sel].InnerText));
+            Assert.Equal(new[] { colour.R, colour.G, colour.B }, b.Skip(4).Take(3).Select(x => Convert.ToByte(x, 16)));
+        }
+
+        [Fact]
+        public void KeyMatrixWriteCompletesAfterItsEcho()
+        {
+            string[] lines = Frame.SendToHid(0x1414, 0, 0, l => l.Any(x => x.Contains("slot=0 Callback 30 0B")) && l.Last().Contains("SetFeature"));
+            int header = Array.FindIndex(lines, x => x.Contains("slot=0 SetFeature 00 0B"));
+            Assert.True(header >= 0);
+            Assert.Equal(8, lines.Skip(header + 1).TakeWhile(x => x.Contains(" Write ")).Count());
+            Assert.Contains(lines.Skip(header), x => x.Contains("slot=0 Callback 30 0B"));
+        }
+
+        [Fact]
+        public void GameModeKeyOnDeviceIsWrittenToProfile()
+        {
+            foreach (string value in new[] { "0", "1" })
+            {
+                Device.Send("gamemode 0 " + value);
+                Ui.Run(() => Assert.True(Ui.Pump(() => CurrentProfile().SelectSingleNode("Profile/Setting/GameMode").InnerText == (value == "1").ToString())));
+            }
+        }
+    }
+}
