@@ -40,6 +40,30 @@ namespace Tests
         }
 
         /// <summary>
+        /// Answers the next dialog of type T that shows, from inside its own modal loop, as a user
+        /// would; call it before the step that opens the dialog.
+        /// </summary>
+        public static void WhenShown<T>(Action<T> answer) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    T dialog = form as T;
+                    if (dialog != null && dialog.Visible)
+                    {
+                        timer.Stop();
+                        timer.Dispose();
+                        answer(dialog);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>
         /// Pumps messages until the condition holds; false after the timeout.
         /// </summary>
         public static bool Pump(Func<bool> condition, int timeoutMs = 10000)
