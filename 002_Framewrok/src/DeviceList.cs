@@ -70,12 +70,13 @@ namespace Framewrok
         }
 
         /// <summary>
-        /// A device was plugged in (open = 1) or out (open = 0).
+        /// A device was plugged in (open = 1) or out (open = 0). A device already known in that
+        /// state is no change.
         /// </summary>
         public void HidDeviceChange(int open, int deviceId)
         {
             DeviceInfo devinfo = GetDevInfo(deviceId);
-            if (devinfo == null)
+            if (devinfo == null || devinfo.plugIn == (open != 0))
                 return;
             devinfo.plugIn = open != 0;
             if (m_onDeviceChange != null)
