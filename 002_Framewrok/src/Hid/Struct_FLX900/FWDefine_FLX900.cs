@@ -4,7 +4,7 @@ namespace Framewrok.Hid.Struct_FLX900
     /// Effect codes for the FLX900 device; the numbers are values sent as they are, so they are not
     /// consecutive.
     /// </summary>
-    public class FWDefine_FLX900
+    public class FWDefine_FLX900 : FWDefine
     {
         public FWDefine_FLX900()
         {
@@ -81,22 +81,5 @@ namespace Framewrok.Hid.Struct_FLX900
 
 
 
-        /// <summary>
-        /// Protocol numbering shared by every model and by the device stand-in: command bytes
-        /// are distinct and none is 0xFF, which marks a report the device sends by itself.
-        /// </summary>
-        public enum CmdByte : byte
-        {
-            FW_CMD_BYTE_ENTER = 0x32,
-        }
-
-        public enum ProFunByte : byte
-        {
-            FW_PS_BYTE_DEFAULT = 0x01,
-            FW_PS_BYTE_LED_OFF = 0x02,
-            FW_PS_BYTE_LED_SETTING = 0x03,
-            FW_PS_BYTE_RGB_SETTING = 0x04,
-            FW_PS_BYTE_VER_GET = 0x0E,
-        }
     }
 }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace Framewrok.Hid.Struct_MQ0U5
 {
-    public class FWDefine_MQ0U5
+    public class FWDefine_MQ0U5 : FWDefine
     {
         #region Macro
         public const int MACRO_MAX_CONTENT = 256;       //Macro一共有256个内容
@@ -92,48 +92,6 @@ namespace Framewrok.Hid.Struct_MQ0U5
             Forward,
         }
         #endregion
-        /// <summary>
-        /// Protocol numbering shared by every model and by the device stand-in: command bytes
-        /// are distinct and none is 0xFF, which marks a report the device sends by itself.
-        /// </summary>
-        public enum CmdByte : byte
-        {
-            FW_CMD_BYTE_ENTER = 0x32,
-            FW_CMD_BYTE_GET = 0x31,
-            FW_CMD_BYTE_SET = 0x30,
-        }
-
-        public enum ProFunByte : byte
-        {
-            FW_PS_BYTE_DEFAULT = 0x01,
-            FW_PS_BYTE_DPI_SETTING = 0x10,
-            FW_PS_BYTE_KEY_MARTIX_SETTING = 0x0B,
-            FW_PS_BYTE_LED_OFF = 0x02,
-            FW_PS_BYTE_LED_SETTING = 0x03,
-            FW_PS_BYTE_LOD = 0x11,
-            FW_PS_BYTE_MACRO_RECORD = 0x09,
-            FW_PS_BYTE_MACRO_SETTING = 0x0A,
-            FW_PS_BYTE_RGB_GET = 0x05,
-            FW_PS_BYTE_RGB_SETTING = 0x04,
-            FW_PS_BYTE_RR_SET = 0x12,
-            FW_PS_BYTE_VER_GET = 0x0E,
-        }
-
-        /// <summary>
-        /// Colour index of the lighting report, in the order of the App's colour table.
-        /// </summary>
-        public enum ColorType : byte
-        {
-            Red = 0,
-            Orange = 1,
-            Yellow = 2,
-            Green = 3,
-            Aquamarine = 4,
-            Bule = 5,
-            Violet = 6,
-            White = 7,
-            Custom = 8,
-        }
     }
     public class FWProfileInfo_MQ0U5
     {

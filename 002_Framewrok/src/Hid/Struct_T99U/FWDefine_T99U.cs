@@ -9,7 +9,7 @@ namespace Framewrok.Hid.Struct_T99U
     /// positions. Look a key up in the table for the job at hand and never reuse an index from the
     /// other.
     /// </summary>
-    public class FWDefine_T99U
+    public class FWDefine_T99U : FWDefine
     {
         /// <summary>
         /// Maximum macro content length.
@@ -356,48 +356,5 @@ namespace Framewrok.Hid.Struct_T99U
             MediaKey = 0x03,
             MacroKey = 0x09,
         };
-        /// <summary>
-        /// Protocol numbering shared by every model and by the device stand-in: command bytes
-        /// are distinct and none is 0xFF, which marks a report the device sends by itself.
-        /// </summary>
-        public enum CmdByte : byte
-        {
-            FW_CMD_BYTE_SET = 0x30,
-            FW_DESK_STATE_BIT_SYNC_GET = 0x20,
-        }
-
-        public enum ProFunByte : byte
-        {
-            FW_PS_BYTE_COLOR = 0x0D,
-            FW_PS_BYTE_DEFAULT = 0x01,
-            FW_PS_BYTE_GET_LED_ON_OFF = 0x06,
-            FW_PS_BYTE_KB_MOD = 0x08,
-            FW_PS_BYTE_KEY_MARTIX_SETTING = 0x0B,
-            FW_PS_BYTE_LED_OFF = 0x02,
-            FW_PS_BYTE_LED_SETTING = 0x03,
-            FW_PS_BYTE_MACRO_RECORD = 0x09,
-            FW_PS_BYTE_MACRO_SETTING = 0x0A,
-            FW_PS_BYTE_PER_KEY = 0x0C,
-            FW_PS_BYTE_RGB_GET = 0x05,
-            FW_PS_BYTE_RGB_SETTING = 0x04,
-            FW_PS_BYTE_SLEEP = 0x07,
-            FW_PS_BYTE_VER_GET = 0x0E,
-        }
-
-        /// <summary>
-        /// Colour index of the lighting report, in the order of the App's colour table.
-        /// </summary>
-        public enum ColorType : byte
-        {
-            Red = 0,
-            Orange = 1,
-            Yellow = 2,
-            Green = 3,
-            Aquamarine = 4,
-            Bule = 5,
-            Violet = 6,
-            White = 7,
-            Custom = 8,
-        }
     }
 }
