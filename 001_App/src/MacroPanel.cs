@@ -658,7 +658,7 @@ namespace App
                 if (m_nameList.SelectedIndex != -1)
                 {
                     // Selecting any other row stops recording. In key-assign mode that means any
-                    // row other than 1, and in macro mode any row other than the one last pressed.
+                    // row other than 1, and in macro mode any row other than the one recording.
                     // The RecStatus handler is called directly so the recorder and the device
                     // follow the change.
                     if (m_nameList.SelectedIndex != 1 && bREC)
@@ -679,7 +679,7 @@ namespace App
             {
                 if (m_nameList.SelectedIndex != -1)
                 {
-                    if (m_nameList.SelectedIndex != idrag_namelist && bREC)
+                    if (m_nameList.SelectedIndex != iMacroIndex && bREC)
                     {
                         bREC = false;
                         m_nameList.Refresh();
@@ -832,6 +832,9 @@ namespace App
                 string newName = RenameFile(m_nameList.SelectedItem.ToString(), m_nameList.m_Edit.Text);
                 string oldName = m_nameList.Items[m_nameList.SelectedIndex].ToString();
                 m_nameList.Items[m_nameList.SelectedIndex] = newName;
+                // The open macro document follows to the new file, or its next save would bring
+                // the old file back.
+                RefreshMacro();
 
                 bool bMacroAssigned = false;
                 for (int i = 0; i < Commdefines.KEY_NUM; i++)
@@ -870,6 +873,7 @@ namespace App
         private void OnEventFull()
         {
             bREC = m_macroRecord.IsRecord;
+            m_nameList.Refresh();
             Main_Control.RunHIDMessage(5154u, 0, Convert.ToInt16(bREC));
             if (bKeyassign)
             {
@@ -1205,9 +1209,11 @@ namespace App
                     if (StrImportFile != "")
                     {
                         m_nameList.Items.Add(StrImportFile);
+                        // The imported macro is selected first, so it is the one that gets the new
+                        // ID.
+                        m_nameList.SelectedIndex = m_nameList.Items.Count - 1;
                         RefreshMacro();
                         m_macroDoc.SetCreateID();
-                        m_nameList.SelectedIndex = m_nameList.Items.Count - 1;
                     }
                 }
             }
