@@ -35,7 +35,9 @@ namespace Tests
             Assert.True(FormFrame.m_devList.GetDevInfo(0).plugIn);
             Assert.False(FormFrame.m_devList.GetDevInfo(1).plugIn);
             Assert.Equal(0, FormFrame.m_CurrentDevice);
-            Assert.Equal(2, Device.Lines().Count(l => l.Contains("slot=0 Notify bOpen=1")));
+            string[] opened = Device.Lines().Where(l => l.Contains("slot=0 Notify bOpen=1")).Take(2).ToArray();
+            Assert.Contains("ID=1 ", opened[0]);
+            Assert.Contains("ID=2 ", opened[1]);
         }
 
         [Fact]
