@@ -1,6 +1,7 @@
 #!/bin/sh
 # Builds the Linux stand-ins for the Windows DLLs the program P/Invokes (user32, kernel32, winmm and
-# the vendor's HidDevice.dll) into OUTDIR: libuser32.so libkernel32.so libwinmm.so libHidDevice.so.
+# the vendor's HidDevice.dll) into OUTDIR: libuser32.so libkernel32.so libwinmm.so libHidDevice.so,
+# and the program explorer.exe that stands in for the shell the logo starts.
 # Quiet on success, non-zero exit on a compile error; a library is rebuilt only when it is missing
 # or older than its source or this script.
 set -e
@@ -26,3 +27,6 @@ build libkernel32.so kernel32.c -lpthread
 build libwinmm.so    winmm.c    -lpthread -ldl
 # HidDevice posts its notifications through the user32 stand-in that sits in the same folder.
 build libHidDevice.so HidDevice.c -L"$OUT" -luser32 -Wl,-rpath,'$ORIGIN' -lpthread -ldl
+# The logo's browser (explorer.c) is a program, not a library.
+FLAGS="-O2 -Wall"
+build explorer.exe explorer.c

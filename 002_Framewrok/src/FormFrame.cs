@@ -404,6 +404,12 @@ namespace Framewrok
             }
             else
             {
+                // A start asks for the update check; it runs once a device is there (5126).
+                if (m_MainHID.bCheckupdate)
+                {
+                    m_MainHID.bCheckupdate = false;
+                    RunUIMessage(5126u, 0, 0, Commdefines.FRAME_NAME);
+                }
                 if (devinfo != null)
                 {
                     if (devinfo.plugIn == true && devinfo.uiForm == null && m_MainHID.bShowUI == true)
@@ -811,7 +817,8 @@ namespace Framewrok
             if (SyncLocation != new Point(0,0))
                 m_SyncBtn.Location = SyncLocation;
 
-            m_SyncBtn.Hide();
+            // It lies over the device strip's panel, so it is put in front of it.
+            m_SyncBtn.BringToFront();
             btnInfo.bmpMask = null;
 
             //PadIconView
@@ -927,6 +934,8 @@ namespace Framewrok
                 if (!m_SyncBtn.IsSelected)
                 {
                     //重新刷新燈效
+                    HidProcess.useData_T95U.Load();
+                    HidProcess.m_profileData_T95U.FullFilePathName = Hid.Struct_T95U.StructDefine_T95U.ProfilePath + HidProcess.useData_T95U.CurProfileName + ".xml";
                     HidProcess.m_profileData_T95U.LoadProfile();
                     m_MainHID.SetLedColor(HidProcess.m_profileData_T95U.lightData);
                     m_MainHID.SetLed(HidProcess.m_profileData_T95U.lightData);

@@ -207,6 +207,8 @@ namespace Framewrok.Hid
             }
             if (commData.bSync)
             {
+                useData_T95U.Load();
+                m_profileData_T95U.FullFilePathName = Struct_T95U.StructDefine_T95U.ProfilePath + useData_T95U.CurProfileName + ".xml";
                 m_profileData_T95U.LoadProfile();
                 SetLedColor(m_profileData_T95U.lightData);
                 SetLed(m_profileData_T95U.lightData);
