@@ -75,14 +75,27 @@ namespace Tests
         /// Plugs in the MK75, whose UI is no part of this project: loading its App.dll fails and the
         /// frame shows the exception in a message box on the loader thread, which is closed here.
         /// </summary>
+        /// <summary>
+        /// The open forms; the MK75's error box opens on the loader thread, which may change the
+        /// list while it is read.
+        /// </summary>
+        static Form[] OpenForms()
+        {
+            while (true)
+            {
+                try { return Application.OpenForms.Cast<Form>().ToArray(); }
+                catch (InvalidOperationException) { }
+            }
+        }
+
         static void PlugMK75()
         {
             Device.Send("plug 1");
             Form box = null;
-            Assert.True(Ui.Pump(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null));
+            Assert.True(Ui.Pump(() => (box = OpenForms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null));
             Assert.Contains("Exception", Field<string>(box, "msgbox_text"));
             box.BeginInvoke(new MethodInvoker(box.Close));
-            Assert.True(Ui.Pump(() => FormFrame.bConnectDevice[1] && !Application.OpenForms.Cast<Form>().Contains(box)));
+            Assert.True(Ui.Pump(() => FormFrame.bConnectDevice[1] && !OpenForms().Contains(box)));
         }
 
         static void UnplugMK75()

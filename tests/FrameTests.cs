@@ -67,10 +67,14 @@ namespace Tests
         [Fact]
         public void GameModeKeyOnDeviceIsWrittenToProfile()
         {
-            foreach (string value in new[] { "0", "1" })
+            // Each value is the opposite of the last, so the UI's reload after the HID side has
+            // saved the profile tells that the report was handled.
+            bool current = App.Main_Control.ca_Setting.currentProfileData.settingData.bGamemode;
+            foreach (bool value in new[] { !current, current })
             {
-                Device.Send("gamemode 0 " + value);
-                Ui.Run(() => Assert.True(Ui.Pump(() => CurrentProfile().SelectSingleNode("Profile/Setting/GameMode").InnerText == (value == "1").ToString())));
+                Device.Send("gamemode 0 " + (value ? "1" : "0"));
+                Ui.Run(() => Assert.True(Ui.Pump(() => App.Main_Control.ca_Setting.currentProfileData.settingData.bGamemode == value)));
+                Assert.Equal(value.ToString(), CurrentProfile().SelectSingleNode("Profile/Setting/GameMode").InnerText);
             }
         }
     }

@@ -916,6 +916,9 @@ namespace Framewrok
             {
                 m_SyncBtn.IsSelected = !m_SyncBtn.IsSelected;
 
+                // The shared use.ini may have changed since start (the UI writes it too), so it is
+                // read again before it is saved.
+                HidProcess.commData.Load();
                 if (m_SyncBtn.IsSelected)
                     HidProcess.commData.bSync = true;
                 else

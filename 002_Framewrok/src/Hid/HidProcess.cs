@@ -252,6 +252,9 @@ namespace Framewrok.Hid
                 DeviceInfo devInfo = FormFrame.m_devList.GetDevInfo(FormFrame.m_CurrentDevice);
                 m_MainFrom.CloseUI(devInfo, false);
                 m_sysTray.Visible = false;
+                // Mono raises the icon's click after the menu's command: no open request may
+                // reach the closed frame.
+                m_sysTray.CallbackOnSysTrayClick = null;
                 Application.Exit();
 
             }

@@ -41,6 +41,8 @@ namespace Framewrok.Hid
             // A left click raises the same TRAY_OPEN as the menu entry.
             trayIcon.Click += new EventHandler(OnOpen);
             trayIcon.ContextMenu = trayMenu;
+            // In the tray from the start, also when no device is there to open the UI for.
+            trayIcon.Visible = true;
         }
 
         /// <summary>
