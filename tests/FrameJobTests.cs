@@ -184,6 +184,7 @@ namespace Tests
                 Assert.Same(sync, Frame.Form.GetChildAtPoint(new Point(sync.Left + sync.Width / 2, sync.Top + sync.Height / 2)));
                 // An animated effect, so the lighting page follows the sync position.
                 Main_Control.ca_Setting.currentProfileData.lightData.effMode = App.Struct.LightingData.EffectModeKind.Breathing;
+                Main_Control.ca_Setting.currentProfileData.lightData.effColorType = App.Struct.LightingData.EffectColorType.OneColor;
                 Main_Control.ca_Setting.currentProfileData.Save();
 
                 Color normal = ((Bitmap)kb.BmpNormal).GetPixel(32, 32);
