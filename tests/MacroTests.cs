@@ -58,19 +58,6 @@ namespace Tests
                 typeof(Control).GetMethod("WndProc", Any).Invoke(box, new object[] { Message.Create(box.Handle, 0x0102, (IntPtr)ch, IntPtr.Zero) });
         }
 
-        /// <summary>
-        /// A key pressed and released, as the message loop hands WM_KEYDOWN/UP to the filters.
-        /// </summary>
-        static void Key(int vk, int holdMs = 0)
-        {
-            foreach (int msg in new[] { 0x0100, 0x0101 })
-            {
-                Message m = Message.Create(IntPtr.Zero, msg, (IntPtr)vk, IntPtr.Zero);
-                Application.FilterMessage(ref m);
-                Ui.Pump(() => false, msg == 0x0100 ? holdMs + 30 : 30);
-            }
-        }
-
         static MacroNameListBox Names(MacroPanel p) { return F<MacroNameListBox>(p, "m_nameList"); }
         static ListBox Steps(MacroPanel p) { return F<ListBox>(p, "m_macroList"); }
         static string Dir { get { return Main_Control.ca_Setting.m_MacroManage.FilePath.Replace('\\', '/'); } }
@@ -140,14 +127,16 @@ namespace Tests
         }
 
         /// <summary>
-        /// A click on the REC icon of the selected row.
+        /// A click with the mouse on the REC icon of the selected row.
         /// </summary>
         static void Rec(MacroPanel p)
         {
             MacroNameListBox names = Names(p);
             names.Refresh();
             Rectangle r = names.rectRec;
-            Mouse(names, "OnMouseDown", new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+            Input.MoveTo(names.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)));
+            Input.LeftButton(true);
+            Input.LeftButton(false);
         }
 
         static string[] LogSince(int before, string what)
@@ -292,22 +281,28 @@ namespace Tests
         {
             Ui.Run(() =>
             {
+                // N starts another macro's name: the keys belong to the recording, not to the list.
                 MacroPanel p = Fresh();
+                WriteMacro("Nap", "");
+                RefreshMacros();
                 Click(p, "m_btnAdd");
                 Names(p).EndEdit();
+                string selected = (string)Names(p).SelectedItem;
                 int before = Device.Lines().Length;
                 Rec(p);
                 LogSince(before, "SetFeature 00 09 01");
                 Assert.True(MacroPanel.bREC);
-                Key(0x41, 200);
-                Key(0x42);
+                Input.Key(0x4E, 200);
+                Input.Key(0x42);
                 Assert.True(Ui.Pump(() => Steps(p).Items.Count == 8));
+                Assert.Same(selected, Names(p).SelectedItem);
                 Rec(p);
 
                 Assert.False(MacroPanel.bREC);
                 LogSince(before, "SetFeature 00 09 00");
-                Assert.Equal("65 0 65u 0u 66 0 66u 0u", Codes("Macro2"));
-                Assert.InRange(int.Parse(Actions("Macro2")[3].GetAttribute("Delay")), 150, 2000);
+                Assert.Equal("78 0 78u 0u 66 0 66u 0u", Codes(selected));
+                Assert.Equal("", Codes("Nap"));
+                Assert.InRange(int.Parse(Actions(selected)[3].GetAttribute("Delay")), 150, 2000);
             });
         }
 
@@ -321,7 +316,7 @@ namespace Tests
                 Rec(p);
                 LogSince(before, "SetFeature 00 09 01");
                 for (int i = 0; i < 31; i++)
-                    Key(0x41 + i % 26);
+                    Input.Key(0x41 + i % 26);
                 Assert.True(Ui.Pump(() => !MacroPanel.bREC));
                 LogSince(before, "SetFeature 00 09 00");
                 Assert.Equal(62, Actions("Macro1").Count(a => a.GetAttribute("KeyCode") != "0"));
@@ -341,12 +336,12 @@ namespace Tests
 
                 steps.SelectedIndex = 0;
                 Mouse(steps, "OnMouseDoubleClick", new Point(5, 5));
-                Key(0x43);
+                Input.Key(0x43);
                 Assert.True(Ui.Pump(() => Codes("Macro1") == "67 0 67u 0u"));
 
                 steps.SelectedIndex = 3;
                 Click(p, "m_btnActAdd");
-                Key(0x44);
+                Input.Key(0x44);
                 Assert.True(Ui.Pump(() => Codes("Macro1") == "67 0 67u 0u 68 0 68u 0u"));
 
                 steps.SelectedIndex = 6;
@@ -403,7 +398,7 @@ namespace Tests
                 int before = Device.Lines().Length;
                 Rec(p);
                 LogSince(before, "SetFeature 00 09 01");
-                Key(0x51);
+                Input.Key(0x51);
                 Assert.True(Ui.Pump(() => !MacroPanel.bREC));
 
                 LogSince(before, "SetFeature 00 09 00");

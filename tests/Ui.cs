@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -77,6 +79,58 @@ namespace Tests
                 Thread.Sleep(10);
             }
             return true;
+        }
+    }
+
+    /// <summary>
+    /// The mouse and keyboard of the X display, driven through its XTest extension as a user's
+    /// are: the X server picks the window under the pointer and the one with the focus.
+    /// </summary>
+    static class Input
+    {
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")]
+        static extern int XFlush(IntPtr display);
+        [DllImport("libX11.so.6")]
+        static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+        [DllImport("libXtst.so.6")]
+        static extern int XTestFakeMotionEvent(IntPtr display, int screen, int x, int y, IntPtr delay);
+        [DllImport("libXtst.so.6")]
+        static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, IntPtr delay);
+        [DllImport("libXtst.so.6")]
+        static extern int XTestFakeKeyEvent(IntPtr display, uint keycode, bool press, IntPtr delay);
+
+        static readonly IntPtr s_display = XOpenDisplay(IntPtr.Zero);
+
+        static void Sent(int waitMs)
+        {
+            XFlush(s_display);
+            Ui.Pump(() => false, waitMs);
+        }
+
+        public static void MoveTo(Point screen)
+        {
+            XTestFakeMotionEvent(s_display, -1, screen.X, screen.Y, IntPtr.Zero);
+            Sent(30);
+        }
+
+        public static void LeftButton(bool press)
+        {
+            XTestFakeButtonEvent(s_display, 1, press, IntPtr.Zero);
+            Sent(30);
+        }
+
+        /// <summary>
+        /// A letter or digit key (its virtual key is its keysym) pressed, held and released.
+        /// </summary>
+        public static void Key(int vk, int holdMs = 0)
+        {
+            uint code = XKeysymToKeycode(s_display, (IntPtr)vk);
+            XTestFakeKeyEvent(s_display, code, true, IntPtr.Zero);
+            Sent(holdMs + 30);
+            XTestFakeKeyEvent(s_display, code, false, IntPtr.Zero);
+            Sent(30);
         }
     }
 

@@ -15,7 +15,8 @@ namespace App.Tools
     /// There is no global low-level keyboard hook on Mono, so the keys are taken from this
     /// process's message loop by a message filter (Application.AddMessageFilter) on the UI thread:
     /// only keys typed while this program has the focus are recorded, on Windows as on Mono.
-    /// The keys still reach the focused control.
+    /// While a recording runs the keys belong to it: the filter takes them, so they do not also
+    /// act on the focused control (such as the macro list's type-ahead).
     /// </summary>
     public static class KBHook
     {
@@ -121,6 +122,7 @@ namespace App.Tools
 
                     int flags = (bExtended ? LLKHF_EXTENDED : 0) | (bUp ? LLKHF_UP : 0);
                     PostMessage(hWnd, WM_USER_KBREC, (IntPtr)vk, (IntPtr)flags);
+                    return true;
                 }
                 return false;
             }
