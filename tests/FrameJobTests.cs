@@ -222,14 +222,19 @@ namespace Tests
         {
             Ui.Run(() =>
             {
-                // Dragged over the docked UI's MDI area: the first move anchors, then every other
-                // move follows the pointer.
-                MdiClient mdi = Frame.Form.Controls.OfType<MdiClient>().Single();
+                // Dragged with the mouse by the top band, where the docked UI lies: the first move
+                // anchors, then the frame, the UI with it, follows the pointer on every other move.
                 Point start = Frame.Form.Location;
-                foreach (Point at in new[] { new Point(300, 20), new Point(305, 22), new Point(340, 35) })
-                    Raise(mdi, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, at.X, at.Y, 0));
-                Raise(mdi, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 340, 35, 0));
-                Assert.Equal(new Point(start.X + 40, start.Y + 15), Frame.Form.Location);
+                Point docked = Ui95().PointToScreen(Point.Empty);
+                Point from = Frame.Form.PointToScreen(new Point(800, 40));
+                Input.MoveTo(from);
+                Input.LeftButton(true);
+                for (int i = 0; i <= 10; i++)
+                    Input.MoveTo(new Point(from.X + 1 + 10 * i, from.Y + 1 + 5 * i));
+                Input.LeftButton(false);
+                Assert.InRange(Frame.Form.Location.X - start.X, 90, 100);
+                Assert.InRange(Frame.Form.Location.Y - start.Y, 45, 50);
+                Assert.Equal(new Size(Frame.Form.Location.X - start.X, Frame.Form.Location.Y - start.Y), new Size(Ui95().PointToScreen(Point.Empty)) - new Size(docked));
                 Frame.Form.Location = start;
 
                 string log = Path.Combine(Device.Folder, "explorer.log");

@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Framewrok.Tools
@@ -19,7 +20,9 @@ namespace Framewrok.Tools
         }
 
         /// <summary>
-        /// The shape is the opaque pixels of the mask.
+        /// The shape is the opaque pixels of the mask. Windows lets the mouse through a control
+        /// outside its shape to the window beneath; Mono's X11 windows have no shape, so there a
+        /// move outside it is handed on to the parent (the frame's drag over a docked UI).
         /// </summary>
         public static void CreateControlRegion(Control control, Bitmap bitmap, Bitmap mask)
         {
@@ -31,6 +34,18 @@ namespace Framewrok.Tools
             control.BackgroundImage = bitmap;
             control.ClientSize = bitmap.Size;
             control.Region = GetRegion(mask ?? bitmap);
+            control.MouseMove -= PassOnOutside;
+            control.MouseMove += PassOnOutside;
+        }
+
+        static void PassOnOutside(object sender, MouseEventArgs e)
+        {
+            Control control = (Control)sender;
+            if (control.Parent == null || control.Region == null || control.Region.IsVisible(e.Location))
+                return;
+            Point p = control.Parent.PointToClient(control.PointToScreen(e.Location));
+            typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control.Parent, new object[] { new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta) });
         }
 
         static Region GetRegion(Bitmap mask)
