@@ -295,6 +295,8 @@ namespace Framewrok
             p.Exited += new EventHandler(P_Exited);
             p.Start();
             p.WaitForExit();
+            // Mono may raise Exited (P_Exited) only after WaitForExit has returned.
+            ifwexit = p.ExitCode;
             if (Path2 != null)
             {
                 System.Threading.Thread.Sleep(3000);   //wait device burn OK
@@ -311,6 +313,7 @@ namespace Framewrok
                 p.Exited += new EventHandler(P_Exited);
                 p.Start();
                 p.WaitForExit();
+                ifwexit = p.ExitCode;
             }
             if (ifwexit != -1)
             {

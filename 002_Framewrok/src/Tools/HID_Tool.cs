@@ -8,6 +8,8 @@ namespace Framewrok.Tools
         /// <summary>
         /// Finds the device with this VID and PID among the models DetecHid knows and gives its
         /// release number (its high byte is 0x33 on a US board). False when it is not plugged in.
+        /// Any other device, such as a board in its boot loader, is looked for as
+        /// GetUsbDevice.CheckUSBboot finds it; its version is then left as it is.
         /// </summary>
         public static bool Get_Device_Version(uint vid, uint pid, ref int version)
         {
@@ -24,7 +26,7 @@ namespace Framewrok.Tools
                 version = release;
                 return true;
             }
-            return false;
+            return new GetUsbDevice().CheckUSBboot(pid.ToString("X4"), vid.ToString("X4"));
         }
     }
 }
