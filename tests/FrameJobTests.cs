@@ -334,6 +334,8 @@ namespace Tests
                 Assert.Empty(Sent(stopped, 0, "42"));
                 Click(Frame.Form, "m_SyncBtn");
                 Assert.False(HidProcess.commData.bSync);
+                // The UI saves the sync's end before the next device report can reach use.ini.
+                Assert.True(Ui.Pump(() => !Main_Control.ca_Setting.m_profileManage.useData.bCurSync));
             });
         }
     }

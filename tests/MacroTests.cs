@@ -137,6 +137,8 @@ namespace Tests
             Input.MoveTo(names.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)));
             Input.LeftButton(true);
             Input.LeftButton(false);
+            // The next click on it is not taken for a double click (which renames).
+            Ui.Pump(() => false, SystemInformation.DoubleClickTime);
         }
 
         static string[] LogSince(int before, string what)
