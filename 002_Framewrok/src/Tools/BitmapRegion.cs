@@ -38,14 +38,15 @@ namespace Framewrok.Tools
             control.MouseMove += PassOnOutside;
         }
 
+        static readonly MethodInfo s_onMouseMove = typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance);
+
         static void PassOnOutside(object sender, MouseEventArgs e)
         {
             Control control = (Control)sender;
             if (control.Parent == null || control.Region == null || control.Region.IsVisible(e.Location))
                 return;
             Point p = control.Parent.PointToClient(control.PointToScreen(e.Location));
-            typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(control.Parent, new object[] { new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta) });
+            s_onMouseMove.Invoke(control.Parent, new object[] { new MouseEventArgs(e.Button, e.Clicks, p.X, p.Y, e.Delta) });
         }
 
         static Region GetRegion(Bitmap mask)
