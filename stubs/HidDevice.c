@@ -14,6 +14,8 @@
      HIDSIM_LOG      file to append one line per call/event to: "HH:MM:SS.mmm slot=N Call hex..."
      HIDSIM_CONTROL  file polled every 100 ms; each line appended after the library started is run:
                        plug N | unplug N | report N hex hex ... (padded to 64 bytes)
+                       boot N  = unplug N, and its boot loader is present until plug N or flash
+                       flash   = every board in its boot loader is plugged again as itself
                        gamemode N v  = report N 30 FF 0C v      winlock N v = report N 30 FF 0B v
                        hotkey N bri colour effect speed = report N 30 FF FF bri colour effect speed
                      (convenience values are decimal or 0x-hex; a truncated file is read from its start)
@@ -24,7 +26,10 @@
    Notifications (msg to the hwnd given to HidDevice_Open, WParam 1, LParam = DEVICE_STATE* below
    2 GiB, never freed) and read callbacks (64-byte reports) are issued in order by one worker thread of
    this library, never from the caller's thread and never while holding the library's lock; each
-   callback runs on a short-lived thread the worker joins (see exiting.h). */
+   callback runs on a short-lived thread the worker joins (see exiting.h).
+   Boot loaders (VID:PID 0D62:8888 for slots 0, 1, 3 and 6; 0603:1020 for slot 2; 1915:52DF for slots 4
+   and 5) are USB devices only: the program finds them through WMI, whose stand-in (Management.cs) asks
+   HidSim_CountPresent, an export of this stand-in alone. */
 #define _GNU_SOURCE
 #include <pthread.h>
 #include <stdarg.h>
@@ -59,10 +64,12 @@ enum {   /* FWDefine_*.ProFunByte / CmdByte, CmdFun_T2.CmdByte_FW */
     T2_LED_COLOR_SET = 0x40, T2_SYNC_SET = 0x41, T2_SYNC_DATA_SET = 0x42
 };
 static const uint16_t default_pid[NSLOT] = { 0xD95E, 0xD99E, 0x3511, 0xA0E5, 0xA0E3, 0xA003, 0xD95B };
+static const uint16_t boot_vid[NSLOT] = { 0x0D62, 0x0D62, 0x0603, 0x0D62, 0x1915, 0x1915, 0x0D62 };
+static const uint16_t boot_pid[NSLOT] = { 0x8888, 0x8888, 0x1020, 0x8888, 0x52DF, 0x52DF, 0x8888 };
 
 typedef struct {
     CAPTURE_HID_DEVICE cap;
-    int plugged, opened;
+    int plugged, opened, boot;                    /* boot: its boot loader is present instead */
     intptr_t hwnd; uint32_t msg;
     ReadCallBack cb;
     uint8_t led_on, rgb[3], last;                 /* state read back through GetFeature */
@@ -158,7 +165,13 @@ static void control_line(char *line) {
     char cmd[16]; int slot = -1, pos = 0;
     line[strcspn(line, "\r\n")] = 0;
     if (sscanf(line, "%15s %d%n", cmd, &slot, &pos) < 2 || slot < 0 || slot >= NSLOT) {
-        if (sscanf(line, "%15s", cmd) == 1 && cmd[0] != '#') logf_(-1, NULL, 0, "Control ignored: %s", line);
+        if (sscanf(line, "%15s", cmd) == 1 && !strcmp(cmd, "flash")) {
+            logf_(-1, NULL, 0, "Control %s", line);
+            pthread_mutex_lock(&mu);
+            for (int i = 0; i < NSLOT; i++)
+                if (slots[i].boot) { slots[i].boot = 0; set_plugged(i, 1); }
+            pthread_mutex_unlock(&mu);
+        } else if (sscanf(line, "%15s", cmd) == 1 && cmd[0] != '#') logf_(-1, NULL, 0, "Control ignored: %s", line);
         return;
     }
     logf_(slot, NULL, 0, "Control %s", line);
@@ -174,7 +187,11 @@ static void control_line(char *line) {
         }
     }
     pthread_mutex_lock(&mu);
-    if (!strcmp(cmd, "plug") || !strcmp(cmd, "unplug")) set_plugged(slot, cmd[0] == 'p');
+    if (!strcmp(cmd, "boot")) { slots[slot].boot = 1; set_plugged(slot, 0); }
+    else if (!strcmp(cmd, "plug") || !strcmp(cmd, "unplug")) {
+        if (cmd[0] == 'p') slots[slot].boot = 0;
+        set_plugged(slot, cmd[0] == 'p');
+    }
     else if (n) queue_report(slot, r, 64);
     else logf_(slot, NULL, 0, "Control ignored: %s", line);
     pthread_mutex_unlock(&mu);
@@ -283,6 +300,15 @@ float HidDevice_Version(uint16_t *buf) {
     const char *v = "HIDSIM 1.0";
     if (buf) { int i = 0; for (; v[i]; i++) buf[i] = (uint16_t)v[i]; buf[i] = 0; }
     return 1.0f;
+}
+int HidSim_CountPresent(uint32_t vid, uint32_t pid) {   /* USB devices with this VID:PID, for WMI */
+    int n = 0;
+    lock_slot(0);
+    for (int i = 0; i < NSLOT; i++)
+        n += (slots[i].plugged && slots[i].cap.VendorID == vid && slots[i].cap.ProductID == pid)
+           + (slots[i].boot && boot_vid[i] == vid && boot_pid[i] == pid);
+    pthread_mutex_unlock(&mu);
+    return n;
 }
 uint16_t HidDevice_GetDevVersion(uint32_t slot) {
     Slot *s = lock_slot(slot); if (!s) return 0;

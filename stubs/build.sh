@@ -1,7 +1,8 @@
 #!/bin/sh
 # Builds the Linux stand-ins for the Windows DLLs the program P/Invokes (user32, kernel32, winmm and
 # the vendor's HidDevice.dll) into OUTDIR: libuser32.so libkernel32.so libwinmm.so libHidDevice.so,
-# and the program explorer.exe that stands in for the shell the logo starts.
+# the program explorer.exe that stands in for the shell the logo starts, and, with Mono's C#
+# compiler, System.Management.dll, the stand-in for WMI.
 # Quiet on success, non-zero exit on a compile error; a library is rebuilt only when it is missing
 # or older than its source or this script.
 set -e
@@ -30,3 +31,7 @@ build libHidDevice.so HidDevice.c -L"$OUT" -luser32 -Wl,-rpath,'$ORIGIN' -lpthre
 # The logo's browser (explorer.c) is a program, not a library.
 FLAGS="-O2 -Wall"
 build explorer.exe explorer.c
+# WMI (Management.cs) is a managed library, which Mono finds next to the exe before its own.
+if [ ! "$OUT/System.Management.dll" -nt "$SRC/Management.cs" ]; then
+    mcs -nologo -target:library -out:"$OUT/System.Management.dll" "$SRC/Management.cs"
+fi
