@@ -74,6 +74,9 @@ namespace Tests
                 HidProcess.useData_T95U.Save();
                 // The stand-ins of QUpdate.exe end by themselves.
                 Ui.Pump(() => !new CommunicationWnd().FindQupdate());
+                // A board a failed step left in its boot loader is plugged back.
+                Device.Send("plug 0");
+                Ui.Pump(() => FormFrame.bConnectDevice[0]);
                 if (Dev.uiForm == null)
                 {
                     FormFrame.m_MainHID.bShowUI = true;
@@ -135,6 +138,39 @@ namespace Tests
             InSettings((dlg, update) => Click(update));
         }
 
+        /// <summary>
+        /// Runs the steps on the UI thread with a window captioned "QUpdate" up. The flash runs on
+        /// the thread that reports the download; it is stopped while it waits for QUpdate's window
+        /// to close, even when a step fails: RestartAP, next, would end this process. The restart is
+        /// seen by running the program.
+        /// </summary>
+        static void WhileQUpdateHoldsTheRestart(Action steps)
+        {
+            DeviceInfo.OnEvtComplete frameCallback = Dev.CallbackOnDownloadSWComplete;
+            Thread flash = null;
+            Dev.CallbackOnDownloadSWComplete = d => { flash = Thread.CurrentThread; frameCallback(d); };
+            Form qupdate = null;
+            try
+            {
+                Ui.Run(() =>
+                {
+                    qupdate = new Form { Text = "QUpdate" };
+                    qupdate.Show();
+                    steps();
+                });
+            }
+            finally
+            {
+                if (flash != null)
+                {
+                    flash.Abort();
+                    flash.Join();
+                }
+                Dev.CallbackOnDownloadSWComplete = frameCallback;
+                Ui.Run(() => qupdate.Close());
+            }
+        }
+
         [Fact]
         public void CheckAtSecondStartShowsUpdateButtonOnlyForNewerFirmware()
         {
@@ -162,33 +198,14 @@ namespace Tests
         {
             List("2", "1.0.0");
             Serve("MK95_FwUpdate.zip");
-            // The flash runs on the thread that reports the download. It is stopped while it waits
-            // for QUpdate's window to close, which this window keeps up: RestartAP, next, would end
-            // this process. The restart is seen by running the program.
-            DeviceInfo.OnEvtComplete frameCallback = Dev.CallbackOnDownloadSWComplete;
-            Thread flash = null;
-            Dev.CallbackOnDownloadSWComplete = d => { flash = Thread.CurrentThread; frameCallback(d); };
-            Form qupdate = null;
-            try
+            WhileQUpdateHoldsTheRestart(() =>
             {
-                Ui.Run(() =>
-                {
-                    qupdate = new Form { Text = "QUpdate" };
-                    qupdate.Show();
-                    Assert.True(FormFrame.m_devList.DownloaadCSV());
-                    int before = Device.Lines().Length;
-                    UpdateNow();
-                    Assert.True(Ui.Pump(() => Traced("QUpdate.exe Complete"), 20000));
-                    Assert.Contains(Device.Lines().Skip(before), l => l.Contains("slot=0 SetFeature 00 02 "));
-                });
-                flash.Abort();
-                flash.Join();
-            }
-            finally
-            {
-                Dev.CallbackOnDownloadSWComplete = frameCallback;
-                Ui.Run(() => qupdate.Close());
-            }
+                Assert.True(FormFrame.m_devList.DownloaadCSV());
+                int before = Device.Lines().Length;
+                UpdateNow();
+                Assert.True(Ui.Pump(() => Traced("QUpdate.exe Complete"), 20000));
+                Assert.Contains(Device.Lines().Skip(before), l => l.Contains("slot=0 SetFeature 00 02 "));
+            });
             Assert.True(Traced("QUpdate.exe Hi 12") && Traced("FwUpdate.exe /p /f"));
             Assert.Equal(1, Requests("MK95_FwUpdate.zip", 200));
             HidProcess.useData_T95U.Load();
@@ -196,6 +213,36 @@ namespace Tests
             string link;
             DeviceList.Load_Fw_Link(out link);
             Assert.Equal(m_url + "MK95_FwUpdate.zip", link);
+        }
+
+        [Fact]
+        public void BoardLeftInItsBootLoaderIsFlashedAgainFromTheSavedLink()
+        {
+            Serve("MK95_FwUpdate.zip");
+            DeviceList.Save_Fw_Link(m_url + "MK95_FwUpdate.zip");
+            HidProcess.useData_T95U.Load();
+            HidProcess.useData_T95U.bBootMode = HidProcess.useData_T95U.bFWUpdate = true;
+            HidProcess.useData_T95U.Save();
+            WhileQUpdateHoldsTheRestart(() =>
+            {
+                // No: the no-device dialog, which the board closes when it is plugged again.
+                bool closed = false;
+                Ui.WhenShown<Framewrok.Popup.WarnDlg>(warn => { closed = Dev.uiForm == null && !FormFrame.bConnectDevice[0]; warn.Close(); });
+                Ui.WhenShown<Framewrok.Popup.NoDeviceDlg>(dlg => Device.Send("plug 0"));
+                Device.Send("boot 0");
+                Assert.True(Ui.Pump(() => closed && FormFrame.bConnectDevice[0] && Frame.Form.noDeviceDlg == null));
+                Assert.Equal(0, Requests("MK95_FwUpdate.zip", 200));
+
+                // Yes: the saved link is downloaded and flashed, which brings the board back.
+                Ui.WhenShown<Framewrok.Popup.WarnDlg>(warn => warn.DialogResult = DialogResult.OK);
+                Device.Send("boot 0");
+                Assert.True(Ui.Pump(() => Traced("QUpdate.exe Complete"), 20000));
+                Assert.True(FormFrame.bConnectDevice[0]);
+            });
+            Assert.True(Traced("FwUpdate.exe /p /f"));
+            Assert.Equal(1, Requests("MK95_FwUpdate.zip", 200));
+            HidProcess.useData_T95U.Load();
+            Assert.False(HidProcess.useData_T95U.bBootMode || HidProcess.useData_T95U.bFWUpdate);
         }
 
         [Fact]
