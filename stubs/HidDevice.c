@@ -165,13 +165,14 @@ static void control_line(char *line) {
     char cmd[16]; int slot = -1, pos = 0;
     line[strcspn(line, "\r\n")] = 0;
     if (sscanf(line, "%15s %d%n", cmd, &slot, &pos) < 2 || slot < 0 || slot >= NSLOT) {
-        if (sscanf(line, "%15s", cmd) == 1 && !strcmp(cmd, "flash")) {
+        int words = sscanf(line, "%15s", cmd);
+        if (words == 1 && !strcmp(cmd, "flash")) {
             logf_(-1, NULL, 0, "Control %s", line);
             pthread_mutex_lock(&mu);
             for (int i = 0; i < NSLOT; i++)
                 if (slots[i].boot) { slots[i].boot = 0; set_plugged(i, 1); }
             pthread_mutex_unlock(&mu);
-        } else if (sscanf(line, "%15s", cmd) == 1 && cmd[0] != '#') logf_(-1, NULL, 0, "Control ignored: %s", line);
+        } else if (words == 1 && cmd[0] != '#') logf_(-1, NULL, 0, "Control ignored: %s", line);
         return;
     }
     logf_(slot, NULL, 0, "Control %s", line);
@@ -303,7 +304,8 @@ float HidDevice_Version(uint16_t *buf) {
 }
 int HidSim_CountPresent(uint32_t vid, uint32_t pid) {   /* USB devices with this VID:PID, for WMI */
     int n = 0;
-    lock_slot(0);
+    pthread_once(&once, init);
+    pthread_mutex_lock(&mu);
     for (int i = 0; i < NSLOT; i++)
         n += (slots[i].plugged && slots[i].cap.VendorID == vid && slots[i].cap.ProductID == pid)
            + (slots[i].boot && boot_vid[i] == vid && boot_pid[i] == pid);

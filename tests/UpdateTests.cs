@@ -75,8 +75,11 @@ namespace Tests
                 // The stand-ins of QUpdate.exe end by themselves.
                 Ui.Pump(() => !new CommunicationWnd().FindQupdate());
                 // A board a failed step left in its boot loader is plugged back.
-                Device.Send("plug 0");
-                Ui.Pump(() => FormFrame.bConnectDevice[0]);
+                if (!FormFrame.bConnectDevice[0])
+                {
+                    Device.Send("plug 0");
+                    Ui.Pump(() => FormFrame.bConnectDevice[0]);
+                }
                 if (Dev.uiForm == null)
                 {
                     FormFrame.m_MainHID.bShowUI = true;
