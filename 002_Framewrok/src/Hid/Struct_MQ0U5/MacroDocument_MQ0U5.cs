@@ -76,7 +76,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 XmlElement rootMacro = GetMacroRoot();
                 if (rootMacro != null)
                 {
-                    this.RemoveChild((XmlNode)rootMacro);
+                    GetRoot().RemoveChild((XmlNode)rootMacro);
                 }
             }
             //Get root node

@@ -150,7 +150,7 @@ namespace Framewrok.Hid.Struct_T95U
                 System.Xml.XmlElement ModeRootNode = GetMacroRoot();
                 if (ModeRootNode != null)
                 {
-                    this.RemoveChild(ModeRootNode);
+                    GetRoot().RemoveChild(ModeRootNode);
                 }
             }
 

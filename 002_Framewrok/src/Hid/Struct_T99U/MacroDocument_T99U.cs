@@ -64,7 +64,7 @@ namespace Framewrok.Hid.Struct_T99U
                 XmlElement root = this.GetMacroRoot();
                 if (root != null)
                 {
-                    RemoveChild(root);
+                    GetRoot().RemoveChild(root);
                 }
             }
             XmlElement root2 = this.GetMacroRoot();
