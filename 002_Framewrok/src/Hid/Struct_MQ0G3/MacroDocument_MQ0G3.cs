@@ -245,6 +245,8 @@ namespace Framewrok.Hid.Struct_MQ0G3
             if (lb != null)
             {
                 lb.Items.Clear();
+                if (mRootNode == null)
+                    return;
                 foreach (XmlElement node in mRootNode.ChildNodes)
                 {
                     MacroStep step = new MacroStep();
@@ -357,6 +359,8 @@ namespace Framewrok.Hid.Struct_MQ0G3
         public int OutputToArray(byte[] content) //FOR FW
         {
             XmlElement mRootNode = GetMacroRoot();
+            if (mRootNode == null)
+                return macrolength = 0;
             MacroStep step;
             int fwKeyMap = 0;
             int idx = 0;

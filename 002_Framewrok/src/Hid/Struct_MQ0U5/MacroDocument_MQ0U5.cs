@@ -237,11 +237,12 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
         public void OutputToListBox(ListBox lb)
         {
-            // The macro element must exist whenever a list box is given.
             XmlElement subNode = GetMacroRoot();
             if (lb != null)
             {
                 lb.Items.Clear();
+                if (subNode == null)
+                    return;
                 MacroStep newstep;
                 foreach (XmlElement childNode in subNode.ChildNodes)
                 {
@@ -358,8 +359,10 @@ namespace Framewrok.Hid.Struct_MQ0U5
         {
             // Packs one byte per step with a non-zero key and returns that count. Delay-only steps
             // (map 0) add nothing, and no delay is packed. content must hold at least that many
-            // bytes, and the macro element must exist.
+            // bytes. With no macro element nothing is packed.
             XmlElement subNode = GetMacroRoot();
+            if (subNode == null)
+                return macrolength = 0;
             MacroStep newstep;
             int fwKey = 0;
             int index = 0;

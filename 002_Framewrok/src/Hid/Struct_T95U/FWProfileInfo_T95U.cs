@@ -335,6 +335,8 @@ namespace Framewrok.Hid.Struct_T95U
             if (lb != null)
             {
                 lb.Items.Clear();
+                if (MacroRootNode == null)
+                    return;
                 MacroStep step;
                 // Every child of the macro element must be an XmlElement. The (byte) cast keeps
                 // the low 8 bits, e.g. a KeyCode of 300 becomes 44.
@@ -455,6 +457,8 @@ namespace Framewrok.Hid.Struct_T95U
         public int OutputToArray(byte[] content)
         {
             System.Xml.XmlElement MacroRootNode = GetMacroRoot();
+            if (MacroRootNode == null)
+                return macrolength = 0;
             MacroStep step;
             int macrokeyup=0;
             int j=0;
