@@ -190,6 +190,11 @@ namespace Framewrok.Hid.Struct_MQ0G3
         public void CopyFromListBox(System.Windows.Forms.ListBox lb)
         {
             XmlElement mRootNode = GetMacroRoot();
+            if (lb != null && mRootNode == null)
+            {
+                Create();
+                mRootNode = GetMacroRoot();
+            }
             if (lb != null && mRootNode != null)
             {
                 // Removes Action elements one at a time by re-querying. Deleting while walking a

@@ -191,6 +191,11 @@ namespace Framewrok.Hid.Struct_MQ0U5
             // Replaces all Action children with the list box items, in order; other children stay.
             // Items must be MacroStep. The change stays in memory until Save.
             XmlElement subNode = this.GetMacroRoot();
+            if (lb != null && subNode == null)
+            {
+                this.Create();
+                subNode = GetMacroRoot();
+            }
             if (lb != null && subNode != null)
             {
                 //Clear original MacroStep nodes
@@ -297,7 +302,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
          public void CopyFormArrayList(ArrayList stepList)
         {
-            // Unlike CopyFromListBox, a missing macro element is created first, so the steps are
+            // As in CopyFromListBox, a missing macro element is created first, so the steps are
             // kept.
             XmlElement subNode = GetMacroRoot();
             //Verify filename then Create root node

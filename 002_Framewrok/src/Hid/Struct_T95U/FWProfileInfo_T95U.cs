@@ -272,6 +272,11 @@ namespace Framewrok.Hid.Struct_T95U
         public void CopyFromListBox(System.Windows.Forms.ListBox lb)
         {
             System.Xml.XmlElement MacroRootNode = GetMacroRoot();
+            if (lb != null && MacroRootNode == null)
+            {
+                Create();
+                MacroRootNode = GetMacroRoot();
+            }
             if (lb != null && MacroRootNode != null)
             {
                 // Re-querying after each removal avoids walking a child list that changes under

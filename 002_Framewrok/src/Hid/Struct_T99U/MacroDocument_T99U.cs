@@ -175,6 +175,11 @@ namespace Framewrok.Hid.Struct_T99U
         public void CopyFromListBox(ListBox lb)
         {
             XmlElement root = this.GetMacroRoot();
+            if (lb != null && root == null)
+            {
+                Create();
+                root = this.GetMacroRoot();
+            }
             if (lb != null && root != null)
             {
                 XmlNode child = root.SelectSingleNode("Action");
