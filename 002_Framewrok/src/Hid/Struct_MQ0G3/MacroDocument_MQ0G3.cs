@@ -183,7 +183,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         public void Save()
         {
             String fileName = Path.GetFileNameWithoutExtension(fullFilePathName);
-            if (fileName.Length > 0)
+            if (!String.IsNullOrEmpty(fileName))
                 Save(FullFilePathName);
         }
 

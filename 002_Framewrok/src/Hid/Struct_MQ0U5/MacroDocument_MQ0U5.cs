@@ -182,7 +182,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             // Writes only when the path has a name before the extension. A path ending in a
             // separator, or just ".xml", gives an empty name and nothing is written.
             string filename = System.IO.Path.GetFileNameWithoutExtension(this.fullFilePathName);
-            if (filename.Length > 0)
+            if (!string.IsNullOrEmpty(filename))
                 Save(FullFilePathName);
         }
         //-----------------------------------------------------------------

@@ -259,7 +259,7 @@ namespace Framewrok.Hid.Struct_T95U
         public void Save()
         {
             string fileNameOnly = System.IO.Path.GetFileNameWithoutExtension(fullFilePathName);
-            if (fileNameOnly.Length > 0)
+            if (!string.IsNullOrEmpty(fileNameOnly))
                 Save(FullFilePathName);
         }
 
