@@ -160,7 +160,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
             string strIsDevDefault = Path.GetFileNameWithoutExtension(FullFilePathName);
             // Without a file name the profile stays in memory only.
-            if (FullFilePathName != null & FullFilePathName != "" & strIsDevDefault.Length>0)
+            if (FullFilePathName != null && FullFilePathName != "" && strIsDevDefault.Length>0)
             {
                 rootXml.Save(FullFilePathName);
             }
