@@ -77,5 +77,16 @@ namespace Tests
                 Assert.Equal(value.ToString(), CurrentProfile().SelectSingleNode("Profile/Setting/GameMode").InnerText);
             }
         }
+
+        [Fact]
+        public void ProfileKeyWithModifierIsSavedAsItsLowByte()
+        {
+            ProfileData_T95U profile = new ProfileData_T95U();
+            profile.FullFilePathName = Path.Combine(Device.Folder, "keys.xml");
+            profile.btnKeys[0] = new StructDefine_T95U.KeyboardKey(System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.A);
+            profile.Save();
+            profile.LoadProfile();
+            Assert.Equal(System.Windows.Forms.Keys.A, ((StructDefine_T95U.KeyboardKey)profile.btnKeys[0]).map);
+        }
     }
 }

@@ -201,7 +201,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
 
                     // The key map is narrowed to a byte, so only Keys values up to 255 survive;
                     // modifier flags are lost.
-                    PublicObj.SetDataNode(_xmlElementBtn, "MAP", Convert.ToByte(key.map).ToString(), rootXml);
+                    PublicObj.SetDataNode(_xmlElementBtn, "MAP", ((byte)key.map).ToString(), rootXml);
                 }
                 if (btnKey[i] is StructDefine_MQ0G3.MacroKey)
                 {

@@ -192,9 +192,8 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 {
                     StructDefine_MQ0U5.KeyboardKey kb = (StructDefine_MQ0U5.KeyboardKey)btnKey[i];
                     PublicObj.SetDataNode(btnNode, "KeyassignName", kb.KeyassignName, rootXml);
-                    // map must fit in a byte. A Keys value with modifier bits, above 255, throws
-                    // OverflowException.
-                    PublicObj.SetDataNode(btnNode, "MAP", Convert.ToByte(kb.map).ToString(), rootXml);
+                    // map is cut to its low byte, so a Keys value with modifier bits loses them.
+                    PublicObj.SetDataNode(btnNode, "MAP", ((byte)kb.map).ToString(), rootXml);
                 }
                 else if (btnKey[i] is StructDefine_MQ0U5.MacroKey)
                 {

@@ -208,9 +208,9 @@ namespace Framewrok.Hid.Struct_T95U
                 {
                     StructDefine_T95U.KeyboardKey keySet = (StructDefine_T95U.KeyboardKey)btnKey[i];
                     PublicObj.SetDataNode(btnNode, "KeyassignName", keySet.KeyassignName, rootXml);
-                    // The key code is narrowed with Convert.ToByte, which throws OverflowException
-                    // for a Keys value above 255, such as one carrying modifier bits.
-                    PublicObj.SetDataNode(btnNode, "MAP", (Convert.ToByte(keySet.map)).ToString(), rootXml);
+                    // The key code is narrowed to its low byte, so modifier bits of a Keys value
+                    // are lost.
+                    PublicObj.SetDataNode(btnNode, "MAP", ((byte)keySet.map).ToString(), rootXml);
                 }
                 else if (btnKey[i] is StructDefine_T95U.MacroKey)
                 {

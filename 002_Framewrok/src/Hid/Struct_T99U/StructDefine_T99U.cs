@@ -242,9 +242,9 @@ namespace Framewrok.Hid.Struct_T99U
                 {
                     StructDefine_T99U.KeyboardKey keyboardKey = (StructDefine_T99U.KeyboardKey)btnKey[i];
                     PublicObj.SetDataNode(btnEle, "KeyassignName", keyboardKey.KeyassignName, rootXml);       // 存储此按键的键位
-                    // The key code must fit in a byte. Convert.ToByte throws OverflowException for
-                    // larger Keys values, such as ones carrying modifier flags.
-                    PublicObj.SetDataNode(btnEle, "MAP", Convert.ToByte(keyboardKey.map).ToString(), rootXml);      //按键键盘映射表
+                    // The key code is cut to its low byte, so larger Keys values, such as ones
+                    // carrying modifier flags, lose them.
+                    PublicObj.SetDataNode(btnEle, "MAP", ((byte)keyboardKey.map).ToString(), rootXml);      //按键键盘映射表
                 }
                 else if (btnKey[i] is StructDefine_T99U.MacroKey)
                 {
