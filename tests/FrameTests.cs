@@ -79,6 +79,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ProfileSetToNewFileStartsFromDefaults()
+        {
+            ProfileData_T95U profile = new ProfileData_T95U();
+            profile.FullFilePathName = Path.Combine(Device.Folder, "old.xml");
+            profile.settingData.sleepMin = 7;
+            profile.Save();
+            profile.FullFilePathName = Path.Combine(Device.Folder, "new.xml");
+            Assert.Equal(0, profile.settingData.sleepMin);
+        }
+
+        [Fact]
         public void ProfileKeyWithModifierIsSavedAsItsLowByte()
         {
             ProfileData_T95U profile = new ProfileData_T95U();

@@ -153,6 +153,11 @@ namespace Framewrok.Hid.Struct_FLX900
 			{
 				rootXml.Load(fullFilePathName);
 			}
+			else
+			{
+				rootXml.RemoveAll();
+				Init();
+			}
 
 			// Resets lightData so every field has a value even if the file lacks the Lighting
 			// node.

@@ -249,6 +249,11 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 //加载xml文件  
                 rootXml.Load(fullFilePathName);
             }
+            else
+            {
+                rootXml.RemoveAll();
+                Init();
+            }
             Verify(true);
             XmlElement root = (XmlElement)rootXml.SelectSingleNode(DocTab);
             if (root != null)

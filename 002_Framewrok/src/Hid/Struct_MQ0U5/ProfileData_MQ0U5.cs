@@ -240,10 +240,15 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
         public void LoadProfile()
         {
-            // With no name or no file, rootXml keeps its current content.
+            // With no name or no file, rootXml starts afresh.
             if (Name.Length > 0  && File.Exists(fullFilePathName))
             {
                 rootXml.Load(fullFilePathName);
+            }
+            else
+            {
+                rootXml.RemoveAll();
+                Init();
             }
             // Fields are reset to defaults first, so any section missing from the document keeps
             // its default values.

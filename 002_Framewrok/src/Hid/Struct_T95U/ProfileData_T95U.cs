@@ -246,11 +246,16 @@ namespace Framewrok.Hid.Struct_T95U
         /// </summary>
         public void LoadProfile()
         {
-            // With no name or no file the document keeps its previous contents; the defaults from
-            // Verify(true) are what remain for nodes that are missing.
+            // With no name or no file the document starts afresh; the defaults from Verify(true)
+            // are what remain for nodes that are missing.
             if (Name.Length > 0 && File.Exists(fullFilePathName))
             {
                 rootXml.Load(fullFilePathName);
+            }
+            else
+            {
+                rootXml.RemoveAll();
+                Init();
             }
 
             Verify(true);

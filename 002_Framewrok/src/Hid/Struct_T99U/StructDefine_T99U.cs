@@ -112,8 +112,8 @@ namespace Framewrok.Hid.Struct_T99U
         }
         
         /// <summary>
-        /// Only the constructors call this. A second call would try to add a second root element,
-        /// which XmlDocument rejects.
+        /// Called by the constructors, and by LoadProfile after it empties the document. On a
+        /// document that still has its root it would add a second one, which XmlDocument rejects.
         /// </summary>
         private void Init()    //初始化时，创建根节点Profile
         {
@@ -282,12 +282,16 @@ namespace Framewrok.Hid.Struct_T99U
 
         public void LoadProfile()                  //Profile读档操作
         {
-            // If the file is missing or the name is empty, rootXml keeps what it already holds,
-            // and that document is read again below.
+            // If the file is missing or the name is empty, rootXml starts afresh.
             if (Name.Length > 0 && File.Exists(fullFilePathName))
             {
                 // Load replaces the whole document, including the root element.
                 rootXml.Load(fullFilePathName);       //加载路径下的所有设置
+            }
+            else
+            {
+                rootXml.RemoveAll();
+                Init();
             }
 
             // Resets every field to defaults before reading. A section missing from the file then
