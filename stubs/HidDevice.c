@@ -18,6 +18,7 @@
                        flash   = every board in its boot loader is plugged again as itself
                        gamemode N v  = report N 30 FF 0C v      winlock N v = report N 30 FF 0B v
                        hotkey N bri colour effect speed = report N 30 FF FF bri colour effect speed
+                       noecho N v    = slot N sends no echo (below) while v is non-zero
                      (convenience values are decimal or 0x-hex; a truncated file is read from its start)
    Echo: the read callback gets [30 cmd 00 FF 00...] after DEFAULT, and after the last Write of a bulk
    transfer: MACRO_SETTING / KEY_MARTIX_SETTING / PER_KEY announce b4 Writes, DPI_SETTING one.
@@ -69,7 +70,7 @@ static const uint16_t boot_pid[NSLOT] = { 0x8888, 0x8888, 0x1020, 0x8888, 0x52DF
 
 typedef struct {
     CAPTURE_HID_DEVICE cap;
-    int plugged, opened, boot;                    /* boot: its boot loader is present instead */
+    int plugged, opened, boot, noecho;            /* boot: its boot loader is present instead */
     intptr_t hwnd; uint32_t msg;
     ReadCallBack cb;
     uint8_t led_on, rgb[3], last;                 /* state read back through GetFeature */
@@ -123,6 +124,7 @@ static void queue_report(int slot, const uint8_t *b, size_t n) {
 }
 static void echo(int slot, uint8_t cmd) {
     uint8_t r[4] = { CMD_SET, cmd, 0, 0xFF };
+    if (slots[slot].noecho) { logf_(slot, r, sizeof r, "Echo withheld"); return; }
     queue_report(slot, r, sizeof r);
 }
 static int nif(const Slot *s) { int n = (int)s->cap.DeviceNumber; return n < 1 ? 1 : n > MAXIF ? MAXIF : n; }
@@ -193,6 +195,7 @@ static void control_line(char *line) {
         if (cmd[0] == 'p') slots[slot].boot = 0;
         set_plugged(slot, cmd[0] == 'p');
     }
+    else if (!strcmp(cmd, "noecho")) slots[slot].noecho = (int)strtol(p, NULL, 0);
     else if (n) queue_report(slot, r, 64);
     else logf_(slot, NULL, 0, "Control ignored: %s", line);
     pthread_mutex_unlock(&mu);

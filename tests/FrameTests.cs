@@ -65,6 +65,29 @@ namespace Tests
         }
 
         [Fact]
+        public void KeyMatrixWriteReturnsWhenTheEchoNeverComes()
+        {
+            Device.Send("noecho 0 1");
+            try
+            {
+                Ui.Run(() => Assert.True(Ui.Pump(() => Device.Lines().Any(l => l.Contains("slot=0 Control noecho 0 1")))));
+                string[] lines = null;
+                System.Threading.Thread write = new System.Threading.Thread(() => lines = Frame.SendToHid(0x1414, 0, 0,
+                    l => l.SkipWhile(x => !x.Contains("slot=0 SetFeature 00 0B")).Any(x => x.Contains("slot=0 SetFeature 00 02 01")))) { IsBackground = true };
+                write.Start();
+                bool returned = write.Join(15000);
+                if (!returned)
+                    Device.Send("report 0 30 0B 00 FF");   // the late echo frees the UI thread
+                Assert.True(returned);
+                Assert.Contains(lines, x => x.Contains("slot=0 Echo withheld 30 0B"));
+            }
+            finally
+            {
+                Device.Send("noecho 0 0");
+            }
+        }
+
+        [Fact]
         public void GameModeKeyOnDeviceIsWrittenToProfile()
         {
             // Each value is the opposite of the last, so the UI's reload after the HID side has

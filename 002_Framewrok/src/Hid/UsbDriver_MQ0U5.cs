@@ -324,12 +324,11 @@ namespace Framewrok.Hid
                                                     , 9                             // ReportLength
                                                     , (UInt32)m_pDevContent.DeviceID  // ID
                                                     );
-            // After the pause, the loop below has no time limit. It ends only when
-            // ProcessCallBack_MQ0U5 clears the flag, and until then the calling thread stays
-            // blocked.
+            // After the pause, the loop below ends when ProcessCallBack_MQ0U5 clears the flag,
+            // or after about 5 s, and until then the calling thread stays blocked.
             Thread.Sleep(CMD_DELAY_MQ0U5);
 
-            while (m_busy_MQ0U5) Thread.Sleep(1);
+            for (int ii = 0; ii < 5000 && m_busy_MQ0U5; ii++) Thread.Sleep(1);
 
             return bResult;
         }
@@ -600,8 +599,8 @@ namespace Framewrok.Hid
             // throws.
             if (!m_bOpen) return true;
 
-            // Raised before the header is sent. The final loop waits for the acknowledgement with
-            // no time limit.
+            // Raised before the header is sent. The final loop waits for the acknowledgement up
+            // to about 1.5 s.
             m_busy_MQ0U5 = true;
             bool bResult = false;
             byte[] hData = new byte[1024];
@@ -646,7 +645,7 @@ namespace Framewrok.Hid
 
             }
 
-            while (m_busy_MQ0U5) Thread.Sleep(1);
+            for (int ii = 0; ii < 1500 && m_busy_MQ0U5; ii++) Thread.Sleep(1);
             return bResult;
 
         }
@@ -655,7 +654,7 @@ namespace Framewrok.Hid
         public bool SetKeyMatrix_MQ0U5()
         {
             // Sends m_fwProfileInfo_MQ0U5 as one header and one 64-byte write, then waits for the
-            // acknowledgement with no time limit.
+            // acknowledgement up to about 2 s.
             if (!m_bOpen) return true;
 
             m_busy_MQ0U5 = true;
@@ -700,7 +699,7 @@ namespace Framewrok.Hid
                                                 );
             Thread.Sleep(CMD_DELAY_MQ0U5);
 
-            while (m_busy_MQ0U5) Thread.Sleep(1);
+            for (int ii = 0; ii < 2000 && m_busy_MQ0U5; ii++) Thread.Sleep(1);
             return bResult;
 
         }

@@ -40,7 +40,7 @@ namespace Framewrok.Hid
         }
 
         /// <summary>
-        /// Cleared only by ProcessCallBack_T95U; the senders that raise it wait with no time limit.
+        /// Cleared only by ProcessCallBack_T95U; the senders that raise it wait for it a few seconds.
         /// </summary>
         private bool m_busy_T95U = false;
 
@@ -297,8 +297,8 @@ namespace Framewrok.Hid
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
                                              m_pDevContent.VendorID);
-            // No pause follows. The loop below has no time limit and blocks the calling thread
-            // until ProcessCallBack_T95U sees the echo.
+            // No pause follows. The loop below blocks the calling thread until
+            // ProcessCallBack_T95U sees the echo, for up to about 5 s.
             bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
                                                     , hData                          // Report
                                                     , 9                             // ReportLength
@@ -306,7 +306,7 @@ namespace Framewrok.Hid
                                                     );
 
 
-            while (m_busy_T95U) Thread.Sleep(1);
+            for (int ii = 0; ii < 5000 && m_busy_T95U; ii++) Thread.Sleep(1);
 
 
             return bResult;
@@ -578,7 +578,7 @@ namespace Framewrok.Hid
             // macroArr must hold at least 256 bytes, or Array.Copy throws.
             if (!m_bOpen) return true;
 
-            // Raised before the header; the final loop waits with no time limit for the echo.
+            // Raised before the header; the final loop waits up to about 1.5 s for the echo.
             m_busy_T95U = true;
             bool bResult = false;
             byte[] hData = new byte[1024];
@@ -623,7 +623,7 @@ namespace Framewrok.Hid
 
             }
 
-            while (m_busy_T95U) Thread.Sleep(1);
+            for (int ii = 0; ii < 1500 && m_busy_T95U; ii++) Thread.Sleep(1);
             return bResult;
 
         }
@@ -631,8 +631,8 @@ namespace Framewrok.Hid
         //SetKeyMatrix
         public bool SetKeyMatrix()
         {
-            // Sends m_fwProfileInfo_T95U as a header plus eight 64-byte writes, then waits with no
-            // time limit for the echo.
+            // Sends m_fwProfileInfo_T95U as a header plus eight 64-byte writes, then waits up to
+            // about 2 s for the echo.
             if (!m_bOpen) return true;
 
             // Raised before sending, so the echo cannot arrive before the flag is set.
@@ -682,7 +682,7 @@ namespace Framewrok.Hid
                                                     , (UInt32)m_pDevContent.DeviceID  // ID
                                                     );
             }
-            while (m_busy_T95U) Thread.Sleep(1);
+            for (int ii = 0; ii < 2000 && m_busy_T95U; ii++) Thread.Sleep(1);
 
             return bResult;
 

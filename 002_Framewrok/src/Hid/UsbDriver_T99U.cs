@@ -43,8 +43,8 @@ namespace Framewrok.Hid
         }
 
         /// <summary>
-        /// Only ProcessCallBack_T99U clears it, and the senders that raise it wait with no time
-        /// limit.
+        /// Only ProcessCallBack_T99U clears it, and the senders that raise it wait for it a few
+        /// seconds.
         /// </summary>
         private bool m_busy_T99U = false;
 
@@ -303,8 +303,8 @@ namespace Framewrok.Hid
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
                                              m_pDevContent.VendorID);
-            // There is no pause after this send. The loop below has no time limit and keeps the
-            // calling thread blocked until ProcessCallBack_T99U sees the echo.
+            // There is no pause after this send. The loop below keeps the calling thread blocked
+            // until ProcessCallBack_T99U sees the echo, for up to about 5 s.
             bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
                                                     , hData                          // Report
                                                     , 9                             // ReportLength
@@ -312,7 +312,7 @@ namespace Framewrok.Hid
                                                     );
 
 
-            while (m_busy_T99U) Thread.Sleep(1);
+            for (int ii = 0; ii < 5000 && m_busy_T99U; ii++) Thread.Sleep(1);
 
 
             return bResult;
@@ -585,7 +585,7 @@ namespace Framewrok.Hid
             // macroArr must hold at least 256 bytes for the four writes, or Array.Copy throws.
             if (!m_bOpen) return true;
 
-            // Raised before the header; the final loop waits for the echo with no time limit.
+            // Raised before the header; the final loop waits for the echo up to about 1.5 s.
             m_busy_T99U = true;
             bool bResult = false;
             byte[] hData = new byte[1024];
@@ -630,7 +630,7 @@ namespace Framewrok.Hid
 
             }
 
-            while (m_busy_T99U) Thread.Sleep(1);
+            for (int ii = 0; ii < 1500 && m_busy_T99U; ii++) Thread.Sleep(1);
             return bResult;
 
         }
@@ -639,7 +639,7 @@ namespace Framewrok.Hid
         public bool SetKeyMatrix_T99U()
         {
             // Sends m_fwProfileInfo_T99U as a header plus eight 64-byte writes (512 bytes), then
-            // waits for the echo with no time limit.
+            // waits for the echo up to about 2 s.
             if (!m_bOpen) return true;
 
             // Raised before sending, so the echo cannot arrive before the flag is set.
@@ -690,7 +690,7 @@ namespace Framewrok.Hid
                                                     , (UInt32)m_pDevContent.DeviceID  // ID
                                                     );
             }
-            while (m_busy_T99U) Thread.Sleep(1);
+            for (int ii = 0; ii < 2000 && m_busy_T99U; ii++) Thread.Sleep(1);
 
             return bResult;
 
