@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 using Framewrok;
 using Framewrok.Hid;
@@ -84,6 +85,49 @@ namespace Tests
             finally
             {
                 Device.Send("noecho 0 0");
+            }
+        }
+
+        /// <summary>
+        /// The open forms; the loader's thread may open one while the list is read.
+        /// </summary>
+        static Form[] OpenForms()
+        {
+            while (true)
+            {
+                try { return Application.OpenForms.Cast<Form>().ToArray(); }
+                catch (InvalidOperationException) { }
+            }
+        }
+
+        [Fact]
+        public void MouseReportsCarryTheirChecksumAndAColourShownTwiceIsSaved()
+        {
+            Ui.Run(() =>
+            {
+                // Its UI is not here: the loader's box that says so is closed.
+                Device.Send("plug 4");
+                Form box = null;
+                Assert.True(Ui.Pump(() => FormFrame.bConnectDevice[4] && (box = OpenForms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null));
+                box.BeginInvoke(new MethodInvoker(box.Close));
+                Assert.True(Ui.Pump(() => !OpenForms().Contains(box)));
+            });
+            try
+            {
+                UsbDriver mouse = FormFrame.m_MainHID.detecHid.m_hidInfo[4].m_UsbDriver;
+                int before = Device.Lines().Length;
+                mouse.SetDeviceAPmode_MQ0G3();
+                Assert.Equal(0xFF, Bytes(Device.Lines().Skip(before).First(x => x.Contains("slot=4 SetFeature 00 14"))).Skip(1).Sum(x => Convert.ToInt32(x, 16)) & 0xFF);
+
+                before = Device.Lines().Length;
+                mouse.SetColor_MQ0G3(1, 2, 3);
+                mouse.SetColor_MQ0G3(1, 2, 3);
+                Ui.Run(() => Assert.True(Ui.Pump(() => Device.Lines().Skip(before).Any(x => x.Contains("slot=4 SetFeature 00 04 00 00 01 02 03 01")), 3000)));
+            }
+            finally
+            {
+                Device.Send("unplug 4");
+                Ui.Run(() => Ui.Pump(() => !FormFrame.bConnectDevice[4]));
             }
         }
 

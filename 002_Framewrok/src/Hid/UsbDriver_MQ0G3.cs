@@ -620,6 +620,7 @@ namespace Framewrok.Hid
             if (!m_bOpen) return true;
             // Stopped before the link check, so an older pending resend cannot fire after a newer
             // colour, even when this call sends nothing.
+            bool bSavePending = Timer_Save_MQ0G3.Enabled;
             Timer_Save_MQ0G3.Stop();
             if (!GetDeviceConnect_MQ0G3()) return true;
 
@@ -659,10 +660,13 @@ namespace Framewrok.Hid
                                                         , 9                             // ReportLength
                                                         , (UInt32)m_pDevContent.DeviceID  // ID
                                                         );
-                    // If the device already shows this colour, the method returns without writing
-                    // and without arming the timer.
+                    // If the device already shows this colour, the method returns without writing;
+                    // a save still pending for it is armed again.
                     if (byR == hData[4] && byG == hData[5] && byB == hData[6])
-                        return true;
+                    {
+                        if (bSavePending) Timer_Save_MQ0G3.Start();
+                        return bResult;
+                    }
                 }
                 // Timer_Save_MQ0G3 has AutoReset off, so Tick_Save_MQ0G3 runs once, on a
                 // thread-pool thread.
@@ -984,6 +988,7 @@ namespace Framewrok.Hid
             hData[7] = 0x00;
 
             checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
+            hData[8] = (byte)checkSum;
 
             // A single send, with no retry and no read-back.
             bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
