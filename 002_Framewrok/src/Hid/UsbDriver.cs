@@ -120,6 +120,7 @@ namespace Framewrok.Hid
 
                 // Both MQ0G3 variants get the delayed-save timer. With AutoReset off, each Start
                 // fires once.
+                Timer_Save_MQ0G3.Elapsed -= new System.Timers.ElapsedEventHandler(Tick_Save_MQ0G3);
                 Timer_Save_MQ0G3.Elapsed += new System.Timers.ElapsedEventHandler(Tick_Save_MQ0G3);
                 Timer_Save_MQ0G3.AutoReset = false;
 
@@ -324,7 +325,7 @@ namespace Framewrok.Hid
                                 dev.PID == devstate.PID &&
                                 dev.VID == devstate.VID)
                             {
-                                m_devList.RemoveAt(ii);
+                                m_devList.RemoveAt(ii--);
                             }
                         }
                         /* UPDATE UI INFO */
