@@ -309,6 +309,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AFileWithNoMacroShowsNoStepsAndRecordingIntoItKeepsTheKeys()
+        {
+            Ui.Run(() =>
+            {
+                // A profile imported as a macro by mistake.
+                MacroPanel p = Fresh();
+                File.WriteAllText(Dir + "Prof.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Profile />");
+                RefreshMacros();
+                Names(p).SelectedItem = "Prof";
+                Assert.Empty(Steps(p).Items);
+                int before = Device.Lines().Length;
+                Rec(p);
+                LogSince(before, "SetFeature 00 09 01");
+                Input.Key(0x4E);
+                Assert.True(Ui.Pump(() => Steps(p).Items.Count == 4));
+                Rec(p);
+                LogSince(before, "SetFeature 00 09 00");
+                Assert.Equal("78 0 78u 0u", Codes("Prof"));
+            });
+        }
+
+        [Fact]
         public void RecordingStopsItselfAt62Events()
         {
             Ui.Run(() =>

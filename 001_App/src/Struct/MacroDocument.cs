@@ -202,6 +202,12 @@ namespace App.Struct
         public void CopyFromListBox(ListBox lb)
         {
             var node = GetMacroRoot();
+            // A missing root is created first, so the steps of the list are still written.
+            if (lb != null && node == null)
+            {
+                Create();
+                node = GetMacroRoot();
+            }
             if (lb != null && node != null)
             {
                 // Only Action children are removed before rewriting; other children and the root's
@@ -258,17 +264,19 @@ namespace App.Struct
             {
                 lb.Items.Clear();
                 MacroStep stp;
-                // Every child is treated as an action; unlike OutputToArrayList this does not
-                // check for a null root.
-                foreach (XmlElement subElem in node.ChildNodes)
+                // Every child is treated as an action; with no macro root the list stays empty.
+                if (node != null)
                 {
-                    stp = new MacroStep();
-                    // KeyCode is truncated to a byte, so stored values above 255 lose their high
-                    // bits.
-                    stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
-                    stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
-                    stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
-                    lb.Items.Add(stp);
+                    foreach (XmlElement subElem in node.ChildNodes)
+                    {
+                        stp = new MacroStep();
+                        // KeyCode is truncated to a byte, so stored values above 255 lose their
+                        // high bits.
+                        stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
+                        stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
+                        stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
+                        lb.Items.Add(stp);
+                    }
                 }
             }
         }
@@ -318,7 +326,7 @@ namespace App.Struct
         public void CopyFormArrayList(ArrayList stepList)
         {
             var node = GetMacroRoot();
-            // Unlike CopyFromListBox, a missing root is created first so the steps are always
+            // As in CopyFromListBox, a missing root is created first so the steps are always
             // written when the list is non-null.
             if (node == null)
             {
