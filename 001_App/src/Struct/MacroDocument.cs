@@ -68,7 +68,7 @@ namespace App.Struct
                 XmlElement macroNode = GetMacroRoot();
                 if (macroNode != null)
                 {
-                    this.RemoveChild(macroNode);
+                    GetRoot().RemoveChild(macroNode);
                 }
             }
 
@@ -189,7 +189,7 @@ namespace App.Struct
             // Writes only when the path has a non-empty file name, so a document with no path set
             // is never saved.
             string strFile = Path.GetFileNameWithoutExtension(fullFilePathName);
-            if (strFile.Length > 0)
+            if (!string.IsNullOrEmpty(strFile))
                 Save(FullFilePathName);
         }
 
@@ -397,30 +397,34 @@ namespace App.Struct
             MacroStep stp;
             int map;
             int n = 0;
-            foreach (XmlElement subElem in node.ChildNodes)
+            if (node != null)
             {
-                stp = new MacroStep();
-                stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
-
-                stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
-                if (stp.map != 0)
+                foreach (XmlElement subElem in node.ChildNodes)
                 {
-                    map = stp.map;
-                    // The byte code is converted to a firmware code that already encodes release
-                    // for mouse and modifier keys.
-                    map = KBHookTurnFwkey(stp.map, stp.IsKeyUp);
+                    stp = new MacroStep();
+                    stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
 
-                    content[n] = (byte)map;
+                    stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
+                    if (stp.map != 0)
+                    {
+                        map = stp.map;
+                        // The byte code is converted to a firmware code that already encodes
+                        // release for mouse and modifier keys.
+                        map = KBHookTurnFwkey(stp.map, stp.IsKeyUp);
 
-                    // Other keys mark release by setting bit 7; both scroll codes are left as they
-                    // are. For example, release of a key whose firmware code is 4 gives 0x84.
-                    if (stp.IsKeyUp && map != 126 && map != 254)
-                        content[n] |= 0x80;
-                    n++;
-                }
-                if (stp.map == 0)
-                {
-                    stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
+                        content[n] = (byte)map;
+
+                        // Other keys mark release by setting bit 7; both scroll codes are left as
+                        // they are. For example, release of a key whose firmware code is 4 gives
+                        // 0x84.
+                        if (stp.IsKeyUp && map != 126 && map != 254)
+                            content[n] |= 0x80;
+                        n++;
+                    }
+                    if (stp.map == 0)
+                    {
+                        stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
+                    }
                 }
             }
             // The stored length counts key bytes written, not actions read.
