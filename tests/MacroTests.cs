@@ -371,6 +371,21 @@ namespace Tests
                 steps.SelectedIndex = 6;
                 Click(p, "m_btnActDelete");
                 Assert.Equal("67 0 67u 0u", Codes("Macro1"));
+
+                // An added step left without a code by a click elsewhere goes again, and the next
+                // edit of a key pairs nothing new.
+                steps.SelectedIndex = 3;
+                Click(p, "m_btnActAdd");
+                F<MacroPanel.MacroRecord>(p, "m_macroRecord").EndEdit();
+                steps.SelectedIndex = 0;
+                Mouse(steps, "OnMouseDoubleClick", new Point(5, 5));
+                Input.Key(0x45);
+                Assert.True(Ui.Pump(() => Codes("Macro1") == "69 0 69u 0u"));
+
+                // Row 0 has no file: deleting a step there leaves the open macro alone.
+                Names(p).SelectedIndex = 0;
+                Click(p, "m_btnActDelete");
+                Assert.Equal("69 0 69u 0u", Codes("Macro1"));
             });
         }
 

@@ -1226,8 +1226,12 @@ namespace App
             else if (sender == m_btnActDelete)
             {
                 m_macroRecord.Delete();
-                m_macroDoc.CopyFromListBox(m_macroList);
-                m_macroDoc.Save();
+                // Row 0 has no file behind it, so nothing is saved there.
+                if (m_nameList.SelectedIndex != 0)
+                {
+                    m_macroDoc.CopyFromListBox(m_macroList);
+                    m_macroDoc.Save();
+                }
             }
             else if (sender == m_btnKeyassign)
             {
@@ -1683,7 +1687,18 @@ namespace App
             {
                 EndEditDelay();
                 if (m_editRec.IsRecord)
+                {
                     m_editRec.IsRecord = false;
+                    // A step just added gets no code, so it goes again with its delay step, and
+                    // the row it was added after is selected.
+                    if (baddKey)
+                    {
+                        baddKey = false;
+                        int iSel = m_macroList.SelectedIndex;
+                        RmoveMacroStep(iSel);
+                        m_macroList.SelectedIndex = iSel - 1;
+                    }
+                }
             }
 
             /// <summary>
