@@ -331,6 +331,33 @@ namespace Tests
         }
 
         [Fact]
+        public void TheRecToggleLeavesWithItsRow()
+        {
+            Ui.Run(() =>
+            {
+                MacroPanel p = Fresh();
+                WriteMacro("Macro1", "<Action KeyCode=\"65\" Delay=\"0\" IsKeyUp=\"False\" />");
+                RefreshMacros();
+                MacroNameListBox names = Names(p);
+                names.SelectedIndex = 1;
+                names.Refresh();
+                Rectangle r = names.rectRec;
+                names.SelectedIndex = 0;
+                names.Refresh();
+                // A click where row 1 showed its toggle only selects that row: no recording
+                // starts, and none stops over the macro with an empty list.
+                int before = Device.Lines().Length;
+                Input.MoveTo(names.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2)));
+                Input.LeftButton(true);
+                Input.LeftButton(false);
+                Ui.Pump(() => false, SystemInformation.DoubleClickTime);
+                Assert.Equal(1, names.SelectedIndex);
+                Assert.DoesNotContain(Device.Lines().Skip(before), l => l.Contains("SetFeature 00 09"));
+                Assert.Equal("65", Codes("Macro1"));
+            });
+        }
+
+        [Fact]
         public void RecordingStopsItselfAt62Events()
         {
             Ui.Run(() =>

@@ -172,8 +172,8 @@ namespace App
         }
 
         /// <summary>
-        /// rectRec holds the toggle area from the last drawn selected row; a click there flips
-        /// recording and redraws.
+        /// rectRec holds the toggle area from the last drawn selected row, empty once that row is
+        /// drawn without it; a click there flips recording and redraws.
         /// </summary>
         private void MacroNameListBox_MouseDown(object sender, MouseEventArgs e)
         {
@@ -195,6 +195,10 @@ namespace App
             {
                 if (e.Index < 0)  
                     return;
+                // A row drawn over the last toggle area takes it away; the selected row below
+                // sets it again where it draws the toggle.
+                if (e.Bounds.Contains(rectRec.Location))
+                    rectRec = Rectangle.Empty;
 
                 if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                 {
@@ -202,7 +206,8 @@ namespace App
                     // not overdrawn.
                     e = new DrawItemEventArgs(e.Graphics, e.Font, e.Bounds, e.Index, e.State ^ DrawItemState.Selected, e.ForeColor, Color.Black);
 
-                    e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(22, 71, 65)), new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
+                    using (SolidBrush brush = new SolidBrush(Color.FromArgb(22, 71, 65)))
+                        e.Graphics.FillRectangle(brush, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
                     // The toggle shows on any selected row but row 0 normally, and only on row 1
                     // in key-assign mode.
                     if ((!GetKeyassign && e.Index != 0) || 
