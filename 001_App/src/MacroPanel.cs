@@ -460,6 +460,7 @@ namespace App
                 if (!(m_btnKeyData[i] is DefaultKey))
                     g.DrawImageUnscaledAndClipped(m_KeyBitmap_Check[i], m_KeyRect[i]);
             }
+            g.Dispose();
         }
 
         /// <summary>
@@ -492,6 +493,8 @@ namespace App
                                 switch (iNamelistIndex)
                                 {
                                     case 1:
+                                        // Code 0 means no key was captured yet.
+                                        if (GetKeymap == 0) break;
                                         m_btnKeyData[i] = new KeyboardKey();
                                         KeyboardKey key = (KeyboardKey)m_btnKeyData[i];
                                         // The key code is stored as a decimal string, for example
@@ -2071,7 +2074,7 @@ namespace App
 
             /// <summary>
             /// Counts event rows and skips delay rows. Any item that is not a MacroStep also
-            /// counts. Reaching MaxEventNum stops recording and fires callbackEventFull. The limit
+            /// counts. On true the caller stops recording and fires callbackEventFull. The limit
             /// is 62 in macro mode, 2 in key-assign mode and 1 in the key-code editor.
             /// </summary>
             private bool IsFullEvent()
@@ -2090,8 +2093,6 @@ namespace App
                 }
                 if (isEventCount >= MaxEventNum)
                 {
-                    IsRecord = false;
-                    if (callbackEventFull != null) callbackEventFull();
                     return true;
                 }
                 return false;
