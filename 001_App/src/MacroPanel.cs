@@ -2427,7 +2427,8 @@ namespace App
                     if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
                     {
                         e = new DrawItemEventArgs(e.Graphics, e.Font, e.Bounds, e.Index, e.State ^ DrawItemState.Selected, e.ForeColor, Color.Black);
-                        e.Graphics.FillRectangle(new System.Drawing.SolidBrush(Color.FromArgb(22, 71, 65)), new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
+                        using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(Color.FromArgb(22, 71, 65)))
+                            e.Graphics.FillRectangle(brush, new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, e.Bounds.Height));
                     }
                     else
                     {
