@@ -20,6 +20,8 @@ namespace App
         {
             // Registers this frame in a static field, so the most recently created frame wins.
             Main_Control.frameProcess = this;
+            // The section is initialized once here, so OnOpenUI only enters and leaves it.
+            InitializeCriticalSection(ref CriticalSection);
         }
 
         /// <summary>
@@ -80,8 +82,6 @@ namespace App
         {
             // The size is computed but not used afterward.
             int sizeCriticalSection = Marshal.SizeOf(CriticalSection);
-            // The section is initialized on every call and never deleted before reuse.
-            InitializeCriticalSection(ref CriticalSection);
             EnterCriticalSection(ref CriticalSection);
 
             m_bOpenUI = bOpen;
