@@ -58,6 +58,28 @@ namespace Tests
         }
 
         [Fact]
+        public void FirstRunKeepsTheDefaultSettings()
+        {
+            // use.ini in a fresh folder, as on a first run.
+            System.Reflection.FieldInfo folder = typeof(App.Struct.Commdefines).GetField("appFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            object old = folder.GetValue(null);
+            string fresh = Path.Combine(Device.Folder, "first" + System.DateTime.Now.Ticks) + "/";
+            Directory.CreateDirectory(fresh);
+            folder.SetValue(null, fresh);
+            try
+            {
+                App.Struct.CommonData data = new App.Struct.CommonData();
+                Assert.Equal(App.Struct.CommonData.EffectModeKind.Static, data.effMode);
+                Assert.Equal(100, data.iBrightness);
+                Assert.Equal(5, data.iTempo);
+            }
+            finally
+            {
+                folder.SetValue(null, old);
+            }
+        }
+
+        [Fact]
         public void NoticePostedToMK95ReloadsTheProfile()
         {
             Ui.Run(() =>

@@ -27,6 +27,8 @@ namespace App.Struct
 		public readonly static string FRAME_NAME = "RALDARO Qontrol Panel";
 		public static FontFamily FontGOTHIC = null;
 		public static FontFamily FontGOTHICB = null;
+		// The collections live as long as the families taken from them.
+		private static PrivateFontCollection[] fontCollections = new PrivateFontCollection[2];
 
 		public readonly XmlDocument xmlInfo = new XmlDocument();
 
@@ -256,12 +258,12 @@ namespace App.Struct
 			privateFonts = new PrivateFontCollection();
 			privateFonts.AddFontFile((Application.StartupPath + "\\Font\\GOTHIC.TTF").Replace('\\', Path.DirectorySeparatorChar));
 			FontGOTHIC = UsableFamily(privateFonts.Families[0]);
-			privateFonts.Dispose();
+			fontCollections[0] = privateFonts;
 
 			privateFonts = new PrivateFontCollection();
 			privateFonts.AddFontFile((Application.StartupPath + "\\Font\\GOTHICB.TTF").Replace('\\', Path.DirectorySeparatorChar));
 			FontGOTHICB = UsableFamily(privateFonts.Families[0]);
-			privateFonts.Dispose();
+			fontCollections[1] = privateFonts;
 		}
 
 		/// <summary>
@@ -815,7 +817,7 @@ namespace App.Struct
 				XmlDeclaration xdc = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");
 				rootXml.InsertBefore(xdc, els);
 				Verify(true);
-				rootXml.Save(FullFilePathName);
+				Save();
 			}
 			Load();
 		}
