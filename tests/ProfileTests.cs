@@ -245,7 +245,47 @@ namespace Tests
                 Assert.Equal("Ren2", UiUser.Names[i]);
                 Assert.True(UiUser.ProfileButton(i).Visible);
                 Assert.True(File.Exists(Commdefines.ProfilePath + "Ren2.xml"));
+
+                // The manager's rename alone keeps the current profile current too.
+                Assert.Equal("Ren3", UiUser.Manage.RenameFile("Ren2", "Ren3"));
+                Assert.Equal("Ren3", UiUser.Cur);
+                UiUser.Manage.RenameFile("Ren3", "Ren2");
             });
+        }
+
+        [Fact]
+        public void ReloadDropsAProfileWhoseFileIsGone()
+        {
+            Ui.Run(() =>
+            {
+                UiUser.AtLeast(3);
+                string[] before = UiUser.Manage.useData.TotalProfileName;
+                string name = UiUser.Names.Take(2).First(n => n != UiUser.Cur);
+                string file = Commdefines.ProfilePath + name + ".xml";
+                File.Move(file, file + ".away");
+                try
+                {
+                    UiUser.Manage.useData.Load();
+                    Assert.Equal(before.Where(n => !string.IsNullOrEmpty(n) && n != name), UiUser.Manage.useData.TotalProfileName.Where(n => n != null));
+                }
+                finally
+                {
+                    File.Move(file + ".away", file);
+                    UiUser.Manage.useData.SetTotalProfileName(before);
+                }
+            });
+        }
+
+        [Fact]
+        public void FilesNamedWithLongOrWideNumbersListInNumberOrder()
+        {
+            string folder = Path.Combine(Device.Folder, "sort" + DateTime.Now.Ticks) + "/";
+            Directory.CreateDirectory(folder);
+            foreach (string name in new[] { "Take20261214103000", "Take2", "Take\uFF11" })
+                File.WriteAllText(folder + name + ".xml", "");
+            FileManage files = new FileManage();
+            files.FilePath = folder;
+            Assert.Equal(new[] { "Take\uFF11", "Take2", "Take20261214103000" }, files.fileList.Cast<string>());
         }
 
         [Fact]

@@ -116,10 +116,10 @@ namespace App.Struct {
             // コピー先
             int iCount = fileList.Count;
             string newName = GetNewFileName ( name );
-            fileList.Insert ( iCount, newName );    // ファイル名のリストへ追加
             string newFileName = FilePath + newName + FileExtension;
             // コピー
             System.IO.File.Copy ( orgFileName, newFileName );
+            fileList.Insert ( iCount, newName );    // ファイル名のリストへ追加
 
             Debug.Assert ( newName.Length > 0 );
             return newName;
@@ -266,12 +266,12 @@ namespace App.Struct {
                 // 自分自身以外なら違う名前する。
                 if ( string.Compare ( oldName, newName, true ) != 0 )
                     newName = GetNewFileName ( newName );
-                // The list entry is replaced before File.Move, so if the move throws, the list
-                // already holds the new name.
-                fileList[index] = newName;
                 string orgFile = FilePath + oldName + FileExtension;
                 string newFile = FilePath + newName + FileExtension;
                 System.IO.File.Move ( orgFile, newFile );
+                // The list entry is replaced after File.Move, so if the move throws, the list
+                // keeps the old name.
+                fileList[index] = newName;
                 // This sort uses the default string comparer, not the natural-number order used by
                 // GetFiles.
                 fileList.Sort ();
@@ -398,11 +398,13 @@ namespace App.Struct {
                     int result;
 
                     // Numeric comparison is used only when both chunks are digits. A digit chunk
-                    // against a letter chunk is compared as text.
+                    // against a letter chunk is compared as text. Digit runs of any length or
+                    // script compare by value: the one with more digits, leading zeros aside, is
+                    // larger, else the first differing digit decides.
                     if ( char.IsDigit ( space1[0] ) && char.IsDigit ( space2[0] ) ) {
-                        int thisNumericChunk = int.Parse ( str1 );
-                        int thatNumericChunk = int.Parse ( str2 );
-                        result = thisNumericChunk.CompareTo ( thatNumericChunk );
+                        string thisNumericChunk = new string ( Array.ConvertAll ( space1, c => (char)( '0' + (int)char.GetNumericValue ( c ) ) ), 0, loc1 ).TrimStart ( '0' );
+                        string thatNumericChunk = new string ( Array.ConvertAll ( space2, c => (char)( '0' + (int)char.GetNumericValue ( c ) ) ), 0, loc2 ).TrimStart ( '0' );
+                        result = thisNumericChunk.Length != thatNumericChunk.Length ? thisNumericChunk.Length.CompareTo ( thatNumericChunk.Length ) : string.CompareOrdinal ( thisNumericChunk, thatNumericChunk );
                     }
                     else {
                         result = str1.CompareTo ( str2 );

@@ -93,8 +93,9 @@ namespace App.Struct
                 newName = base.RenameFile(oldName, newName);
 
                 string curName = useData.CurProfileName;
-                // Only the local copy changes, so CurProfileName in UseData keeps the old name.
-                curName = newName;
+                // The current profile stays current under its new name.
+                if (curName == oldName)
+                    useData.CurProfileName = newName;
             }
 
             return newName;

@@ -131,13 +131,15 @@ namespace App.Struct
                         string TotalProfileNameStr = Commdefines.ProfilePath + Name + ".xml";
                         if (File.Exists(TotalProfileNameStr))
                         {
-                            // Slots from j up keep whatever value they had before, so calling Load
-                            // again does not clear names that have been dropped.
                             totalProfileName[j] = Name;
                             j++;
                         }
                     }
                 }
+                // Slots from j up are cleared, so a name dropped on a later Load does not stay
+                // behind.
+                for (; j < totalProfileName.Length; j++)
+                    totalProfileName[j] = null;
 
                 Commdefines.CreatePath(Commdefines.ProfilePath);
             }
