@@ -222,12 +222,11 @@ namespace App
         public static void CopyDir(string sourceDir, string targetDir)
         {
             Directory.CreateDirectory(targetDir);
-            // Replace swaps every occurrence of sourceDir in the path, not only the leading one,
-            // and is case-sensitive.
+            // Only the leading sourceDir of each path is swapped for targetDir.
             foreach (string dir in Directory.GetDirectories(sourceDir, "*", SearchOption.AllDirectories))
-                Directory.CreateDirectory(dir.Replace(sourceDir, targetDir));
+                Directory.CreateDirectory(targetDir + dir.Substring(sourceDir.Length));
             foreach (string file in Directory.GetFiles(sourceDir, "*.*", SearchOption.AllDirectories))
-                File.Copy(file, file.Replace(sourceDir, targetDir), true);
+                File.Copy(file, targetDir + file.Substring(sourceDir.Length), true);
         }
 
     }

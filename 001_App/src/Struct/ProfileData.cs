@@ -255,6 +255,12 @@ namespace App.Struct
                 // contents with the file.
                 rootXml.Load(fullFilePathName);
             }
+            else
+            {
+                // With no file, the previous profile's document gives way to the default root.
+                rootXml.RemoveAll();
+                Init();
+            }
             
             Verify(true);
 
