@@ -261,6 +261,23 @@ namespace Tests
         }
 
         [Fact]
+        public void InNeonTheDeleteButtonDoesNothingAndTheGreyedChannelsStayReadable()
+        {
+            Ui.Run(() =>
+            {
+                LightingPanel panel = Panel();
+                Step(() => Click(Field<BitmapBtn[]>(panel, "m_btnEffect")[3]), Led);
+                string file = Main_Control.ca_Setting.currentProfileData.FullFilePathName;
+                DateTime saved = System.IO.File.GetLastWriteTimeUtc(file);
+                Step(() => Click(Field<BitmapBtn>(panel, "m_btnDeleteColor")), l => true);
+                Assert.Equal(saved, System.IO.File.GetLastWriteTimeUtc(file));
+                TextBox red = Field<BitmapEdit>(panel, "m_EditR").txtEdit;
+                Assert.NotEqual(red.BackColor, red.ForeColor);
+                ChooseStatic(panel);
+            });
+        }
+
+        [Fact]
         public void BrightnessAndTempoSlidersReachTheKeyboard()
         {
             Ui.Run(() =>

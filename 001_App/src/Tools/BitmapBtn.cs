@@ -188,7 +188,7 @@ namespace App.Tools
                 // 禁用按钮时同时设置Cursor形状.
                 if (isDisabled)
                 {
-                    MouseUp -= clickCallback;
+                    MouseClick -= clickCallback;
                     if (!IsLabel)
                     {
                         Cursor = Cursors.Default;
@@ -196,7 +196,9 @@ namespace App.Tools
                 }
                 else
                 {
-                    MouseUp -= clickCallback;
+                    // Removing before adding keeps a single subscription however often this is set.
+                    MouseClick -= clickCallback;
+                    MouseClick += clickCallback;
                     if (!IsLabel)
                     {
                         if (usedCursor != null)

@@ -172,7 +172,7 @@ namespace App.Tools
             txtEdit.BackColor = NormalBackColor = Color.FromArgb(255, 255, 255);
             txtEdit.ForeColor = NormalForeColor = Color.FromArgb(0, 0, 0);
 
-            DisableForeColor = Color.FromArgb(0, 0, 0);
+            DisableForeColor = Color.FromArgb(145, 145, 145);
             DisableBackColor = Color.FromArgb(0, 0, 0);
 
 
