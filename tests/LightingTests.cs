@@ -315,6 +315,43 @@ namespace Tests
             });
         }
 
+        [Fact]
+        public void SyncStartReachesTheKeyboardAfterTheTickCountWraps()
+        {
+            Ui.Run(() =>
+            {
+                Control sync = Field<Control>(Frame.Form, "m_SyncBtn");
+                MouseEventArgs up = new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0);
+                // The last start's tick count above the present one, as once the count is negative.
+                typeof(LightingPanel).GetField("start_tc", Private).SetValue(Panel(), int.MaxValue);
+                int before = Device.Lines().Length;
+                Raise(sync, "OnMouseUp", up);
+                bool started = Ui.Pump(() => Device.Lines().Skip(before).Any(l => l.Contains("slot=0 SetFeature 00 41 ")), 3000);
+                Step(() => Raise(sync, "OnMouseUp", up), Led);
+                Assert.True(started);
+            });
+        }
+
+        [Fact]
+        public void SliderSetByCodeOrGivenANewRangePlacesThumbAndLabelAsADragDoes()
+        {
+            Ui.Run(() =>
+            {
+                PngHSliderBar slider = Field<PngHSliderBar>(Panel(), "m_SdBrightness");
+                BitmapBtn thumb = slider.ControlBar;
+                Label label = Field<Label>(slider, "lblSliderValue");
+                int value = slider.Value;
+                slider.Value = 0;
+                slider.Value = 50;
+                Assert.Equal(Field<int>(slider, "lblSliderValueInitLeft") + Convert.ToInt32(2 * Field<float>(slider, "stepWidth")), label.Left);
+                slider.MaxSliderValue = 200;
+                int quarter = thumb.Left;
+                slider.MaxSliderValue = 100;
+                slider.Value = value;
+                Assert.Equal(Convert.ToInt32((slider.Width - thumb.Width) / 4f), quarter);
+            });
+        }
+
         /// <summary>
         /// The eight chunks after the last PER_KEY header hold each key's saved colour at the slot
         /// of its firmware code.

@@ -1103,8 +1103,9 @@ namespace App
 			Struct.Commdefines.commData.Save();
 
             // The sync message is sent at most once per 20 ms by comparing TickCount values. The
-            // int subtraction is unchecked, so the difference stays correct when TickCount wraps.
-            if (20 < tc - start_tc)
+            // difference is taken unsigned, so it stays correct when TickCount wraps or is
+            // negative against the first start value of 0.
+            if (20 < (uint)(tc - start_tc))
             {
                 start_tc = tc;
                     Main_Control.RunHIDMessage(5176u, 1, 0);

@@ -87,7 +87,11 @@ namespace App.Tools
                 return;
             stepWidth = (MovableWidth - lblSlider.Width) / count;
             lblSliderValueMaxLeft = lblSliderValueInitLeft + Convert.ToInt32(count * stepWidth);
-            Value = Value;
+            // The setter skips an equal value, so the value is cleared first to place the thumb
+            // and label again.
+            int value = sliderValue;
+            sliderValue = int.MinValue;
+            Value = value;
         }
 
         //判断是否处于第一次调用OnMouseMove
@@ -374,7 +378,7 @@ namespace App.Tools
                 float maxWidth = (this.sliderValue - this.minSliderValue) * (MovableWidth - lblSlider.Width);
                 maxWidth /= this.maxSliderValue - this.minSliderValue;
                 lblSlider.Left = Convert.ToInt32(maxWidth);
-                lblSliderValue.Left = lblSliderValueInitLeft + Convert.ToInt32((this.sliderValue / sliderStepValue - 1) * stepWidth);
+                lblSliderValue.Left = lblSliderValueInitLeft + Convert.ToInt32((this.sliderValue - this.minSliderValue) / sliderStepValue * stepWidth);
                 lblSliderValue.Text = Convert.ToString(this.sliderValue);
                 Invalidate();
             }
