@@ -201,6 +201,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AHandlerTakenOffTheProfileMenuIsNotCalledAgain()
+        {
+            Ui.Run(() =>
+            {
+                ExtensionMenu menu = UiUser.Get<ExtensionMenu>(UiUser.Panel, "m_extensionMenu");
+                int calls = 0;
+                EventHandler count = (s, e) => calls++;
+                menu.Click += count;
+                menu.Click -= count;
+                // A click below the rows selects nothing, so the panel's own handler only hides the menu.
+                menu.SelectedItemIndex = -1;
+                UiUser.Raise(UiUser.Get<Form>(menu, "ddmMenuSelect"), "OnClick", EventArgs.Empty);
+                Assert.Equal(0, calls);
+            });
+        }
+
+        [Fact]
         public void WelcomeAtFirstStartOpensTheChosenPageAndIsMarkedSeen()
         {
             Ui.Run(() =>

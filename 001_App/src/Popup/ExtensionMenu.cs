@@ -22,7 +22,7 @@ namespace App.Popup
         public Control Parent = null;
 
         /// <summary>메뉴 클릭 이벤트핸들러 설정</summary>
-        public event EventHandler Click { add { ddmMenuSelect.Click += value.Invoke; } remove { ddmMenuSelect.Click -= value; } }
+        public event EventHandler Click { add { ddmMenuSelect.Click += value; } remove { ddmMenuSelect.Click -= value; } }
 
         /// <summary>표시할 메뉴 열 번호를 변경 또는 선택된 열 번호를 반환</summary>
         public int Left { get { return ddmMenuSelect.Left; } set { ddmMenuSelect.Left = value; } }
