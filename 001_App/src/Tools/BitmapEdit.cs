@@ -109,9 +109,10 @@ namespace App.Tools
         }
 
         /// <summary>
-        /// Values are clamped on every change. With a range of 10..100, typing "5" on the way to
-        /// "50" turns the text into "10" at once. Pasted text that is not a number parses to 0 and
-        /// is then clamped.
+        /// Values are clamped on every change, a value under the minimum only once it has as many
+        /// digits as the minimum: with a range of 10..100, "5" may be typed on the way to "50", and
+        /// it becomes "10" when the box loses focus. Pasted text that is not a number parses to 0
+        /// and is then clamped.
         /// </summary>
         public void SetMinToMaxNumber(int iMixNum,int iMaxNum)
         {
@@ -128,8 +129,10 @@ namespace App.Tools
         {
             TextBox txt = (TextBox)sender;
             // Empty text is allowed while typing so the box can be cleared; losing focus fills in
-            // the minimum.
-            if (!(txt.Text.Length > 0))
+            // the minimum, as it does for a value left under it.
+            int iNum;
+            int.TryParse(txt.Text, out iNum);
+            if (!(txt.Text.Length > 0) || iNum < m_iMinNum)
             {
                 txt.Text = m_iMinNum.ToString();
             }
@@ -147,7 +150,7 @@ namespace App.Tools
 
             // Setting Text here raises TextChanged again. The second pass sees an in-range value
             // and stops.
-            if (iNum < m_iMinNum)
+            if (iNum < m_iMinNum && txt.Text.Length >= m_iMinNum.ToString().Length)
             {
                 txt.Text = m_iMinNum.ToString();
             }
