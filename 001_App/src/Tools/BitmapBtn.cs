@@ -66,9 +66,10 @@ namespace App.Tools
         private bool isLabel = false;
         private bool isDisabled;
         /// <summary>
-        /// These flags decide whether a state's text colour is applied at all; setting a ForeColor*
-        /// property does not set its flag. HaveForeColorMouseOver also gates the colour reset in
-        /// OnMouseLeave, and HaveForeColorMouseDown gates the one in OnMouseUp.
+        /// These flags decide whether a state's text colour is applied at all; setting the
+        /// disabled, down or selected ForeColor* property sets its flag. HaveForeColorMouseOver also
+        /// gates the colour reset in OnMouseLeave, and HaveForeColorMouseDown gates the one in
+        /// OnMouseUp.
         /// </summary>
         private bool HaveForeColorDisable = false;
         private bool HaveForeColorMouseDown = false;
@@ -374,6 +375,7 @@ namespace App.Tools
             set
             {
                 foreColorDisable = value;
+                HaveForeColorDisable = true;
             }
         }
 
@@ -398,6 +400,7 @@ namespace App.Tools
             set
             {
                 foreColorMouseDown = value;
+                HaveForeColorMouseDown = true;
             }
         }
 
@@ -422,6 +425,7 @@ namespace App.Tools
             set
             {
                 foreColorSelected = value;
+                HaveForeColorSelected = true;
             }
         }
 
@@ -632,18 +636,18 @@ namespace App.Tools
         /// <summary>
         /// Click, double-click and move call base directly, while enter, leave, down and up go
         /// through this class's overrides so the label also swaps images. The MouseEventArgs
-        /// coordinates are relative to the label, not the button.
+        /// coordinates are moved from the label's to the button's.
         /// </summary>
         protected void onMouseDoubleClick(object sender, MouseEventArgs e)
         {
             //textLabel消息转发到主Btn上
-            base.OnMouseDoubleClick(e);
+            base.OnMouseDoubleClick(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseClick(object sender, MouseEventArgs e)
         {
             //textLabel消息转发到主Btn上
-            base.OnMouseClick(e);
+            base.OnMouseClick(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseEnter(object sender, EventArgs e)
@@ -661,19 +665,19 @@ namespace App.Tools
         protected void onMouseDown(object sender, MouseEventArgs e)
         {
             //textLabel消息转发到主Btn上
-            OnMouseDown(e);
+            OnMouseDown(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseUp(object sender, MouseEventArgs e)
         {
             //textLabel消息转发到主Btn上
-            OnMouseUp(e);
+            OnMouseUp(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseMove(object sender, MouseEventArgs e)
         {
             //textLabel消息转发到主Btn上
-            base.OnMouseMove(e);
+            base.OnMouseMove(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         public BitmapBtn()
