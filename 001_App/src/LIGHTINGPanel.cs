@@ -2072,8 +2072,8 @@ namespace App
                 if (m_lightData.effMode == Struct.LightingData.EffectModeKind.Static && m_lightData.effColorType == Struct.LightingData.EffectColorType.PerKey)
                 {
                     Color color = m_lightData.btnKeyColor[i];
-                    // The brush for each key is created again on every paint and stored in
-                    // m_KeyBrush.
+                    // The brush for each key is created again on every paint, stored in m_KeyBrush
+                    // and disposed once the key is filled.
                     m_KeyBrush[i] =  new SolidBrush( Color.FromArgb(110, color.R * brightness / 100, color.G * brightness / 100, color.B * brightness / 100));
                 }
                 else if (m_lightData.effMode == Struct.LightingData.EffectModeKind.PiLi3)
@@ -2116,9 +2116,11 @@ namespace App
                         p.AddLine(651, 401, 651, 360);
                     }
                     g.FillPath(m_KeyBrush[i], p);
+                    p.Dispose();
                 }
                 else
                     g.FillRectangle(m_KeyBrush[i], m_KeyRect[i].X, m_KeyRect[i].Y, m_KeyRect[i].Width, m_KeyRect[i].Height);
+                m_KeyBrush[i].Dispose();
             }
         }
 
@@ -2696,6 +2698,7 @@ namespace App
 						Ani_graphics.DrawString(Plus1,stringPlus1,newB,m_BtnColor[i].X+1,m_BtnColor[i].Y-1,sf);
                     else
 					    Ani_graphics.DrawString(Plus1,stringPlus1,newB,m_BtnColor[i].X-1,m_BtnColor[i].Y-3,sf);
+					tmp_pen.Dispose();
 				}
 				else
 				{
@@ -2707,6 +2710,8 @@ namespace App
 
 						SolidBrush tmpBrush = new SolidBrush(m_lightData.CircleColor[i]);
 						Ani_graphics.FillEllipse(tmpBrush,m_BtnColor[i].X,m_BtnColor[i].Y,m_BtnColor[i].Width,m_BtnColor[i].Height);			
+						tmp_pen.Dispose();
+						tmpBrush.Dispose();
 					}
 					else
 					{
@@ -2716,13 +2721,15 @@ namespace App
 						SolidBrush tmpBrush = new SolidBrush(m_lightData.CircleColor[i]);
 						Ani_graphics.FillEllipse(tmpBrush,m_BtnColor[i].X,m_BtnColor[i].Y,m_BtnColor[i].Width,m_BtnColor[i].Height);
 						Ani_graphics.DrawEllipse(tmp_pen,m_BtnColor[i].X,m_BtnColor[i].Y,m_BtnColor[i].Width,m_BtnColor[i].Height);
+						tmp_pen.Dispose();
+						tmpBrush.Dispose();
 					}
 				}
 			}
 			Cbrush.Dispose();
 			stringPlus1.Dispose();
 			newB.Dispose();
-			Ani_graphics.Dispose();
+			sf.Dispose();
 			Boxbrush.Dispose();			
 		}
 

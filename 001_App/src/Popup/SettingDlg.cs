@@ -315,6 +315,7 @@ namespace App.Popup
                 {
                     Main_Control.RunFrameMessage((int)App_Command.APP_UPDATE_CHECK, 0, 0);
                 }
+                warnDlg.Dispose();
                 Close();
             }
         }

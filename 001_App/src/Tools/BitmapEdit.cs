@@ -204,10 +204,12 @@ namespace App.Tools
         /// </summary>
         public void SetColor(Color back,Color fore)
         {
-            // This changes the button's own colours only. The text box colours come from
-            // NormalBackColor and NormalForeColor and are applied by IsDisabled.
+            // The button and the text box take the colours, which are kept as the normal ones
+            // that IsDisabled applies again.
             this.BackColor = back;
             this.ForeColor = fore;
+            txtEdit.BackColor = NormalBackColor = back;
+            txtEdit.ForeColor = NormalForeColor = fore;
         }
 
         // 禁用，尤其是不光String.Empty还应禁用
