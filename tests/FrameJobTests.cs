@@ -338,5 +338,27 @@ namespace Tests
                 Assert.True(Ui.Pump(() => !Main_Control.ca_Setting.m_profileManage.useData.bCurSync));
             });
         }
+
+        [Fact]
+        public void FirstRunStartsWithTheDefaultSyncLighting()
+        {
+            Ui.Run(() =>
+            {
+                string file = Commdefines.CommFolder + "use.ini";
+                string kept = File.ReadAllText(file);
+                File.Delete(file);
+                try
+                {
+                    CommonData data = new CommonData();
+                    Assert.Equal(CommonData.EffectModeKind.Static, data.effMode);
+                    Assert.Equal(100, data.iBrightness);
+                    Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), data.color.ToArgb());
+                }
+                finally
+                {
+                    File.WriteAllText(file, kept);
+                }
+            });
+        }
     }
 }

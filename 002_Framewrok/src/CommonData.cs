@@ -48,7 +48,7 @@ namespace Framewrok
                 XmlDeclaration declaration = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 rootXml.InsertBefore(declaration, element);
                 Verify(true);
-                rootXml.Save(FullFilePathName);
+                Save();
             }
             Load();
         }
