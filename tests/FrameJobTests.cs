@@ -52,6 +52,16 @@ namespace Tests
             Field<ContextMenu>(FormFrame.m_MainHID.m_sysTray, "trayMenu").MenuItems[item].PerformClick();
         }
 
+        /// <summary>
+        /// A click on the tray icon: its Click and MouseClick, as the icon raises them.
+        /// </summary>
+        static void TrayClick(MouseButtons button)
+        {
+            NotifyIcon icon = Field<NotifyIcon>(FormFrame.m_MainHID.m_sysTray, "trayIcon");
+            foreach (string handler in new[] { "OnClick", "OnMouseClick" })
+                typeof(NotifyIcon).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { new MouseEventArgs(button, 1, 0, 0, 0) });
+        }
+
         static bool Docked()
         {
             Form ui = FormFrame.m_devList.GetDevInfo(0).uiForm;
@@ -294,6 +304,15 @@ namespace Tests
                 Assert.True(Ui.Pump(() => !Frame.Form.Visible));
                 Assert.True(Field<NotifyIcon>(FormFrame.m_MainHID.m_sysTray, "trayIcon").Visible);
                 Tray(0);
+                Assert.True(Ui.Pump(Docked));
+
+                // A right click on the icon only brings its menu; a left click opens.
+                FormFrame.RunHIDMessage(0x1401, 0, 0);
+                Assert.True(Ui.Pump(() => !Frame.Form.Visible));
+                TrayClick(MouseButtons.Right);
+                Ui.Pump(() => false, 300);
+                Assert.False(Frame.Form.Visible);
+                TrayClick(MouseButtons.Left);
                 Assert.True(Ui.Pump(Docked));
             });
         }

@@ -39,7 +39,7 @@ namespace Framewrok.Hid
             trayIcon.Text = TrayName.InnerText;
             trayIcon.Icon = icon;
             // A left click raises the same TRAY_OPEN as the menu entry.
-            trayIcon.Click += new EventHandler(OnOpen);
+            trayIcon.MouseClick += (s, e) => { if (e.Button == MouseButtons.Left) OnOpen(s, e); };
             trayIcon.ContextMenu = trayMenu;
             // In the tray from the start, also when no device is there to open the UI for.
             trayIcon.Visible = true;
