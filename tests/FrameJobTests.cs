@@ -359,6 +359,22 @@ namespace Tests
         }
 
         [Fact]
+        public void BitmapButtonShowsItsTextColoursForDisabledPressedAndSelected()
+        {
+            Ui.Run(() =>
+            {
+                Framewrok.Tools.BitmapBtn btn = new Framewrok.Tools.BitmapBtn { ForeColorDisable = Color.Gray, ForeColorMouseDown = Color.Yellow, ForeColorSelected = Color.Lime };
+                btn.IsSelected = true;
+                Assert.Equal(Color.Lime, btn.ForeColor);
+                Raise(btn, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
+                Assert.Equal(Color.Yellow, btn.ForeColor);
+                btn.IsDisabled = true;
+                Assert.Equal(Color.Gray, btn.ForeColor);
+                btn.Dispose();
+            });
+        }
+
+        [Fact]
         public void FirstRunStartsWithTheDefaultSyncLighting()
         {
             Ui.Run(() =>

@@ -355,6 +355,7 @@ namespace Framewrok.Tools
             set
             {
                 foreColorDisable = value;
+                HaveForeColorDisable = true;
             }
         }
 
@@ -379,6 +380,7 @@ namespace Framewrok.Tools
             set
             {
                 foreColorMouseDown = value;
+                HaveForeColorMouseDown = true;
             }
         }
 
@@ -403,6 +405,7 @@ namespace Framewrok.Tools
             set
             {
                 foreColorSelected = value;
+                HaveForeColorSelected = true;
             }
         }
 
@@ -635,17 +638,17 @@ namespace Framewrok.Tools
 
         protected void onMouseDown(object sender, MouseEventArgs e)
         {
-            this.OnMouseDown(e);
+            this.OnMouseDown(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseUp(object sender, MouseEventArgs e)
         {
-            this.OnMouseUp(e);
+            this.OnMouseUp(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected void onMouseMove(object sender, MouseEventArgs e)
         {
-            base.OnMouseMove(e);
+            base.OnMouseMove(new MouseEventArgs(e.Button, e.Clicks, e.X + textLabel.Left, e.Y + textLabel.Top, e.Delta));
         }
 
         protected override void OnMouseEnter(EventArgs e)
