@@ -205,7 +205,12 @@ namespace Tests
             {
                 Assert.True(FormFrame.m_devList.DownloaadCSV());
                 int before = Device.Lines().Length;
+                // A flasher that writes much to its output (here Mono's call trace) is waited out.
+                DeviceInfo.OnEvtComplete flash = Dev.CallbackOnDownloadSWComplete;
+                Dev.CallbackOnDownloadSWComplete = d => { Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", "--trace"); flash(d); };
                 UpdateNow();
+                Ui.Pump(() => Traced("FwUpdate.exe /p /f"), 20000);
+                Environment.SetEnvironmentVariable("MONO_ENV_OPTIONS", null);
                 Assert.True(Ui.Pump(() => Traced("QUpdate.exe Complete"), 20000));
                 Assert.Contains(Device.Lines().Skip(before), l => l.Contains("slot=0 SetFeature 00 02 "));
             });

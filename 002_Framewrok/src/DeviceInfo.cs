@@ -288,8 +288,8 @@ namespace Framewrok
             p.StartInfo.Arguments = "/p /f";
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.RedirectStandardInput = true;
-            p.StartInfo.RedirectStandardOutput = true;
-            p.StartInfo.RedirectStandardError = true;
+            p.StartInfo.RedirectStandardOutput = false;
+            p.StartInfo.RedirectStandardError = false;
             p.StartInfo.CreateNoWindow = true;
             p.EnableRaisingEvents = true;
             p.Exited += new EventHandler(P_Exited);
@@ -306,8 +306,8 @@ namespace Framewrok
                 p.StartInfo.Arguments = " ";
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.RedirectStandardInput = true;
-                p.StartInfo.RedirectStandardOutput = true;
-                p.StartInfo.RedirectStandardError = true;
+                p.StartInfo.RedirectStandardOutput = false;
+                p.StartInfo.RedirectStandardError = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.EnableRaisingEvents = true;
                 p.Exited += new EventHandler(P_Exited);
