@@ -420,9 +420,10 @@ namespace Framewrok
                     }
                 }
                 // A switch made with a device button shows the frame without re-skinning. bShowUI
-                // is cleared here so a later call does not show the frame again.
+                // and the switch are cleared here so a later call does not show the frame again.
                 if (bChangeDevice == true)
                 {
+                    bChangeDevice = false;
                     m_MainHID.bShowUI = false;
                     MDI.SetBevel(this, false);
                     this.Show();
@@ -691,7 +692,7 @@ namespace Framewrok
                 if (bupdate_FW || bupdate_SW)
                 {
                     if (devinfo != null)
-                        if (devinfo.uiForm != null)
+                        if (devinfo.uiForm != null && mdiClient != null)
                             mdiClient.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.OnMouseMove);
                     m_MainHID.m_sysTray.Visible = false;
                     if (devinfo != null) devinfo.CloseUI();
@@ -700,7 +701,7 @@ namespace Framewrok
                 {
                     if (devinfo != null)
                     {
-                        if (devinfo.uiForm != null)
+                        if (devinfo.uiForm != null && mdiClient != null)
                             mdiClient.MouseMove -= new System.Windows.Forms.MouseEventHandler(this.OnMouseMove);
                         m_MainHID.m_sysTray.Visible = true;
                         devinfo.CloseUI();
@@ -1152,8 +1153,9 @@ namespace Framewrok
                         // i sums each visible button's width plus both margins. Example:
                         // m_DevKbBtn 60 wide (margins 5+5) and m_DevMsBtn 60 wide (margins 5+10)
                         // give i = 70 + 75 = 145, so at high resolution the panel spans x =
-                        // 1455..1600.
-                        i = i + m_DevKbBtn.Width + m_DevKbBtn.Margin.Left + m_DevKbBtn.Margin.Right;
+                        // 1455..1600. The shared button counts once, also with both slots plugged.
+                        if (devno == 0 || !bConnectDevice[0])
+                            i = i + m_DevKbBtn.Width + m_DevKbBtn.Margin.Left + m_DevKbBtn.Margin.Right;
                     }
                     else if (devno == 1)
                     {
