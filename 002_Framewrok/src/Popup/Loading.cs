@@ -119,6 +119,7 @@ namespace Framewrok.Popup
             if (disposing && components != null)
             {
                 components.Dispose();
+                timer.Dispose();
             }
             base.Dispose(disposing);
         }
