@@ -265,18 +265,17 @@ namespace App.Struct
                 lb.Items.Clear();
                 MacroStep stp;
                 // Every child is treated as an action; with no macro root the list stays empty.
-                if (node != null)
+                if (node == null)
+                    return;
+                foreach (XmlElement subElem in node.ChildNodes)
                 {
-                    foreach (XmlElement subElem in node.ChildNodes)
-                    {
-                        stp = new MacroStep();
-                        // KeyCode is truncated to a byte, so stored values above 255 lose their
-                        // high bits.
-                        stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
-                        stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
-                        stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
-                        lb.Items.Add(stp);
-                    }
+                    stp = new MacroStep();
+                    // KeyCode is truncated to a byte, so stored values above 255 lose their high
+                    // bits.
+                    stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
+                    stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
+                    stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
+                    lb.Items.Add(stp);
                 }
             }
         }
@@ -394,37 +393,35 @@ namespace App.Struct
         public int OutputToArray(byte[] content)
         {
             XmlElement node = GetMacroRoot();
+            if (node == null)
+                return macrolength = 0;
             MacroStep stp;
             int map;
             int n = 0;
-            if (node != null)
+            foreach (XmlElement subElem in node.ChildNodes)
             {
-                foreach (XmlElement subElem in node.ChildNodes)
+                stp = new MacroStep();
+                stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
+
+                stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
+                if (stp.map != 0)
                 {
-                    stp = new MacroStep();
-                    stp.map = (byte)PublicObj.GetXmlChildNodeAttributeInt(subElem, "KeyCode");
+                    map = stp.map;
+                    // The byte code is converted to a firmware code that already encodes release
+                    // for mouse and modifier keys.
+                    map = KBHookTurnFwkey(stp.map, stp.IsKeyUp);
 
-                    stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
-                    if (stp.map != 0)
-                    {
-                        map = stp.map;
-                        // The byte code is converted to a firmware code that already encodes
-                        // release for mouse and modifier keys.
-                        map = KBHookTurnFwkey(stp.map, stp.IsKeyUp);
+                    content[n] = (byte)map;
 
-                        content[n] = (byte)map;
-
-                        // Other keys mark release by setting bit 7; both scroll codes are left as
-                        // they are. For example, release of a key whose firmware code is 4 gives
-                        // 0x84.
-                        if (stp.IsKeyUp && map != 126 && map != 254)
-                            content[n] |= 0x80;
-                        n++;
-                    }
-                    if (stp.map == 0)
-                    {
-                        stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
-                    }
+                    // Other keys mark release by setting bit 7; both scroll codes are left as they
+                    // are. For example, release of a key whose firmware code is 4 gives 0x84.
+                    if (stp.IsKeyUp && map != 126 && map != 254)
+                        content[n] |= 0x80;
+                    n++;
+                }
+                if (stp.map == 0)
+                {
+                    stp.wDelay = PublicObj.GetXmlChildNodeAttributeInt(subElem, "Delay");
                 }
             }
             // The stored length counts key bytes written, not actions read.
