@@ -89,7 +89,7 @@ namespace Tests
         /// The open forms; the MK75's error box opens on the loader thread, which may change the
         /// list while it is read.
         /// </summary>
-        static Form[] OpenForms()
+        internal static Form[] OpenForms()
         {
             while (true)
             {

@@ -88,18 +88,6 @@ namespace Tests
             }
         }
 
-        /// <summary>
-        /// The open forms; the loader's thread may open one while the list is read.
-        /// </summary>
-        static Form[] OpenForms()
-        {
-            while (true)
-            {
-                try { return Application.OpenForms.Cast<Form>().ToArray(); }
-                catch (InvalidOperationException) { }
-            }
-        }
-
         [Fact]
         public void MouseReportsCarryTheirChecksumAndAColourShownTwiceIsSaved()
         {
@@ -108,9 +96,9 @@ namespace Tests
                 // Its UI is not here: the loader's box that says so is closed.
                 Device.Send("plug 4");
                 Form box = null;
-                Assert.True(Ui.Pump(() => FormFrame.bConnectDevice[4] && (box = OpenForms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null));
+                Assert.True(Ui.Pump(() => FormFrame.bConnectDevice[4] && (box = FrameJobTests.OpenForms().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null));
                 box.BeginInvoke(new MethodInvoker(box.Close));
-                Assert.True(Ui.Pump(() => !OpenForms().Contains(box)));
+                Assert.True(Ui.Pump(() => !FrameJobTests.OpenForms().Contains(box)));
             });
             try
             {
