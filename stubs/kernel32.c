@@ -1,7 +1,7 @@
 /* Stand-in for Windows' kernel32.dll on Linux: critical sections as recursive pthread mutexes, plus the
    Copy/Move/Fill/ZeroMemory helpers that /etc/mono/config otherwise maps to Mono's __Internal (a
    per-assembly <dllmap> to this library replaces that global map). Not Microsoft's code.
-   The managed CRITICAL_SECTION (001_App/src/FrameProcess.cs) is 40 bytes on 64-bit, too small for a
+   The managed CRITICAL_SECTION (App/FrameProcess.cs) is 40 bytes on 64-bit, too small for a
    pthread_mutex_t, and may be moved by the GC, so it only holds a pointer to a heap mutex in its
    first field (DebugInfo). */
 #include <pthread.h>
