@@ -742,7 +742,7 @@ namespace App
 
                             this.Invalidate();
                             //send hid message #2 set color
-                            if (bSetColor) Main_Control.RunHIDMessage(5175u, 0, 0);
+                            if (bSetColor) Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_LED_COLOR_SYNC, 0, 0);
                         }
                         else
                         {
@@ -819,9 +819,9 @@ namespace App
                                 // Messages go out in this order: per-key, colour, effect. Each
                                 // flag is true only while its caller's RefreshData call is
                                 // running.
-                                if (bSetPerKey) Main_Control.RunHIDMessage(5143u, 0, 0);
-                                if (bSetColor) Main_Control.RunHIDMessage(5153u, 0, 0);
-                                if (bSetEffect) Main_Control.RunHIDMessage(5138u, 0, 0);
+                                if (bSetPerKey) Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_PERKEY_COLOR, 0, 0);
+                                if (bSetColor) Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_LED_COLOR, 0, 0);
+                                if (bSetEffect) Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_LED, 0, 0);
                             }
                         }
                     }
@@ -1108,7 +1108,7 @@ namespace App
             if (20 < (uint)(tc - start_tc))
             {
                 start_tc = tc;
-                    Main_Control.RunHIDMessage(5176u, 1, 0);
+                    Main_Control.RunHIDMessage(Struct.Commdefines.WM_LED_SYNC, 1, 0);
             }
 			
             this.m_iDisplayIndex = 0;
@@ -2538,7 +2538,7 @@ namespace App
                         this.Invalidate(m_KeyRect[i]);
 
                         //send hid message #1 set per key
-                        Main_Control.RunHIDMessage(5143u, 0, 0);
+                        Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_PERKEY_COLOR, 0, 0);
                         // Only the first key containing the point is toggled.
                         break;
                     }
@@ -2627,7 +2627,7 @@ namespace App
                         App.Main_Control.ca_Setting.currentProfileData.Save();
 
                         //send hid message #1 set per key
-                        Main_Control.RunHIDMessage(5143u, 0, 0);
+                        Main_Control.RunHIDMessage(Struct.Commdefines.WM_SET_PERKEY_COLOR, 0, 0);
                     }
                 }
             }

@@ -551,7 +551,7 @@ namespace App
                         dragLabel.Visible = false;
                         Invalidate();
                         Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_MACRO));
-                        Main_Control.RunHIDMessage(5140u, 0 ,0) ;
+                        Main_Control.RunHIDMessage(Commdefines.WM_SET_KEYASSIGN, 0 ,0) ;
                         break;
                     }
                 }
@@ -773,7 +773,7 @@ namespace App
         private void M_nameList_RecStatus(object sender, EventArgs e)
         {
             m_macroRecord.IsRecord = bREC;
-            Main_Control.RunHIDMessage(5154u, 0, Convert.ToInt16(bREC));
+            Main_Control.RunHIDMessage(Commdefines.WM_SET_MACRO_RECORD, 0, Convert.ToInt16(bREC));
             if (bREC)
             {
                 m_macroRecord.ClearList();
@@ -877,7 +877,7 @@ namespace App
         {
             bREC = m_macroRecord.IsRecord;
             m_nameList.Refresh();
-            Main_Control.RunHIDMessage(5154u, 0, Convert.ToInt16(bREC));
+            Main_Control.RunHIDMessage(Commdefines.WM_SET_MACRO_RECORD, 0, Convert.ToInt16(bREC));
             if (bKeyassign)
             {
                 if (GetKeymap != 0)
@@ -1183,7 +1183,7 @@ namespace App
                     if (bMacroAssigned)
                     {
                         Main_Control.ca_Setting.currentProfileData.Save();
-                        Main_Control.RunHIDMessage(5140u, 0, 0);
+                        Main_Control.RunHIDMessage(Commdefines.WM_SET_KEYASSIGN, 0, 0);
                     }
                     Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_MACRO));
                 }
