@@ -688,7 +688,7 @@ namespace App
                         int i;
                         if (Main_Control.ca_Setting.m_profileManage.useData.bCurSync)
                         {
-                            RefreshStatusEffect((Struct.LightingData.EffectModeKind)m_lightData.effMode);
+                            RefreshStatusEffect(m_lightData.effMode);
                             RefreshStatusColorType();
                             // Per-key (choice 3) is not offered in sync mode.
                             this.m_btnChoice[3].IsDisabled = true;
@@ -738,7 +738,7 @@ namespace App
 
                             // This runs after the button selections are set, because
                             // RefreshLedSync reads m_btnChoice[0].IsSelected.
-                            RefreshLedSync((Struct.LightingData.EffectModeKind)m_lightData.effMode);
+                            RefreshLedSync(m_lightData.effMode);
 
                             this.Invalidate();
                             //send hid message #2 set color
@@ -746,7 +746,7 @@ namespace App
                         }
                         else
                         {
-                            RefreshStatusEffect((Struct.LightingData.EffectModeKind)m_lightData.effMode);
+                            RefreshStatusEffect(m_lightData.effMode);
                             RefreshStatusColorType();                          
                             //Normal
                             for (i = 0 ; i < 8 ; i++)
