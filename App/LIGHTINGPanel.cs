@@ -317,11 +317,10 @@ namespace App
             System.Xml.XmlDocument xmlKbBtn = Main_Control.ca_Setting.xmlKbBtn;
 
             string tmpSkinCur = App.Struct.Commdefines.SkinPath;
-            int Idx = tmpSkinCur.Length;
             // Drops the last character of SkinPath, which must be the trailing separator, and
             // appends "_US\\". For example, "Skin\\" becomes "Skin_US\\". An empty SkinPath throws
             // here.
-            string tmpSkinCur_US = tmpSkinCur.Substring(0, Idx - 1) + "_US\\";
+            string tmpSkinCur_US = tmpSkinCur.Substring(0, tmpSkinCur.Length - 1) + "_US\\";
 
             Bitmap disAbled;
 			if (Struct.Commdefines.KB_Layout == Struct.Commdefines.Layout.US)
