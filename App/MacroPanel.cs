@@ -784,7 +784,7 @@ namespace App
                 }
                 else
                 {
-                    m_macroRecord.MaxEventNum = 62;
+                    m_macroRecord.MaxEventNum = Commdefines.MAX_KEYBOARD_EVENTS;
                     m_macroRecord.RecordDelayType = MacroRecord.RecordDelayTypes.RecordDelay;
                 }
             }
@@ -1137,7 +1137,7 @@ namespace App
             {
                 // At most 32 macro files are allowed. Add and import both show the warning dialog
                 // at that limit.
-                if (!(m_MacroManage.fileList.Count < 32))
+                if (!(m_MacroManage.fileList.Count < Commdefines.MAX_MACRO))
                 {
                     WarnDlg WarnDlg_Start = new WarnDlg("WRRNDLG_MACRO");
                     WarnDlg_Start.ShowDialog(this);
@@ -1197,7 +1197,7 @@ namespace App
             }
             else if (sender == m_btnImport)
             {
-                if (!(m_MacroManage.fileList.Count < 32))
+                if (!(m_MacroManage.fileList.Count < Commdefines.MAX_MACRO))
                 {
                     WarnDlg WarnDlg_Start = new WarnDlg("WRRNDLG_MACRO");
                     WarnDlg_Start.ShowDialog(this);
@@ -1364,11 +1364,11 @@ namespace App
 
             private Stopwatch stopWatch = new Stopwatch();
 
-            private int maxEventNum = 62;
-            private int defaultDelayTime = 2;
+            private int maxEventNum = Commdefines.MAX_KEYBOARD_EVENTS;
+            private int defaultDelayTime = Commdefines.DEFAULT_DELAY_TIME;
             public enum RecordDelayTypes { RecordDelay, DefaultDelay, NoDelay }
 
-            private int baseDelayTime = 10;
+            private int baseDelayTime = Commdefines.DELAY_BASE_TIME;
 
             MacroStep lastStepKey = null;
             public CallbackEventChanged callbackEventChanged = null;
@@ -1392,7 +1392,7 @@ namespace App
                 m_eventEdit.Visible = false;
                 m_eventEdit.KeyPress += new KeyPressEventHandler(EditRestrict.NumberKeyPress);
                 m_eventEdit.KeyPress += new KeyPressEventHandler(keyPressEventHandler);
-                m_eventEdit.MaxLength = 6;
+                m_eventEdit.MaxLength = Commdefines.DELALY_MAX_LEN;
                 listbox.Controls.Add(m_eventEdit);
 
                 // MacroEditRec builds its own MacroRecord over an EditListBox, so this check stops
@@ -1435,8 +1435,8 @@ namespace App
                     MacroStep step = (MacroStep)m_macroList.Items[m_macroList.SelectedIndex];
                     int delay;
                     int.TryParse(m_eventEdit.Text, out delay);
-                    delay = Math.Min(65535, delay);
-                    delay = Math.Max(1, delay);
+                    delay = Math.Min(Commdefines.MAX_DELAY_TIME, delay);
+                    delay = Math.Max(Commdefines.MIN_DELAY_TIME, delay);
                     step.wDelay = delay;
                     if (callbackEventChanged != null) callbackEventChanged();
                 }
@@ -2351,7 +2351,7 @@ namespace App
             public Bitmap BmpKeyUp { get; set; }
             public Bitmap BmpKeyDown { get; set; }
             public string StrDelay { get; set; }
-            private int baseDelayTime = 10;
+            private int baseDelayTime = Commdefines.DELAY_BASE_TIME;
             public int BaseDelayTime
             {
                 get
