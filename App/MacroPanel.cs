@@ -508,25 +508,25 @@ namespace App
                                         switch (idrag_macrolist)
                                         {
                                             case 0: //VOLUEME_UP
-                                                mkey.func = 49;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.VolumeUp;
                                                 break;
                                             case 1://VOLUEM_DOWN
-                                                mkey.func = 50;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.VolumeDown;
                                                 break;
                                             case 2://MUTE_VOLUME 
-                                                mkey.func = 51;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.VolumeMute;
                                                 break;
                                             case 3://PLAYPAUSE  
-                                                mkey.func = 52;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.PlayPause;
                                                 break;
                                             case 4://PREVIOUS   
-                                                mkey.func = 53;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.PreviosTrack;
                                                 break;
                                             case 5://NEXT        
-                                                mkey.func = 54;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.NextTrack;
                                                 break;
                                             case 6://STOP        
-                                                mkey.func = 55;
+                                                mkey.func = (byte)MultimediaKey.FuncTypes.Stop;
                                                 break;
                                         }
                                         iMacrolistIndex = idrag_macrolist;
