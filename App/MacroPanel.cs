@@ -234,7 +234,7 @@ namespace App
             // The panel's window region follows the normal frame image.
             Framewrok.Tools.BitmapRegion.CreateControlRegion(this, bmpFrmNormal);
 
-            ButtonInfo button_info = new ButtonInfo(bmpFrmNormal, bmpFrmOver, bmpFrmDown, bmpFrmDisable, bmpFrmDown, (Bitmap)null);
+            ButtonInfo button_info = new ButtonInfo(bmpFrmNormal, bmpFrmOver, bmpFrmDown, bmpFrmDisable, bmpFrmDown, null);
             button_info.xmlNode = docBtn.SelectSingleNode("root/MACRO");
             button_info.clickCallback = Btn_MouseClick;
             button_info.parent = this;
