@@ -65,8 +65,7 @@ namespace App
             AParent.Controls.Add(this);
 
             // Item text is drawn in this colour, not in ForeColor.
-            Color color = Color.FromArgb(0, 253, 250);
-            this.FontColor = new SolidBrush(color);
+            this.FontColor = new SolidBrush(Color.FromArgb(0, 253, 250));
         }
 
         private void MacroNameListBox_MouseDoubleClick(object sender, MouseEventArgs e)

@@ -454,7 +454,7 @@ namespace App
         {
             System.GC.Collect();
             Graphics g = CreateGraphics();
-            for (int i = 0, _in = Commdefines.KEY_NUM; i < _in; i++)
+            for (int i = 0; i < Commdefines.KEY_NUM; i++)
             {
                 if (!(m_btnKeyData[i] is DefaultKey))
                     g.DrawImageUnscaledAndClipped(m_KeyBitmap_Check[i], m_KeyRect[i]);
@@ -1348,7 +1348,7 @@ namespace App
             {
                 get
                 {
-                    recRecord = recRecord = MacroPanel.recRecord;
+                    recRecord = MacroPanel.recRecord;
                     return recRecord;
                 }
             }
@@ -2240,8 +2240,7 @@ namespace App
             {
                 get
                 {
-                    MacroStep macroStep = m_listKeyCodeEdit.Items[0] as MacroStep;
-                    return macroStep;
+                    return m_listKeyCodeEdit.Items[0] as MacroStep;
                 }
             }
 
@@ -2401,8 +2400,7 @@ namespace App
                 this.DrawItem += new DrawItemEventHandler(listBox_DrawItem);
                 AParent.Controls.Add(this);
                 StrDelay = " ms delay";
-                Color color = Color.FromArgb(0, 253, 250);
-                FontColor = new System.Drawing.SolidBrush(color);
+                FontColor = new System.Drawing.SolidBrush(Color.FromArgb(0, 253, 250));
             }
 
             public void SetFont(FontFamily family, float emSize, FontStyle style)

@@ -40,8 +40,7 @@ namespace App
         /// </summary>
         public MacroStep Clone()
         {
-            MacroStep o = (MacroStep)this.MemberwiseClone();
-            return o;
+            return (MacroStep)this.MemberwiseClone();
         }
 
         /// <summary>
