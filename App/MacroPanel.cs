@@ -113,14 +113,14 @@ namespace App
         {
             get
             {
-                int _in = m_nameList.Items.Count - iPageItem;
-                if (_in > m_nameListScroll.LargeChange)
+                int iOverflow = m_nameList.Items.Count - iPageItem;
+                if (iOverflow > m_nameListScroll.LargeChange)
                 {
-                    icntNamelist = _in / m_nameListScroll.LargeChange;
+                    icntNamelist = iOverflow / m_nameListScroll.LargeChange;
                 }
                 else if (m_nameList.Items.Count > iPageItem)
                 {
-                    icntNamelist = m_nameListScroll.LargeChange / _in;
+                    icntNamelist = m_nameListScroll.LargeChange / iOverflow;
                 }
                 else
                     icntNamelist = 0;
@@ -133,14 +133,14 @@ namespace App
         {
             get
             {
-                int _in = m_macroList.Items.Count - iPageItem;
-                if (_in > m_macroListScroll.LargeChange)
+                int iOverflow = m_macroList.Items.Count - iPageItem;
+                if (iOverflow > m_macroListScroll.LargeChange)
                 {
-                    icntlist = _in / m_macroListScroll.LargeChange;
+                    icntlist = iOverflow / m_macroListScroll.LargeChange;
                 }
                 else if (m_macroList.Items.Count > iPageItem)
                 {
-                    icntlist = m_macroListScroll.LargeChange / _in;
+                    icntlist = m_macroListScroll.LargeChange / iOverflow;
                 }
                 else
                     icntlist = 0;
@@ -1292,9 +1292,9 @@ namespace App
                         // macro mode.
                         if (m_MacroManage.fileList.Count == 0)
                         {
-                            string strCreateFile3 = "";
-                            strCreateFile3 = m_MacroManage.AddFiles();
-                            m_nameList.Items.Add(strCreateFile3);
+                            string strCreateFile = "";
+                            strCreateFile = m_MacroManage.AddFiles();
+                            m_nameList.Items.Add(strCreateFile);
                             iMacroIndex = 1;
                         }
                         RefreshMacroNameList();
@@ -1549,10 +1549,10 @@ namespace App
                 m_macroList.SelectedIndex = iSel;
 
                 iSel++;
-                MacroStep insertStep2 = new MacroStep();
-                insertStep2.InitValue();
-                insertStep2.wDelay = 1;
-                m_macroList.Items.Insert(iSel, insertStep2);
+                MacroStep insertDelayStep = new MacroStep();
+                insertDelayStep.InitValue();
+                insertDelayStep.wDelay = 1;
+                m_macroList.Items.Insert(iSel, insertDelayStep);
 
                 // Tells EndEditKeyCode that this step is new and still needs its
                 // opposite-direction partner.
@@ -1603,11 +1603,11 @@ namespace App
             private void EndEditKeyCode()
             {
                 int iSel = m_macroList.SelectedIndex;
-                MacroStep step1 = null;
+                MacroStep matchStep = null;
                 int iMatchSel = FindMatchStep(iSel);
                 if (iMatchSel != -1)
                 {
-                    step1 = m_macroList.Items[iMatchSel] as MacroStep;
+                    matchStep = m_macroList.Items[iMatchSel] as MacroStep;
                     if (m_editRec.map == 243)
                     {
                         // Removing the partner also removes the delay step after it, so when the
@@ -1620,18 +1620,18 @@ namespace App
                         }
                     }
                     else
-                        step1.map = m_editRec.map;
+                        matchStep.map = m_editRec.map;
                 }
-                MacroStep step2 = m_macroList.Items[iSel] as MacroStep;
+                MacroStep selStep = m_macroList.Items[iSel] as MacroStep;
                 // The step was a wheel step and now gets another code, so it needs a partner. An
                 // up step gets a down step inserted before it. A down step gets an up step after
                 // its own delay step if one follows, otherwise directly after it.
-                if ((step2.map == 243) && (m_editRec.map != 243))
+                if ((selStep.map == 243) && (m_editRec.map != 243))
                 {
-                    step2.map = m_editRec.map;
-                    MacroStep insertStep = step2.Clone();
-                    insertStep.IsKeyUp = !step2.IsKeyUp;
-                    if (step2.IsKeyUp)
+                    selStep.map = m_editRec.map;
+                    MacroStep insertStep = selStep.Clone();
+                    insertStep.IsKeyUp = !selStep.IsKeyUp;
+                    if (selStep.IsKeyUp)
                         m_macroList.Items.Insert(iSel, insertStep);
                     else
                     {
@@ -1645,37 +1645,37 @@ namespace App
                 else if (baddKey)
                 {
                     baddKey = false;
-                    step2.map = m_editRec.map;
+                    selStep.map = m_editRec.map;
 
                     MacroStep insertStep = new MacroStep();
                     insertStep.InitValue();
                     insertStep.map = m_editRec.map;
 
-                    insertStep.IsKeyUp = !step2.IsKeyUp;
+                    insertStep.IsKeyUp = !selStep.IsKeyUp;
 
-                    MacroStep insertStep2 = new MacroStep();
-                    insertStep2.InitValue();
-                    insertStep2.IsKeyUp = !step2.IsKeyUp;
-                    insertStep2.wDelay = 1;
+                    MacroStep insertDelayStep = new MacroStep();
+                    insertDelayStep.InitValue();
+                    insertDelayStep.IsKeyUp = !selStep.IsKeyUp;
+                    insertDelayStep.wDelay = 1;
 
                     iSel++;
                     if (iSel == m_macroList.Items.Count - 1)
                     {
                         m_macroList.Items.Add(insertStep);
-                        m_macroList.Items.Add(insertStep2);
+                        m_macroList.Items.Add(insertDelayStep);
                     }
                     else
                     {
                         m_macroList.Items.Insert(iSel + 1, insertStep);
-                        m_macroList.Items.Insert(iSel + 2, insertStep2);
+                        m_macroList.Items.Insert(iSel + 2, insertDelayStep);
                     }
                 }
                 else
                 {
-                    step2.map = m_editRec.map;
+                    selStep.map = m_editRec.map;
                     if (m_editRec.map == 243)
                     {
-                        step2.IsKeyUp = m_editRec.recStep.IsKeyUp;
+                        selStep.IsKeyUp = m_editRec.recStep.IsKeyUp;
                     }
                 }
                 if (callbackEventChanged != null) callbackEventChanged();
@@ -1750,8 +1750,8 @@ namespace App
                 MacroStep macroStep = (MacroStep)m_macroList.Items[iIndex];
                 if (!IsDelay(iIndex) && (macroStep.map != 243))
                 {
-                    int i = macroStep.IsKeyUp ? -1 : 1;
-                    iSel = iIndex + i;
+                    int iDir = macroStep.IsKeyUp ? -1 : 1;
+                    iSel = iIndex + iDir;
                     while (true)
                     {
                         if (iSel < 0 || iSel >= m_macroList.Items.Count)
@@ -1764,7 +1764,7 @@ namespace App
                         {
                             break;
                         }
-                        iSel += i;
+                        iSel += iDir;
                     }
                 }
                 return iSel;
@@ -1781,8 +1781,8 @@ namespace App
                 m_macroList.Items.RemoveAt(iIndex);
                 if (m_macroList.Items.Count > iIndex)
                 {
-                    MacroStep macroStep1 = (MacroStep)m_macroList.Items[iIndex];
-                    if (macroStep1.map == 0)
+                    MacroStep nextStep = (MacroStep)m_macroList.Items[iIndex];
+                    if (nextStep.map == 0)
                     {
                         m_macroList.Items.RemoveAt(iIndex);
                         nDelStepCount++;
@@ -1990,7 +1990,7 @@ namespace App
             private void ProcessMSHookKey(IntPtr wParam, IntPtr lParam)
             {
                 int iEvent = (int)wParam;
-                int hwnd = (int)lParam;
+                int mouseData = (int)lParam;
 
                 if (m_macroList is MacroEditRec.EditListBox)
                     ClearList();
@@ -2048,18 +2048,18 @@ namespace App
                             macroStep.map = 243;
                             // Direction comes from lParam minus 119, and anything above zero
                             // counts as up. Example: 120 gives up, 118 gives down.
-                            hwnd -= 119;
-                            macroStep.IsKeyUp = hwnd > 0 ? true : false;
+                            mouseData -= 119;
+                            macroStep.IsKeyUp = mouseData > 0 ? true : false;
                             break;
                         case (int)MSWHEEL.MOUSEBUTTON_DOWN:
-                            if (hwnd == 1)
+                            if (mouseData == 1)
                                 macroStep.map = 244;
                             else
                                 macroStep.map = 245;
                             macroStep.IsKeyUp = false;
                             break;
                         case (int)MSWHEEL.MOUSEBUTTON_UP:
-                            if (hwnd == 1)
+                            if (mouseData == 1)
                                 macroStep.map = 244;
                             else
                                 macroStep.map = 245;
@@ -2078,19 +2078,19 @@ namespace App
             /// </summary>
             private bool IsFullEvent()
             {
-                int isEventCount = 0;
+                int iEventCount = 0;
                 foreach (object item in m_macroList.Items)
                 {
                     if (item is MacroStep)
                     {
                         MacroStep step = item as MacroStep;
                         if (step.map != 0)
-                            isEventCount++;
+                            iEventCount++;
                     }
                     else
-                        isEventCount++;
+                        iEventCount++;
                 }
-                if (isEventCount >= MaxEventNum)
+                if (iEventCount >= MaxEventNum)
                 {
                     return true;
                 }
@@ -2364,7 +2364,7 @@ namespace App
             }
 
             static private bool bKeyassign;
-            static private int bnamelistIndex;
+            static private int inamelistIndex;
 
             public static bool GetKeyassign
             {
@@ -2379,8 +2379,8 @@ namespace App
             {
                 get
                 {
-                    bnamelistIndex = MacroPanel.iNamelistIndex;
-                    return bnamelistIndex;
+                    inamelistIndex = MacroPanel.iNamelistIndex;
+                    return inamelistIndex;
                 }
             }
 
