@@ -870,7 +870,7 @@ namespace App
 					break;
 				case Struct.LightingData.EffectModeKind.Neon:
 
-                    UInt32 time = 0;
+                    UInt32 userCtx = 0;
                     m_interval = 1000;
 					switch (m_lightData.iTempo)
                     {
@@ -894,7 +894,7 @@ namespace App
                     // The callback only advances m_EffectIndex; Timer_Effect, set to 50 ms below,
                     // does the repainting. The previous multimedia timer was killed at the top of
                     // this method, so only one runs at a time.
-                    timerId = timeSetEvent(m_interval, 1, Callback, ref time, 1);
+                    timerId = timeSetEvent(m_interval, 1, Callback, ref userCtx, 1);
 					delaytime = 50;
 					break;
 				case Struct.LightingData.EffectModeKind.Scanner:										
