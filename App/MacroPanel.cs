@@ -214,8 +214,7 @@ namespace App
             // The skin path ends in a separator, which is dropped before "_US\\" is added.
             // Example: "Skin\\" becomes "Skin_US\\". Only the panel frame images come from the US
             // folder, and the list icons still come from skinPath.
-            string newpath = skinPath.Substring(0, skinPath.Length - 1);
-            string SkinPath_US = newpath + "_US\\";
+            string SkinPath_US = skinPath.Substring(0, skinPath.Length - 1) + "_US\\";
             if (Commdefines.KB_Layout == Commdefines.Layout.US)
             {
                 bmpFrmNormal = PublicObj.GetImageFile("root/MACROPANEL/NORMAL", docSkin, SkinPath_US);
