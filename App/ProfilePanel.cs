@@ -295,7 +295,7 @@ namespace App
 							Main_Control.ca_Setting.currentProfileData.Verify(true);
 							// The profile is saved before the device message and the refresh.
 							Main_Control.ca_Setting.currentProfileData.Save();
-							Main_Control.RunHIDMessage(5137u, 0, 0);
+							Main_Control.RunHIDMessage(Commdefines.WM_SET_DEFAULT, 0, 0);
 							Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_ALL));
 						}
 						break;
@@ -356,7 +356,7 @@ namespace App
 				// The new game mode is saved before the device message is sent.
 				Main_Control.ca_Setting.currentProfileData.Save();
 				
-				Main_Control.RunHIDMessage(5141u, 0, 0);
+				Main_Control.RunHIDMessage(Commdefines.WM_SET_KBMODE, 0, 0);
 			}
 			#endregion
 
@@ -394,7 +394,7 @@ namespace App
                                 // match TotalProfileName.
                                 m_profileManage.useData.CurProfileName = m_BtnProf[i].Text;
 								Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_ALL));
-								Main_Control.RunHIDMessage(5152u, 0, 0);
+								Main_Control.RunHIDMessage(Commdefines.WM_SET_PROFILE, 0, 0);
 							}
 						}
 					}
