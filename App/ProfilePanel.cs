@@ -114,16 +114,16 @@ namespace App
 			for (int i = 0; i < 10; i++)
 			{
 				// Combine an attribute name.
-				string temp = String.Format("Profile_{0}", (i + 1).ToString());
+				string btnName = String.Format("Profile_{0}", (i + 1).ToString());
 
 				// new an button which type is BitmapBtn base.
 				m_BtnProf[i] = new BitmapBtn();
-				m_BtnProf[i].InitBtn(btnInfo, temp);
+				m_BtnProf[i].InitBtn(btnInfo, btnName);
                 m_BtnProf[i].InitTextColor(Color.FromArgb(255, 255, 255), Color.FromArgb(220, 220, 220), Color.FromArgb(220, 220, 220));
                 m_BtnProf[i].BackColor = Color.Red;
 
 				m_BtnProfEdit[i] = new BitmapEdit();
-				m_BtnProfEdit[i].InitBtn(btnInfo, temp);
+				m_BtnProfEdit[i].InitBtn(btnInfo, btnName);
 
 				// The edit box starts at zero size and hidden. EditName swaps it in for the button
 				// on a double click.
@@ -222,10 +222,7 @@ namespace App
 									if (i == iSelExten)
 										allName[i] = string.Empty;
 									else if (i > iSelExten)
-									{
-										string pNamePre = allName[i];
-										allName[i - 1] = pNamePre;
-									}
+										allName[i - 1] = allName[i];
 								}
 								allName[m_profileManage.fileList.Count] = string.Empty;
 
@@ -303,7 +300,7 @@ namespace App
 
 					#region EXPORT MENU
 					case ExtensionMenu.MenuIndex.Export:
-						string exportName = m_profileManage.ExportFile(m_profileManage.useData.CurProfileName);
+						m_profileManage.ExportFile(m_profileManage.useData.CurProfileName);
 						break;
 					#endregion
 
@@ -312,7 +309,7 @@ namespace App
 						// New profile based on the settings.
 						if (m_profileManage.fileList.Count < 10)
 						{
-							string Name = m_profileManage.ImportFile();
+							m_profileManage.ImportFile();
 							
 							Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_ALL));
 						}
