@@ -143,15 +143,14 @@ namespace App.Popup
         {
 
             Bitmap normalImg, mouseDownImg, mouseOverImg, disableImg;
-            XmlDocument xmlInfo = Main_Control.ca_Setting.xmlSkin;
+            XmlDocument xmlSkin = Main_Control.ca_Setting.xmlSkin;
             XmlDocument xmlButton = Main_Control.ca_Setting.xmlBtn;
-            XmlDocument xmlS = Main_Control.ca_Setting.xmlString;
             string strPath = Commdefines.SkinPath;
 
-            normalImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/NORMAL", xmlInfo, strPath);
-            mouseDownImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/DOWN", xmlInfo, strPath);
-            mouseOverImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/OVER", xmlInfo, strPath);
-            disableImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/DISABLE", xmlInfo, strPath);
+            normalImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/NORMAL", xmlSkin, strPath);
+            mouseDownImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/DOWN", xmlSkin, strPath);
+            mouseOverImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/OVER", xmlSkin, strPath);
+            disableImg = PublicObj.GetImageFile("root/" + "SETTINGDLG/DISABLE", xmlSkin, strPath);
 
 
 

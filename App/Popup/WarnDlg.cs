@@ -70,17 +70,17 @@ namespace App.Popup
         {
 
             Bitmap normalImg, mouseDownImg, mouseOverImg;
-            XmlDocument xmlInfo = Main_Control.ca_Setting.xmlSkin;
+            XmlDocument xmlSkin = Main_Control.ca_Setting.xmlSkin;
             XmlDocument xmlButton = Main_Control.ca_Setting.xmlBtn;
             string strPath = Commdefines.SkinPath;
 
 
-            normalImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/NORMAL", xmlInfo, strPath);
-            mouseOverImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/OVER", xmlInfo, strPath);
-            mouseDownImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/DOWN", xmlInfo, strPath);
+            normalImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/NORMAL", xmlSkin, strPath);
+            mouseOverImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/OVER", xmlSkin, strPath);
+            mouseDownImg = PublicObj.GetImageFile("root/" + m_SkinPath + "/DOWN", xmlSkin, strPath);
 
 
-            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg);
 
             // No disabled image is given. The pressed image is also passed in the fifth slot.
             ButtonInfo buttoninfo = new ButtonInfo(normalImg, mouseOverImg, mouseDownImg, null, mouseDownImg, null);

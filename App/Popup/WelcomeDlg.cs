@@ -55,14 +55,14 @@ namespace App.Popup
         {
 
             Bitmap normalImg;
-            XmlDocument xmlInfo = Main_Control.ca_Setting.xmlSkin;
+            XmlDocument xmlSkin = Main_Control.ca_Setting.xmlSkin;
             XmlDocument xmlButton = Main_Control.ca_Setting.xmlBtn;
             string strPath = Commdefines.SkinPath;
 
 
-            normalImg = PublicObj.GetImageFile("root/" + "WELCOMEDLG/NORMAL", xmlInfo, strPath);
+            normalImg = PublicObj.GetImageFile("root/" + "WELCOMEDLG/NORMAL", xmlSkin, strPath);
 
-            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg as Bitmap);
+            Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normalImg);
 
             // Only the normal image is given, so these buttons have no hover or pressed look.
             ButtonInfo buttoninfo = new ButtonInfo(normalImg, null, null, null, null, null);
