@@ -6,7 +6,6 @@ using System.Xml;
 using System.Resources;
 using App.Tools;
 using App.Struct;
-using App.Popup;
 
 
 namespace App.Popup
@@ -47,7 +46,7 @@ namespace App.Popup
 
             
 
-            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Main_Control_MouseMove);
+            this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Control_MouseMove);
         }
 
 
@@ -102,7 +101,7 @@ namespace App.Popup
                 WindowState = FormWindowState.Minimized;
             }
         }
-        private void Main_Control_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+        private void Control_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
