@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Resources;
 using App.Struct;
 using App.Tools;
-using App.Popup;
 
 namespace App.Popup
 {
