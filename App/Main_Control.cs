@@ -303,11 +303,11 @@ namespace App
         /// </summary>
         public static bool RunHIDMessage(uint Message, int wParam, int lParam)
         {
-            Framewrok.Tools.CommunicationWnd headWnd = new Framewrok.Tools.CommunicationWnd();
-            bool bRes = headWnd.FindWnd(Commdefines.PRODUCT_HID_NAME, null);
+            Framewrok.Tools.CommunicationWnd targetWnd = new Framewrok.Tools.CommunicationWnd();
+            bool bRes = targetWnd.FindWnd(Commdefines.PRODUCT_HID_NAME, null);
             if (bRes)
             {
-                headWnd.PostMessage(Message, wParam, lParam);
+                targetWnd.PostMessage(Message, wParam, lParam);
             }
             return bRes;
         }
@@ -317,11 +317,11 @@ namespace App
         /// </summary>
         public static bool RunFrameMessage(uint Message, int wParam, int lParam)
         {
-            Framewrok.Tools.CommunicationWnd headWnd = new Framewrok.Tools.CommunicationWnd();
-            bool bRes = headWnd.FindWnd(Commdefines.FRAME_NAME, null);
+            Framewrok.Tools.CommunicationWnd targetWnd = new Framewrok.Tools.CommunicationWnd();
+            bool bRes = targetWnd.FindWnd(Commdefines.FRAME_NAME, null);
             if (bRes)
             {
-                headWnd.PostMessage(Message, wParam, lParam);
+                targetWnd.PostMessage(Message, wParam, lParam);
             }
             return bRes;
         }
