@@ -117,11 +117,11 @@ namespace App
 
         static public bool GetXmlChildNodeValueBool(XmlElement xe, string attributeName)
         {
-            string TrackFa = xe.GetAttribute(attributeName);
+            string strValue = xe.GetAttribute(attributeName);
             bool bValue = false;
             // Only "true" or "false" (any case, surrounding spaces allowed) parse; anything else
             // gives false.
-            bool.TryParse(TrackFa, out bValue);
+            bool.TryParse(strValue, out bValue);
             return bValue;
         }
 

@@ -236,21 +236,21 @@ namespace App.Struct {
         /// <param name="name">削除するファイルの名前</param>
         /// <returns>削除したあとに残ったファイルの名前のつたfileList内のIndex</returns>
         virtual public int DelFile ( string name ) {
-            int delSe = -1;
+            int delIndex = -1;
             // This lookup is case-sensitive, unlike IsContains.
             if ( fileList.Contains ( name ) ) {
-                delSe = fileList.IndexOf ( name );
-                fileList.RemoveAt ( delSe );
+                delIndex = fileList.IndexOf ( name );
+                fileList.RemoveAt ( delIndex );
                 // The returned index is clamped to the new last entry, e.g. deleting index 2 of 3
                 // returns 1. Deleting the only file returns -1.
-                if ( !( delSe < fileList.Count ) )    delSe = fileList.Count - 1;
+                if ( !( delIndex < fileList.Count ) )    delIndex = fileList.Count - 1;
                 string fileName = FilePath + name + FileExtension;
                 System.IO.File.Delete ( fileName );
             }
             else {
                 MessageBox.Show ( "File is not found." );
             }
-            return delSe;
+            return delIndex;
         } // DelFile
 
         /// <summary>
