@@ -194,12 +194,12 @@ namespace App.Struct
 			// Reconciles the stored profile names with the profile files on disk. Names already
 			// stored are counted first, then each file is checked against them.
 			int i, j;
-			int m_TotalFile = 0;
+			int totalFile = 0;
 			for (i = 0; i < PROFILE_NUM; i++)
 			{
 				if (m_profileManage.useData.TotalProfileName[i] != null && m_profileManage.useData.TotalProfileName[i].Length > 0)
 				{
-					m_TotalFile++;
+					totalFile++;
 				}
 			}
 
@@ -213,7 +213,7 @@ namespace App.Struct
 				}
 				else
 				{
-					for (j = 0; j < m_TotalFile; j++)
+					for (j = 0; j < totalFile; j++)
 					{
 						if ((String)m_profileManage.useData.FileList[i] == m_profileManage.useData.TotalProfileName[j])
 						{
@@ -224,14 +224,14 @@ namespace App.Struct
 					// The file matched no stored name. It is added to the next free name slot
 					// while fewer than PROFILE_NUM (10) names exist; after that, extra files are
 					// deleted.
-					if (j == m_TotalFile)
+					if (j == totalFile)
 					{
-						if (m_TotalFile < PROFILE_NUM)
+						if (totalFile < PROFILE_NUM)
 						{
-							String[] fname = m_profileManage.useData.TotalProfileName;
-							fname[m_TotalFile] = (String)m_profileManage.useData.FileList[i];
-							m_profileManage.useData.SetTotalProfileName(fname);
-							m_TotalFile++;
+							String[] totalName = m_profileManage.useData.TotalProfileName;
+							totalName[totalFile] = (String)m_profileManage.useData.FileList[i];
+							m_profileManage.useData.SetTotalProfileName(totalName);
+							totalFile++;
 						}
 						else
 						{
@@ -243,10 +243,10 @@ namespace App.Struct
 			}
 			// The file list is re-read after the deletions above.
 			m_profileManage.GetFiles();
-			String m_profilePath = m_profileManage.useData.ProfilePath + m_profileManage.useData.CurProfileName + Commdefines.DEF_EXT_NAME;
+			String curProfilePath = m_profileManage.useData.ProfilePath + m_profileManage.useData.CurProfileName + Commdefines.DEF_EXT_NAME;
 			// If the current profile's file no longer exists, the first stored profile becomes
 			// current.
-			if (!System.IO.File.Exists(m_profilePath))
+			if (!System.IO.File.Exists(curProfilePath))
 			{
 				m_profileManage.useData.CurProfileName = m_profileManage.useData.TotalProfileName[0];
 			}
@@ -471,8 +471,8 @@ namespace App.Struct
 			// default func rather than this object's func. A MultimediaKey set to 0x31 still
 			// yields "MULTIMEDIA".
 			Type type = base.GetType();
-			BtnKey lightingMode = (BtnKey)Activator.CreateInstance(type);
-			return lightingMode.GetName();
+			BtnKey instance = (BtnKey)Activator.CreateInstance(type);
+			return instance.GetName();
 		}
 
 		/// <summary>
@@ -501,10 +501,7 @@ namespace App.Struct
 			b.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Full;
 			b.Serialize(m, this);
 			m.Position = 0;
-			Object obj = b.Deserialize(m);
-			BtnKey arr = (BtnKey)obj;
-
-			return arr;
+			return (BtnKey)b.Deserialize(m);
 		}
 
 		/// <summary>
