@@ -51,8 +51,7 @@ namespace App.Struct
             var node = GetMacroRoot();
             if (node != null)
             {
-                var pNode = GetRoot();
-                pNode.RemoveChild(node);
+                GetRoot().RemoveChild(node);
             }
         }
 
@@ -216,7 +215,6 @@ namespace App.Struct
                 while (childElement != null)
                 {
                     node.RemoveChild(childElement);
-                    childElement = null;
                     childElement = node.SelectSingleNode("Action");
                 }
                 XmlElement newElem;
@@ -339,7 +337,6 @@ namespace App.Struct
                 while (childElement != null)
                 {
                     node.RemoveChild(childElement);
-                    childElement = null;
                     childElement = node.SelectSingleNode("Action");
                 }
                 XmlElement newElem;
@@ -406,7 +403,6 @@ namespace App.Struct
                 stp.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(subElem, "IsKeyUp");
                 if (stp.map != 0)
                 {
-                    map = stp.map;
                     // The byte code is converted to a firmware code that already encodes release
                     // for mouse and modifier keys.
                     map = KBHookTurnFwkey(stp.map, stp.IsKeyUp);
@@ -560,25 +556,25 @@ namespace App.Struct
         {
             int fwmap = 0;
             if (map == 0xf0)//左鍵
-                fwmap = (IsKeyup == true) ? fwmap = 248 : fwmap = 120;
+                fwmap = IsKeyup ? 248 : 120;
             else if (map == 0xf1)//右鍵
-                fwmap = (IsKeyup == true) ? fwmap = 249 : fwmap = 121;
+                fwmap = IsKeyup ? 249 : 121;
             else if (map == 0xf2)//中鍵
-                fwmap = (IsKeyup == true) ? fwmap = 250 : fwmap = 122;
+                fwmap = IsKeyup ? 250 : 122;
             else if (map == 0xf4)//上一頁
-                fwmap = (IsKeyup == true) ? fwmap = 251 : fwmap = 123;
+                fwmap = IsKeyup ? 251 : 123;
             else if (map == 0xf5)//下一頁
-                fwmap = (IsKeyup == true) ? fwmap = 252 : fwmap = 124;
+                fwmap = IsKeyup ? 252 : 124;
             else if (map == 0xf3)//滾輪
-                fwmap = (IsKeyup == true) ? fwmap = 254 : fwmap = 126;
+                fwmap = IsKeyup ? 254 : 126;
             else if (map == 0xa4)
-                fwmap = (IsKeyup == true) ? fwmap = 242 : fwmap = 114;
+                fwmap = IsKeyup ? 242 : 114;
             else if (map == 0xa2)
-                fwmap = (IsKeyup == true) ? fwmap = 240 : fwmap = 112;
+                fwmap = IsKeyup ? 240 : 112;
             else if (map == 0xa0)
-                fwmap = (IsKeyup == true) ? fwmap = 241 : fwmap = 113;
+                fwmap = IsKeyup ? 241 : 113;
             else if (map == 0x5b)
-                fwmap = (IsKeyup == true) ? fwmap = 243 : fwmap = 115;
+                fwmap = IsKeyup ? 243 : 115;
             else
                 fwmap = Framewrok.Tools.KBHook.VKToFWCode(map);
             return fwmap;
