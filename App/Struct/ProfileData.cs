@@ -184,16 +184,14 @@ namespace App.Struct
         /// </summary>
         public void SaveBtnInfo(BtnKey[] btnKey, string caption, XmlNode node, XmlDocument doc)
         {
-            int key_num = Commdefines.KEY_NUM;
-            for (int i = 0; i < key_num; i++)
+            for (int i = 0; i < Commdefines.KEY_NUM; i++)
             {
                 string strName = string.Format("{0}{1}", caption, i);
                 XmlElement xmlRoot = doc.CreateElement(strName);
                 node.AppendChild(xmlRoot);
                 // The Type attribute is only informational. LoadBtnInfo rebuilds each key from
                 // Function alone.
-                Type type = btnKey[i].GetType();
-                xmlRoot.SetAttribute("Type", type.Name);  
+                xmlRoot.SetAttribute("Type", btnKey[i].GetType().Name);  
                 xmlRoot.SetAttribute("Function", btnKey[i].func.ToString());
 
                 if (btnKey[i] is DefaultKey)
@@ -331,8 +329,7 @@ namespace App.Struct
         /// </summary>
         public void LoadBtnInfo(BtnKey[] btnKeys, string caption, XmlNode btnNodes)
         {
-            int key_num = Commdefines.KEY_NUM;
-            for (int i = 0; i < key_num; i++)
+            for (int i = 0; i < Commdefines.KEY_NUM; i++)
             {
                 string strName = string.Format("{0}{1}", caption, i);
                 XmlElement node = (XmlElement)btnNodes.SelectSingleNode(strName);
