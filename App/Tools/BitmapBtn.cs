@@ -457,8 +457,7 @@ namespace App.Tools
             XmlNode xmlnode = btnInfo.xmlNode.SelectSingleNode(btnInfo.btnStr);
             Rectangle rect = StringToPos(xmlnode.InnerText);
             XmlElement xmlelement = (XmlElement)xmlnode;
-            Point ofspt = new Point(-(rect.Left), -(rect.Top));
-            return ofspt;
+            return new Point(-rect.Left, -rect.Top);
         }
 
         // 给Act用
@@ -504,13 +503,13 @@ namespace App.Tools
             int iFontSize = isize;
             if (iFontSize != 0)
             {
-                string str = xmlelement.GetAttribute("Font");
+                string fontName = xmlelement.GetAttribute("Font");
                 strvalue = xmlelement.GetAttribute("Style");
                 // Style is a FontStyle flags value written as an integer. A failed parse leaves 0,
                 // which is Regular.
                 int.TryParse(strvalue, out isize);
                 FontStyle fs = (FontStyle)isize;
-                this.Font = new Font(str, iFontSize, fs);
+                this.Font = new Font(fontName, iFontSize, fs);
             }
 
             strvalue = xmlelement.GetAttribute("Color");
@@ -613,10 +612,8 @@ namespace App.Tools
         {
             Rectangle position;
             position = new Rectangle();
-            String s = str;
-            int n = s.IndexOf(',');
 
-            String[] ss = s.Split(new char[] { ',' });
+            String[] ss = str.Split(new char[] { ',' });
             for (int i = 0; i < ss.Length; i++)
             {
                 if (i == 1)
@@ -698,9 +695,7 @@ namespace App.Tools
                 ForeColorMouseOver = Color.FromArgb(255, 255, 255);
             }
 
-            // 16 is ContentAlignment.MiddleLeft; 0 would fall back to TopLeft.
-            int iAlign = 16;
-            textLabel.TextAlign = (ContentAlignment)(((iAlign) == 0) ? (int)ContentAlignment.TopLeft : iAlign);
+            textLabel.TextAlign = ContentAlignment.MiddleLeft;
             Margin = new Padding(0);
             Padding = new Padding(3);
             textLabel.FlatStyle = FlatStyle.Flat;
