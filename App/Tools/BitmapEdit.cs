@@ -114,18 +114,18 @@ namespace App.Tools
         /// it becomes "10" when the box loses focus. Pasted text that is not a number parses to 0
         /// and is then clamped.
         /// </summary>
-        public void SetMinToMaxNumber(int iMixNum,int iMaxNum)
+        public void SetMinToMaxNumber(int iMinNum,int iMaxNum)
         {
-            m_iMinNum = iMixNum;
+            m_iMinNum = iMinNum;
             m_iMaxNum = iMaxNum;
             txtEdit.KeyPress -= new KeyPressEventHandler(EditRestrict.NumberKeyPress);
             txtEdit.KeyPress += new KeyPressEventHandler(EditRestrict.NumberKeyPress);
             txtEdit.TextChanged -= new EventHandler(OnRestrictTextChanged);
             txtEdit.TextChanged += new EventHandler(OnRestrictTextChanged);
-            txtEdit.LostFocus += new EventHandler(OnMouseLeaveRestrictTex);
+            txtEdit.LostFocus += new EventHandler(OnLostFocusRestrictText);
         }
 
-        private void OnMouseLeaveRestrictTex(object sender, EventArgs e)
+        private void OnLostFocusRestrictText(object sender, EventArgs e)
         {
             TextBox txt = (TextBox)sender;
             // Empty text is allowed while typing so the box can be cleared; losing focus fills in
