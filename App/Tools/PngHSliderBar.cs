@@ -123,7 +123,6 @@ namespace App.Tools
             Rectangle rect = new Rectangle();
 
             string str = xn.InnerText;
-            int index = str.IndexOf(',');
             string[] point = str.Split(new char[] { ',' });
             for (int i = 0; i < point.Length; i++)
             {
@@ -192,9 +191,7 @@ namespace App.Tools
 
             XmlElement xe = (XmlElement)xn;
 
-            Point offsetPicPos = new Point(rect.Left * -1, rect.Top * -1);
-
-            return offsetPicPos;
+            return new Point(rect.Left * -1, rect.Top * -1);
         }
 
         /// <summary>
@@ -204,7 +201,6 @@ namespace App.Tools
         {
             Rectangle rect = new Rectangle();
 
-            int index = str.IndexOf(',');
             string[] point = str.Split(new char[] { ',' });
             for (int i = 0; i < point.Length; i++)
             {
@@ -252,8 +248,7 @@ namespace App.Tools
                         if (!isDisabled)
                         {
 
-                            Control move = sender as Control;
-                            Point p = new System.Drawing.Point(move.Location.X + e.X - firstMouseX, move.Location.Y + e.Y - firstMouseY);
+                            Point p = new System.Drawing.Point(control.Location.X + e.X - firstMouseX, control.Location.Y + e.Y - firstMouseY);
                             int oldLeft = control.Left;
 
                             // The clamp keeps the thumb between 0 and Width minus thumb width. At
@@ -375,9 +370,9 @@ namespace App.Tools
                 // The thumb's Left scales linearly over the travel: min 0, max 100, value 50,
                 // MovableWidth 200 and thumb width 20 give 90. This setter does not snap to the
                 // step and does not call callbackMove.
-                float maxWidth = (this.sliderValue - this.minSliderValue) * (MovableWidth - lblSlider.Width);
-                maxWidth /= this.maxSliderValue - this.minSliderValue;
-                lblSlider.Left = Convert.ToInt32(maxWidth);
+                float thumbLeft = (this.sliderValue - this.minSliderValue) * (MovableWidth - lblSlider.Width);
+                thumbLeft /= this.maxSliderValue - this.minSliderValue;
+                lblSlider.Left = Convert.ToInt32(thumbLeft);
                 lblSliderValue.Left = lblSliderValueInitLeft + Convert.ToInt32((this.sliderValue - this.minSliderValue) / sliderStepValue * stepWidth);
                 lblSliderValue.Text = Convert.ToString(this.sliderValue);
                 Invalidate();
