@@ -24,7 +24,7 @@ namespace App.Struct
 
         private void OnCreateProfile(int iIndex, string name)
         {
-            ProfileData data = new ProfileData(iIndex, name);
+            new ProfileData(iIndex, name);
         }
 
         public string AddFiles()
@@ -92,9 +92,8 @@ namespace App.Struct
 
                 newName = base.RenameFile(oldName, newName);
 
-                string curName = useData.CurProfileName;
                 // The current profile stays current under its new name.
-                if (curName == oldName)
+                if (useData.CurProfileName == oldName)
                     useData.CurProfileName = newName;
             }
 
@@ -167,12 +166,12 @@ namespace App.Struct
                 string curMacroPath = Commdefines.IniPath + "Macros\\" + exportName;
                 if (Directory.Exists(curMacroPath))
                 {
-                    string[] directories = Directory.GetFiles(curMacroPath);
-                    foreach (string dir in directories)
+                    string[] files = Directory.GetFiles(curMacroPath);
+                    foreach (string file in files)
                     {
-                        string name = Path.GetFileName(dir);
+                        string name = Path.GetFileName(file);
                         string path = macroDir + name;
-                        File.Copy(dir, path, true);
+                        File.Copy(file, path, true);
                     }
                 }
 
@@ -185,7 +184,7 @@ namespace App.Struct
 
         public string ImportFile()
         {
-            string exportName = "";
+            string importName = "";
             OpenFileDialog openFileDlg = new OpenFileDialog();
             String sFolder = System.Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
             openFileDlg.InitialDirectory = sFolder;
@@ -198,22 +197,22 @@ namespace App.Struct
             {
                 //Profile load dir
                 string profDir = Path.GetDirectoryName(openFileDlg.FileName);
-                exportName = Path.GetFileNameWithoutExtension(openFileDlg.FileName);
+                importName = Path.GetFileNameWithoutExtension(openFileDlg.FileName);
 
                 FileManage mgr = ProfilePanel.m_profileManage;
                 // The imported name is made unique first, because File.Copy here does not
                 // overwrite an existing file.
-                exportName = mgr.GetNewFileName(exportName);
-                string curProfilePath = FilePath + exportName + ".xml";
+                importName = mgr.GetNewFileName(importName);
+                string curProfilePath = FilePath + importName + ".xml";
                 File.Copy(openFileDlg.FileName, curProfilePath);
 
-                fileList.Insert(fileList.Count, exportName);
+                fileList.Insert(fileList.Count, importName);
                 string[] totalName = useData.TotalProfileName;
                 for (int i = 0; i < 10; i++)
                 {
                     if (totalName[i] == null || totalName[i] == "")
                     {
-                        totalName[i] = exportName;
+                        totalName[i] = importName;
                         break;
                     }
                 }
@@ -222,23 +221,23 @@ namespace App.Struct
 
                 //Macro load dir
                 string macroDir = profDir + "\\Macros\\";
-                string destPath = Commdefines.IniPath + "Macros\\" + exportName;                
+                string destPath = Commdefines.IniPath + "Macros\\" + importName;                
                 // Macros are copied from a Macros folder next to the chosen XML, which is the
                 // layout ExportFile writes.
                 if (Directory.Exists(macroDir))
                 {
                     Directory.CreateDirectory(destPath);
-                    string[] directories = Directory.GetFiles(macroDir);
-                    foreach (string dir in directories)
+                    string[] files = Directory.GetFiles(macroDir);
+                    foreach (string file in files)
                     {
-                        string name = Path.GetFileName(dir);
+                        string name = Path.GetFileName(file);
                         string path = destPath + "\\" + name;
-                        File.Copy(dir, path, true);
+                        File.Copy(file, path, true);
                     }
                 }
             }
 
-            return exportName;
+            return importName;
         }
 
         public void RenameMacroDir(string oldName, string newName)
