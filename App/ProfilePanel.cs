@@ -26,8 +26,8 @@ namespace App
 		/// Both arrays hold exactly ten entries, and every profile loop and limit check uses the
 		/// same count.
 		/// </summary>
-		private BitmapBtn[] m_BtnProf = new BitmapBtn[10];
-		private BitmapEdit[] m_BtnProfEdit = new BitmapEdit[10];
+		private BitmapBtn[] m_BtnProf = new BitmapBtn[Commdefines.PROFILE_NUM];
+		private BitmapEdit[] m_BtnProfEdit = new BitmapEdit[Commdefines.PROFILE_NUM];
 
 		ExtensionMenu m_extensionMenu;
 		#endregion
@@ -111,7 +111,7 @@ namespace App
 			// Get xml information to build icon button in <String XML File>.
 			XmlNode sNode = dtext.SelectSingleNode("root/PROFILE");
 
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 			{
 				// Combine an attribute name.
 				string btnName = String.Format("Profile_{0}", (i + 1).ToString());
@@ -179,7 +179,7 @@ namespace App
 					#region NEW MENU
 					case ExtensionMenu.MenuIndex.NewMenu://New
 						// Check whether the current setting file is full or not.
-						if (m_profileManage.fileList.Count < 10)
+						if (m_profileManage.fileList.Count < Commdefines.PROFILE_MAX_NUM)
 						{
 							m_profileManage.AddFiles();
 							Main_Control.ca_Setting.RefreshData(new SettingEvent(SettingEvent.MSG_LIST.MSG_REFRESH_ALL));
@@ -196,7 +196,7 @@ namespace App
 					#region CUT MENU
 					case ExtensionMenu.MenuIndex.CutMenu://Cut
 						// Check whether the current setting file is minimum or not.
-						if (m_profileManage.fileList.Count > 1)
+						if (m_profileManage.fileList.Count > Commdefines.PROFILE_MIN_NUM)
 						{
 							WarnDlg delDlg = new WarnDlg("WRRNDLG_DELPROFILE");
 							DialogResult dr = delDlg.ShowDialog(this);
@@ -250,7 +250,7 @@ namespace App
 					#region COPY MENU
 					case ExtensionMenu.MenuIndex.CopyMenu://Copy
 						// Check whether the current setting file is full or not.
-						if (m_profileManage.fileList.Count < 10)
+						if (m_profileManage.fileList.Count < Commdefines.PROFILE_MAX_NUM)
 						{
 							string oldpName = m_profileManage.useData.TotalProfileName[iSelExten];
 							string newpName = m_profileManage.CopyFile(oldpName);
@@ -307,7 +307,7 @@ namespace App
 					#region IMPORT MENU
 					case ExtensionMenu.MenuIndex.Import:
 						// New profile based on the settings.
-						if (m_profileManage.fileList.Count < 10)
+						if (m_profileManage.fileList.Count < Commdefines.PROFILE_MAX_NUM)
 						{
 							m_profileManage.ImportFile();
 							
@@ -360,7 +360,7 @@ namespace App
             #region Profile list right click menu.
             else if (e.Button == MouseButtons.Right)
 			{
-				for (int i = 0; i < 10; i++)
+				for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 				{
                     // select profile
 					if (sender == m_BtnProf[i] && i < m_profileManage.fileList.Count)
@@ -373,7 +373,7 @@ namespace App
             // The select profile button is the base of the left click execution
 			else
 			{
-				for (int i = 0; i < 10; i++)
+				for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 				{
 					if (sender == m_BtnProf[i])
 					{
@@ -454,7 +454,7 @@ namespace App
 		private void Btn_MouseDoubleClick(object sender, MouseEventArgs e)
 		{
 			// Sender is profile button 
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 			{
 				if (sender == m_BtnProf[i] && i < m_profileManage.fileList.Count)
 				{
@@ -484,7 +484,7 @@ namespace App
 		/// <param name="e">Key event</param>
 		private void keyPressEventHandler(object sender, KeyPressEventArgs e)
 		{
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 			{
 				if (sender == m_BtnProfEdit[i].txtEdit)
 				{
@@ -503,7 +503,7 @@ namespace App
 
 			// Any edit box that is visible is closed. Empty or unchanged text only restores the
 			// button and does not rename anything.
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 			{
 				if (m_BtnProfEdit[i].Visible)
 				{

@@ -36,7 +36,7 @@ namespace App.Struct
             string[] totalName = useData.TotalProfileName;
             // The new name goes into the first empty slot of ten. If all ten are full, the file is
             // created but not listed.
-            for (int i = 0; i < 10; i++ )
+            for (int i = 0; i < Commdefines.PROFILE_NUM; i++ )
             {
                 if (totalName[i] == null || totalName[i] == "")
                 {
@@ -54,7 +54,7 @@ namespace App.Struct
         {
             int iIndex = -1;
             // Deleting is refused when only one profile is left, and -1 is returned.
-            if (fileList.Count > 1)
+            if (fileList.Count > Commdefines.PROFILE_MIN_NUM)
             {
                 iIndex = base.DelFile(name);              
             }
@@ -66,7 +66,7 @@ namespace App.Struct
             string newName = Copy(strName);
 
             string[] totalName = useData.TotalProfileName;
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
             {
                 if (totalName[i] == null || totalName[i] == "")
                 {
@@ -208,7 +208,7 @@ namespace App.Struct
 
                 fileList.Insert(fileList.Count, importName);
                 string[] totalName = useData.TotalProfileName;
-                for (int i = 0; i < 10; i++)
+                for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
                 {
                     if (totalName[i] == null || totalName[i] == "")
                     {

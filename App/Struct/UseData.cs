@@ -39,7 +39,7 @@ namespace App.Struct
             }
         }
        
-        private string[] totalProfileName = new string[10];
+        private string[] totalProfileName = new string[Commdefines.PROFILE_NUM];
         /// <summary>
         /// Returns a copy, so changing the array has no effect until it is passed back through
         /// SetTotalProfileName.
@@ -53,7 +53,7 @@ namespace App.Struct
         /// </summary>
         public void SetTotalProfileName(string[] newName)
         {
-            for(int i = 0; i < 10; i++)
+            for(int i = 0; i < Commdefines.PROFILE_NUM; i++)
             {
                 totalProfileName[i] = newName[i];
             }
