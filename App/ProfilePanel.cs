@@ -77,10 +77,9 @@ namespace App
 
 		private void LoadSkin()
 		{
-			// Load skin xml and button xml and string xml.
+			// Load skin xml and button xml.
 			XmlDocument dskin = Main_Control.ca_Setting.xmlSkin;
 			XmlDocument dBtn = Main_Control.ca_Setting.xmlBtn;
-			XmlDocument dtext = Main_Control.ca_Setting.xmlString;
 			string path = Commdefines.SkinPath;
 
 			// Define parent panel's image.
@@ -108,9 +107,6 @@ namespace App
 			m_btnGameMode.InitBtn(btnInfo, "BUTTON_GAMEMODE");
 
 			#region BITMAPBTN INIT FOR 10 PROFILEBUTTON
-			// Get xml information to build icon button in <String XML File>.
-			XmlNode sNode = dtext.SelectSingleNode("root/PROFILE");
-
 			for (int i = 0; i < Commdefines.PROFILE_NUM; i++)
 			{
 				// Combine an attribute name.
