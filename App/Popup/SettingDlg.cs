@@ -340,8 +340,8 @@ namespace App.Popup
                 m_btnUpdate.IsDisabled = false;
                 m_btnUpdate.Enabled = true;
                 XmlNode xmlNode = xmlInfo.SelectSingleNode("root/" + "MAIN");
-                XmlNode xmlVER = xmlNode.SelectSingleNode("UPDATE");
-                if (xmlVER != null) m_btnUpdate.Text = xmlVER.InnerText;
+                XmlNode xmlUpdate = xmlNode.SelectSingleNode("UPDATE");
+                if (xmlUpdate != null) m_btnUpdate.Text = xmlUpdate.InnerText;
         	}
 
         }
