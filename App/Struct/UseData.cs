@@ -127,8 +127,8 @@ namespace App.Struct
                     String Name = PublicObj.GetXmlChildNodeValueStr(node, strName);
                     if (0 < Name.Length)
                     {
-                        string TotalProfileNameStr = Commdefines.ProfilePath + Name + ".xml";
-                        if (File.Exists(TotalProfileNameStr))
+                        string profileFile = Commdefines.ProfilePath + Name + ".xml";
+                        if (File.Exists(profileFile))
                         {
                             totalProfileName[j] = Name;
                             j++;
