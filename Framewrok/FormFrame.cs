@@ -408,7 +408,7 @@ namespace Framewrok
                 if (m_MainHID.bCheckupdate)
                 {
                     m_MainHID.bCheckupdate = false;
-                    RunUIMessage(5126u, 0, 0, Commdefines.FRAME_NAME);
+                    RunUIMessage(Commdefines.WM_CHECK_UPDATE, 0, 0, Commdefines.FRAME_NAME);
                 }
                 if (devinfo != null)
                 {
@@ -720,7 +720,7 @@ namespace Framewrok
             // Finds the HID window by class name. PostMessage queues the message and returns, so
             // true means the window was found, not that the message was handled.
             CommunicationWnd headWnd = new CommunicationWnd();
-            bool bRes = headWnd.FindWnd("RALDARO Qontrol Panel_Hid", null);
+            bool bRes = headWnd.FindWnd(Commdefines.PRODUCT_HID_NAME, null);
             if (bRes)
             {
                 headWnd.PostMessage(Message, wParam, lParam);
@@ -1075,23 +1075,23 @@ namespace Framewrok
             {
                 // wParam carries the sync state as 1 or 0. TransferSyncToUI sends wParam 2 on the
                 // same message, with a count in lParam.
-                RunUIMessage(5176u, Convert.ToInt16(bstatus), 0, "MK95");
+                RunUIMessage(Commdefines.WM_LED_SYNC, Convert.ToInt16(bstatus), 0, "MK95");
             }
             else if (m_CurrentDevice == 1)
             {
-                RunUIMessage(5176u, Convert.ToInt16(bstatus), 0, "MK75");
+                RunUIMessage(Commdefines.WM_LED_SYNC, Convert.ToInt16(bstatus), 0, "MK75");
             }
             else if (m_CurrentDevice == 2)
             {
-                RunUIMessage(5176u, Convert.ToInt16(bstatus), 0, "FLX900");
+                RunUIMessage(Commdefines.WM_LED_SYNC, Convert.ToInt16(bstatus), 0, "FLX900");
             }
             else if (m_CurrentDevice == 3)
             {
-                RunUIMessage(5176u, Convert.ToInt16(bstatus), 0, "MQ0U5");
+                RunUIMessage(Commdefines.WM_LED_SYNC, Convert.ToInt16(bstatus), 0, "MQ0U5");
             }
             else if (m_CurrentDevice == 5 || m_CurrentDevice == 4)
             {
-                RunUIMessage(5176u, Convert.ToInt16(bstatus), 0, "MQ0G3");
+                RunUIMessage(Commdefines.WM_LED_SYNC, Convert.ToInt16(bstatus), 0, "MQ0G3");
             }
         }
 
@@ -1103,23 +1103,23 @@ namespace Framewrok
             if (m_CurrentDevice == 0)
             {
                 // wParam 2 marks a sync-count update, and sync_cnt travels in lParam.
-                RunUIMessage(5176u, 2, sync_cnt, "MK95");
+                RunUIMessage(Commdefines.WM_LED_SYNC, 2, sync_cnt, "MK95");
             }
             else if (m_CurrentDevice == 1)
             {
-                RunUIMessage(5176u, 2, sync_cnt, "MK75");
+                RunUIMessage(Commdefines.WM_LED_SYNC, 2, sync_cnt, "MK75");
             }
             else if (m_CurrentDevice == 2)
             {
-                RunUIMessage(5176u, 2, sync_cnt, "FLX900");
+                RunUIMessage(Commdefines.WM_LED_SYNC, 2, sync_cnt, "FLX900");
             }
             else if (m_CurrentDevice == 3)
             {
-                RunUIMessage(5176u, 2, sync_cnt, "MQ0U5");
+                RunUIMessage(Commdefines.WM_LED_SYNC, 2, sync_cnt, "MQ0U5");
             }
             else if (m_CurrentDevice == 5 || m_CurrentDevice == 4)
             {
-                RunUIMessage(5176u, 2, sync_cnt, "MQ0G3");
+                RunUIMessage(Commdefines.WM_LED_SYNC, 2, sync_cnt, "MQ0G3");
             }
         }
 
@@ -1507,7 +1507,7 @@ namespace Framewrok
         /// </summary>
         public void OnMessageRecv(object sender, Framewrok.Tools.MessageEventArgs e)
         {
-            if (e.Message == 5125u)
+            if (e.Message == Commdefines.WM_DEVICE_UPDATE)
             {
                 // The updating device is recorded before any update starts.
                 m_UpdateDevice = m_CurrentDevice;
@@ -1659,7 +1659,7 @@ namespace Framewrok
                     }
                 }
             }
-            else if (e.Message == 5126u)
+            else if (e.Message == Commdefines.WM_CHECK_UPDATE)
             {
                 CompareUpdate();
             }
@@ -1742,11 +1742,11 @@ namespace Framewrok
 
         protected override void WndProc(ref Message m)
         {
-            const int WeWantToCheckForUpdate = 0x1400;
+            const int WM_OPEN_UI = 0x1400;
 
             // This message reopens the UI the way startup does, then still falls through to the
             // handling below.
-            if (m.Msg == WeWantToCheckForUpdate)
+            if (m.Msg == WM_OPEN_UI)
             {
                 m_MainHID.bCheckupdate = true;//啟動檢查剩餘更新時間倒數
                 m_MainHID.bShowUI = true;

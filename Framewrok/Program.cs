@@ -31,7 +31,7 @@ namespace Framewrok
                 {
                     // With -hide the running copy is left as it is.
                     if(make_visible)
-                        comm.PostMessage(5120u, 0, 0);
+                        comm.PostMessage(Commdefines.WM_OPEN_UI, 0, 0);
                 }
                 return;
             }
