@@ -754,7 +754,7 @@ namespace Framewrok
             Bitmap disable;
             Bitmap mask;
             XmlDocument doc = ca_Setting.xmlSkin;
-            XmlDocument zz = ca_Setting.xmlBtn;
+            XmlDocument xmlbtn = ca_Setting.xmlBtn;
             string strPath = Commdefines.SkinPath;
             string strPath_Icon = Commdefines.SkinIconPath;
             //logo & button
@@ -768,7 +768,7 @@ namespace Framewrok
             Framewrok.Tools.BitmapRegion.CreateControlRegion(this, normal, mask);     //植入形状
 
             ButtonInfo btnInfo = new ButtonInfo(normal, over, down, disable, down, null);   //build button state
-            btnInfo.xmlNode = zz.SelectSingleNode("root/MAIN");   //button alert setting
+            btnInfo.xmlNode = xmlbtn.SelectSingleNode("root/MAIN");   //button alert setting
             // The click handler is attached only on the first load, not on a refresh.
             if (!bRefresh)
                 btnInfo.clickCallback = new MouseEventHandler(Btn_MouseClick);    //link functin
@@ -823,7 +823,7 @@ namespace Framewrok
             btnInfo.bmpMask = null;
 
             //PadIconView
-            btnInfo.xmlNode = zz.SelectSingleNode("root/DEV_ICON");
+            btnInfo.xmlNode = xmlbtn.SelectSingleNode("root/DEV_ICON");
             normal = PublicObj.GetImageFile("root/DEV_ICON_KB/NORMAL", doc, strPath_Icon);
             over = PublicObj.GetImageFile("root/DEV_ICON_KB/OVER", doc, strPath_Icon);
             down = PublicObj.GetImageFile("root/DEV_ICON_KB/DOWN", doc, strPath_Icon);
