@@ -416,7 +416,7 @@ namespace Framewrok
                     {
                         // Loads a device UI only when it has none yet and showing was requested.
                         // OnUIComplete later docks it into the frame.
-                        bool res = devinfo.LoadUI();
+                        devinfo.LoadUI();
                     }
                 }
                 // A switch made with a device button shows the frame without re-skinning. bShowUI
@@ -585,7 +585,7 @@ namespace Framewrok
 
         private void CompareUpdate()
         {
-            bool bnewer = m_devList.DownloaadCSV();
+            m_devList.DownloaadCSV();
         }
 
         /// <summary>
