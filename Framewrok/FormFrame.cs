@@ -518,7 +518,7 @@ namespace Framewrok
                         noDeviceDlg = new Popup.NoDeviceDlg();
                         noDeviceDlg.StartPosition = FormStartPosition.Manual;
                         noDeviceDlg.BringToFront();
-                        if (noDeviceDlg.ShowDialog(this as IWin32Window) == DialogResult.Cancel)
+                        if (noDeviceDlg.ShowDialog(this) == DialogResult.Cancel)
                             noDeviceDlg = null;
                     }
                     warnUpdateAgainDlg = null;
@@ -546,7 +546,7 @@ namespace Framewrok
                         noDeviceDlg = new Popup.NoDeviceDlg();
                         noDeviceDlg.StartPosition = FormStartPosition.Manual;
                         noDeviceDlg.BringToFront();
-                        if (noDeviceDlg.ShowDialog(this as IWin32Window) == DialogResult.Cancel)
+                        if (noDeviceDlg.ShowDialog(this) == DialogResult.Cancel)
                             noDeviceDlg = null;
                     }
                     warnUpdateAgainDlg = null;
@@ -574,7 +574,7 @@ namespace Framewrok
                         noDeviceDlg = new Popup.NoDeviceDlg();
                         noDeviceDlg.StartPosition = FormStartPosition.Manual;
                         noDeviceDlg.BringToFront();
-                        if (noDeviceDlg.ShowDialog(this as IWin32Window) == DialogResult.Cancel)
+                        if (noDeviceDlg.ShowDialog(this) == DialogResult.Cancel)
                             noDeviceDlg = null;
                     }
                     warnUpdateAgainDlg = null;
