@@ -1134,7 +1134,7 @@ namespace Framewrok
             int iHideMQ0G3Btn = 0;
 
             //新增 button width 的計算
-            int i = 0;
+            int iPanelWidth = 0;
 
             // Slots 0 and 6 share m_DevKbBtn, and slots 4 and 5 share m_DevMsBtn_MQ0G3. Those two
             // buttons are hidden only after the loop, because either slot of the pair may show
@@ -1150,24 +1150,24 @@ namespace Framewrok
                         // as buttons appear and disappear.
                         DragPanel.Controls.SetChildIndex(m_DevKbBtn, 4);
                         m_DevKbBtn.Visible = true;
-                        // i sums each visible button's width plus both margins. Example:
+                        // iPanelWidth sums each visible button's width plus both margins. Example:
                         // m_DevKbBtn 60 wide (margins 5+5) and m_DevMsBtn 60 wide (margins 5+10)
-                        // give i = 70 + 75 = 145, so at high resolution the panel spans x =
+                        // give iPanelWidth = 70 + 75 = 145, so at high resolution the panel spans x =
                         // 1455..1600. The shared button counts once, also with both slots plugged.
                         if (devno == 0 || !bConnectDevice[0])
-                            i = i + m_DevKbBtn.Width + m_DevKbBtn.Margin.Left + m_DevKbBtn.Margin.Right;
+                            iPanelWidth = iPanelWidth + m_DevKbBtn.Width + m_DevKbBtn.Margin.Left + m_DevKbBtn.Margin.Right;
                     }
                     else if (devno == 1)
                     {
                         DragPanel.Controls.SetChildIndex(m_DevKbBtn_T99U, 3);
                         m_DevKbBtn_T99U.Visible = true;
-                        i = i + m_DevKbBtn_T99U.Width + m_DevKbBtn_T99U.Margin.Left + m_DevKbBtn_T99U.Margin.Right;
+                        iPanelWidth = iPanelWidth + m_DevKbBtn_T99U.Width + m_DevKbBtn_T99U.Margin.Left + m_DevKbBtn_T99U.Margin.Right;
                     }
                     else if (devno == 3)
                     {
                         DragPanel.Controls.SetChildIndex(m_DevMsBtn, 2);
                         m_DevMsBtn.Visible = true;
-                        i = i + m_DevMsBtn.Width + m_DevMsBtn.Margin.Left + m_DevMsBtn.Margin.Right;
+                        iPanelWidth = iPanelWidth + m_DevMsBtn.Width + m_DevMsBtn.Margin.Left + m_DevMsBtn.Margin.Right;
                     }
                     else if (devno == 4 || devno == 5)
                     {
@@ -1177,13 +1177,13 @@ namespace Framewrok
                         // Counts the shared button's width once, even when slots 4 and 5 are both
                         // plugged.
                         if (iHideMQ0G3Btn == 1)
-                            i = i + m_DevMsBtn_MQ0G3.Width + m_DevMsBtn_MQ0G3.Margin.Left + m_DevMsBtn_MQ0G3.Margin.Right;
+                            iPanelWidth = iPanelWidth + m_DevMsBtn_MQ0G3.Width + m_DevMsBtn_MQ0G3.Margin.Left + m_DevMsBtn_MQ0G3.Margin.Right;
                     }
                     else if (devno == 2)
                     {
                         DragPanel.Controls.SetChildIndex(m_DevMSPadBtn, 0);
                         m_DevMSPadBtn.Visible = true;
-                        i = i + m_DevMSPadBtn.Width + m_DevMSPadBtn.Margin.Left + m_DevMSPadBtn.Margin.Right;
+                        iPanelWidth = iPanelWidth + m_DevMSPadBtn.Width + m_DevMSPadBtn.Margin.Left + m_DevMSPadBtn.Margin.Right;
                     }
 
                     bConnectDevice[devno] = true;
@@ -1224,16 +1224,16 @@ namespace Framewrok
             if (Commdefines.CurrentResolution)
             {
                 // The panel's right edge is pinned to 1600 or 1280 depending on the resolution
-                // flag. When i is 0 the panel has zero width at that edge.
-                DragPanel.Location = new Point(1600 - i, 818);
+                // flag. When iPanelWidth is 0 the panel has zero width at that edge.
+                DragPanel.Location = new Point(1600 - iPanelWidth, 818);
                 DragPanel.Height = 83;
             }
             else
             {
-                DragPanel.Location = new Point(1280 - i, 646);
+                DragPanel.Location = new Point(1280 - iPanelWidth, 646);
                 DragPanel.Height = 80;
             }
-            DragPanel.Width = i;
+            DragPanel.Width = iPanelWidth;
 
             // The sync button sits 20 px left of the device strip. SyncLocation is remembered so
             // LoadSkin can restore the position after a re-skin.
