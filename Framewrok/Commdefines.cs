@@ -8,7 +8,6 @@ using System.IO;       //MemoryStream
 using System.Reflection;
 
 
-using Framework;
 #endregion
 
 

@@ -2,8 +2,6 @@ using System.Drawing;
 using System.Xml;
 using System.IO;
 
-using Framework;
-
 namespace Framewrok
 {
     public class CommonData
