@@ -478,12 +478,12 @@ namespace Framewrok.Tools
             }
 
             //產生按鈕ICON
-            Rectangle victoryRect = btnRect;
+            Rectangle picRect = btnRect;
             // offsetPicPos locates the slice in the skin sheets. The rectangle must lie inside
             // every sheet given, or Clone throws.
-            victoryRect.Offset(btnInfo.offsetPicPos);
+            picRect.Offset(btnInfo.offsetPicPos);
 
-            CreateAndLoadSplitPic(btnInfo, victoryRect);
+            CreateAndLoadSplitPic(btnInfo, picRect);
 
             if (btnInfo.bmpMask != null)
                 BitmapRegion.CreateControlRegion(this, btnInfo.bmpNormal, btnInfo.bmpMask);
