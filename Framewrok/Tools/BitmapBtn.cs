@@ -437,9 +437,7 @@ namespace Framewrok.Tools
             btnInfo.btnStr = btnStr;
             XmlNode btnNode = btnInfo.xmlNode.SelectSingleNode(btnInfo.btnStr);
             Rectangle btnRect = StringToPos(btnNode.InnerText);
-            XmlElement xe = (XmlElement)btnNode;
-            Point btnOffsetPicPos = new Point(btnRect.Left * -1, btnRect.Top * -1);
-            return btnOffsetPicPos;
+            return new Point(btnRect.Left * -1, btnRect.Top * -1);
         }
 
         public virtual void InitBtn(ButtonInfo btnInfo, Control parent)
@@ -572,8 +570,6 @@ namespace Framewrok.Tools
         {
             Rectangle myRect;
             myRect = new Rectangle(0, 0, 0, 0);
-            string text = str;
-            int commaIndex = text.IndexOf(',');
             string[] strArray = str.Split(new char[] { ',' });
             for (int i = 0; i < strArray.Length; i++)
             {
