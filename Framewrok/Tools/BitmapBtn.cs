@@ -598,9 +598,7 @@ namespace Framewrok.Tools
             this.ForeColor = this.ForeColorNormal = Color.FromArgb(0x91, 0x91, 0x91);
             this.HaveForeColorMouseOver = true;
             this.ForeColorMouseOver = Color.FromArgb(0xff, 0xff, 0xff);
-            int btnIconAlign = 16;
-            // 16 is ContentAlignment.MiddleLeft.
-            this.textLabel.TextAlign = btnIconAlign == 0 ? ContentAlignment.TopLeft : (ContentAlignment)btnIconAlign;
+            this.textLabel.TextAlign = ContentAlignment.MiddleLeft;
             this.Margin = new Padding(0);
             this.Padding = new Padding(3, 3, 3, 3);
             this.textLabel.FlatStyle = FlatStyle.Flat;
