@@ -178,16 +178,16 @@ namespace Framewrok
                 String strRemoteFile = FWLink;                
                 if (ProductName == "MK95")
                 {
-                    int pid = 0;
-                    if (HID_Tool.Get_Device_Version(0x0d62, 0xd95e, ref pid))  //Us
+                    int version = 0;
+                    if (HID_Tool.Get_Device_Version(0x0d62, 0xd95e, ref version))  //Us
                     {
-                        if ((pid >> 0x08) == 0x33)
+                        if ((version >> 0x08) == 0x33)
                         {
                             strRemoteFile = strRemoteFile.Substring(0, strRemoteFile.Length - 4) + "_us.zip";
                         }
                         DeviceList.Save_Fw_Link(strRemoteFile);
                     }
-                    else if (HID_Tool.Get_Device_Version(0x0d62, 0x8888, ref pid))
+                    else if (HID_Tool.Get_Device_Version(0x0d62, 0x8888, ref version))
                     {
                         DeviceList.Load_Fw_Link(out strRemoteFile);
                     }
