@@ -132,9 +132,9 @@ namespace Framewrok
             // Extract the zip 
             if (System.IO.File.Exists(strFilePath))
             {
-                using (ZipFile zip0 = ZipFile.Read(strFilePath))
+                using (ZipFile zip = ZipFile.Read(strFilePath))
                 {
-                    foreach (ZipEntry e in zip0)
+                    foreach (ZipEntry e in zip)
                     {
                         e.Extract(appfolder, ExtractExistingFileAction.OverwriteSilently);
                     }
@@ -238,9 +238,9 @@ namespace Framewrok
                         // Extract the zip 
             if (System.IO.File.Exists(strFilePath))
             {
-                using (ZipFile zip0 = ZipFile.Read(strFilePath))
+                using (ZipFile zip = ZipFile.Read(strFilePath))
                 {
-                    foreach (ZipEntry e in zip0)
+                    foreach (ZipEntry e in zip)
                     {
                         e.Extract(appfolder, ExtractExistingFileAction.OverwriteSilently);
                     }
