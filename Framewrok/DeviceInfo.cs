@@ -551,8 +551,7 @@ namespace Framewrok
                 Assembly assemFrame = Assembly.LoadFile(strDllPath.Replace('\\', Path.DirectorySeparatorChar));
                 Type typeFrame = assemFrame.GetType(strFrameProcess);
                 hidInfo.hidType = typeFrame;
-                object instanceHID = assemFrame.CreateInstance(typeFrame.FullName, true);
-                hidInfo.hidObj = instanceHID;
+                hidInfo.hidObj = assemFrame.CreateInstance(typeFrame.FullName, true);
             }
             catch(Exception ex)
             {
