@@ -84,7 +84,7 @@ namespace Framewrok.Popup
 
         private void LoadSkin()
         {
-            System.Xml.XmlDocument xmlSkin = FormFrame.ca_Setting.xmlSkin, xmlbtn = FormFrame.ca_Setting.xmlBtn;
+            System.Xml.XmlDocument xmlSkin = FormFrame.ca_Setting.xmlSkin;
 
             string skinpath = Commdefines.SkinPath;
             bmpFrmNormal = PublicObj.GetImageFile("root/LOADING/NORMAL", xmlSkin, skinpath);
