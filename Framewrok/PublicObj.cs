@@ -56,7 +56,7 @@ namespace Framewrok
             XmlNode xmlNode = xmlSetting.SelectSingleNode(xmlPath);
             if (xmlNode != null)
             {
-                return GetImageFileByFileName(path + xmlNode.InnerText); ;
+                return GetImageFileByFileName(path + xmlNode.InnerText);
             }
             MessageBox.Show(String.Format("Can't find XML setting: {0}", xmlPath), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             return null;
