@@ -471,11 +471,11 @@ namespace Framewrok
         private bool CheckUSB_BootMode()
         {
             bool bRes = false;
-            GetUsbDevice GetUSBDevice = new GetUsbDevice();
+            GetUsbDevice getusb = new GetUsbDevice();
             // Returns true when a device in boot mode is found and no firmware update is running;
             // callers then skip their own no-device dialog. Only the first matching check is
             // handled per call.
-            if (GetUSBDevice.CheckUSBboot("8888", "0D62") && bupdate_FW != true) //MK95
+            if (getusb.CheckUSBboot("8888", "0D62") && bupdate_FW != true) //MK95
             {
                 int iTempDevice = -1;
 
@@ -524,7 +524,7 @@ namespace Framewrok
                     warnUpdateAgainDlg = null;
                 }
             }
-            else if (GetUSBDevice.CheckUSBboot("1020", "0603") && bupdate_FW != true)    //MQ0G3, MQ0RW
+            else if (getusb.CheckUSBboot("1020", "0603") && bupdate_FW != true)    //MQ0G3, MQ0RW
             {
                 // This check always recovers slot 2.
                 int iTempDevice = 2;
@@ -552,7 +552,7 @@ namespace Framewrok
                     warnUpdateAgainDlg = null;
                 }
             }
-            else if (GetUSBDevice.CheckUSBboot("52DF", "1915") && bupdate_FW != true)   //Rog Falchion
+            else if (getusb.CheckUSBboot("52DF", "1915") && bupdate_FW != true)   //Rog Falchion
             {
                 // This check always recovers slot 5.
                 int iTempDevice = 5;
