@@ -38,7 +38,7 @@ namespace Framewrok
         /// <summary>
         /// One entry per device slot 0..6, rewritten on every CheckDevice call.
         /// </summary>
-        public static bool[] bConnectDevice = new bool[7];
+        public static bool[] bConnectDevice = new bool[Commdefines.DEVICE_NUM];
         public static bool bOpenUIing = false;
 
         #region window move
@@ -1248,16 +1248,16 @@ namespace Framewrok
                 int iChosenDevice = m_CurrentDevice;
 
                 int iRealDevice;
-                int[] iDevPad = new int[7];
-                for (int iCountDev = 0; iCountDev < 7; iCountDev++)
+                int[] iDevPad = new int[Commdefines.DEVICE_NUM];
+                for (int iCountDev = 0; iCountDev < Commdefines.DEVICE_NUM; iCountDev++)
                 {
                     // Builds the search order {4, 5, 6, 0, 1, 2, 3}. Because the search starts at
                     // slot 4, the other mouse slot wins over every keyboard slot when the current
                     // device was 4 or 5.
-                    iDevPad[iCountDev] = (4 + iCountDev) % 7;
+                    iDevPad[iCountDev] = (4 + iCountDev) % Commdefines.DEVICE_NUM;
                 }
 
-                for (int iFindFirstDevice = 0; iFindFirstDevice < 7; iFindFirstDevice++)
+                for (int iFindFirstDevice = 0; iFindFirstDevice < Commdefines.DEVICE_NUM; iFindFirstDevice++)
                 {
                     // Example: current is 5, slot 5 was just unplugged, and slots 4 and 0 are
                     // still connected. The padded order tries 4 first, so slot 4 is chosen rather
