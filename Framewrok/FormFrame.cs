@@ -1131,7 +1131,7 @@ namespace Framewrok
         {
             int iMustShowDevNo = 0;
 
-            int iHideMQ0G3Btn = 0;
+            int iShowMQ0G3Btn = 0;
 
             //新增 button width 的計算
             int iPanelWidth = 0;
@@ -1171,12 +1171,12 @@ namespace Framewrok
                     }
                     else if (devno == 4 || devno == 5)
                     {
-                        iHideMQ0G3Btn++;
+                        iShowMQ0G3Btn++;
                         DragPanel.Controls.SetChildIndex(m_DevMsBtn_MQ0G3, 1);
                         m_DevMsBtn_MQ0G3.Visible = true;
                         // Counts the shared button's width once, even when slots 4 and 5 are both
                         // plugged.
-                        if (iHideMQ0G3Btn == 1)
+                        if (iShowMQ0G3Btn == 1)
                             iPanelWidth = iPanelWidth + m_DevMsBtn_MQ0G3.Width + m_DevMsBtn_MQ0G3.Margin.Left + m_DevMsBtn_MQ0G3.Margin.Right;
                     }
                     else if (devno == 2)
