@@ -1033,52 +1033,52 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeUp):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)233;
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 233;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(234);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 234;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(226);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 226;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(205);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 205;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(182);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 182;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(181);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 181;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(183);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 183;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                     }
@@ -1086,13 +1086,13 @@ namespace Framewrok.Hid
                 else if (key is Struct_MQ0G3.StructDefine_MQ0G3.SniperKey)
                 {                    
                     Struct_MQ0G3.StructDefine_MQ0G3.SniperKey p = key as Struct_MQ0G3.StructDefine_MQ0G3.SniperKey;
-                    aKeyRData[0] = (byte)(5);
-                    aKeyRData[1] = (byte)(5);
+                    aKeyRData[0] = 5;
+                    aKeyRData[1] = 5;
                     // The sniper DPI is sent as an index into the firmware DPI table: isniper /
                     // 100 - 1, so 800 → entry 7. isniper must be at least 100 and within the
                     // table.
-                    aKeyRData[2] = (byte)(Struct_MQ0G3.FWDefine_MQ0G3.DPIValue[p.isniper / 100 - 1]);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[2] = Struct_MQ0G3.FWDefine_MQ0G3.DPIValue[p.isniper / 100 - 1];
+                    aKeyRData[3] = 0;
 
                 }
                 else if (key is Struct_MQ0G3.StructDefine_MQ0G3.MouseKey)
@@ -1101,45 +1101,45 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.LeftClick):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(1);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 1;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.RightClick):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(2);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 2;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.ScrollClick):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.DPIKey):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(5);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 5;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.Foward):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(4);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 4;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.Backward):
-                            aKeyRData[0] = (byte)(1);
-                            aKeyRData[1] = (byte)(3);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 1;
+                            aKeyRData[1] = 3;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
 
@@ -1170,26 +1170,26 @@ namespace Framewrok.Hid
                     int macroIndex = macroNamelist_MQ0G3.IndexOf(p.macroName);
 
 
-                    aKeyRData[0] = (byte)(8);
-                    aKeyRData[1] = (byte)(1);
+                    aKeyRData[0] = 8;
+                    aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[3] = 0;
                 }
                 else if (key is Struct_MQ0G3.StructDefine_MQ0G3.DisableKey)
                 {
-                    aKeyRData[0] = (byte)(176);
+                    aKeyRData[0] = 176;
                     aKeyRData[1] = (0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
                 }
                 else
                 {
                     // Any other key kind is written as 0x88, the same marker used for the unused
                     // slot.
-                    aKeyRData[0] = (byte)(0x88);
-                    aKeyRData[1] = (byte)(0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[0] = 0x88;
+                    aKeyRData[1] = 0;
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
                 }
 
                 // Converts the UI button order into the firmware slot order. The table is 0→2,
@@ -1204,10 +1204,10 @@ namespace Framewrok.Hid
             }
 
             //Unused slot 1 = 0x88000000
-            allKeys[1 * 4] = (byte)(136);
-            allKeys[1 * 4 + 1] = (byte)(0);
-            allKeys[1 * 4 + 2] = (byte)(0);
-            allKeys[1 * 4 + 3] = (byte)(0);
+            allKeys[1 * 4] = 136;
+            allKeys[1 * 4 + 1] = 0;
+            allKeys[1 * 4 + 2] = 0;
+            allKeys[1 * 4 + 3] = 0;
 
             if (FormFrame.bConnectDevice[4])
             {
@@ -1318,19 +1318,19 @@ namespace Framewrok.Hid
             // versions always write 1.
             if (count == 0)
             {
-                allMacro[0] = (byte)0;
-                allMacro[1] = (byte)0;
+                allMacro[0] = 0;
+                allMacro[1] = 0;
             }
             else
             {
-                allMacro[0] = (byte)0;
-                allMacro[1] = (byte)1;
+                allMacro[0] = 0;
+                allMacro[1] = 1;
             }
 
             // The last six bytes of the 256-byte block are always sent as zeros, whatever the
             // steps wrote there.
             for (int i = 0; i < 6; i++)
-                allMacro[250 + i] = (byte)0;
+                allMacro[250 + i] = 0;
 
             if (FormFrame.bConnectDevice[4])
                 detecHid.m_hidInfo[4].m_UsbDriver.SetMacroKey_MQ0G3(allMacro, (byte)Index);
@@ -1533,52 +1533,52 @@ namespace Framewrok.Hid
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.VolumeUp):
                             // Multimedia keys are type 3 with the code in byte 1 on this mouse.
                             // The keyboards use type 3 with the code in byte 2.
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)233;
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 233;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(234);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 234;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = (byte)(3);   
-                            aKeyRData[1] = (byte)(226);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;   
+                            aKeyRData[1] = 226;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(205);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 205;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(182);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 182;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(181);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 181;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(183);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 183;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                     }
@@ -1586,12 +1586,12 @@ namespace Framewrok.Hid
                 else if (key is Struct_MQ0U5.StructDefine_MQ0U5.SniperKey)
                 {                    
                     Struct_MQ0U5.StructDefine_MQ0U5.SniperKey p = key as Struct_MQ0U5.StructDefine_MQ0U5.SniperKey;
-                    aKeyRData[0] = (byte)(5);
-                    aKeyRData[1] = (byte)(5);
+                    aKeyRData[0] = 5;
+                    aKeyRData[1] = 5;
                     // Unlike MQ0G3, the sniper DPI is sent as a raw 16-bit value, low byte first:
                     // 1600 = 0x0640 gives 0x40, 0x06.
-                    aKeyRData[2] = (byte)(LOWBYTE(((ushort)p.isniper)));
-                    aKeyRData[3] = (byte)(HIGHBYTE(((ushort)p.isniper)));
+                    aKeyRData[2] = LOWBYTE((ushort)p.isniper);
+                    aKeyRData[3] = HIGHBYTE((ushort)p.isniper);
 
                 }
                 else if (key is Struct_MQ0U5.StructDefine_MQ0U5.MouseKey)
@@ -1600,47 +1600,47 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.LeftClick):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(1);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 1;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.RightClick):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(2);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 2;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.ScrollClick):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.DPIKey):
                             // On this mouse the DPI key is its own type 5 rather than a mouse
                             // function. Other mouse buttons are type 4.
-                            aKeyRData[0] = (byte)(5);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 5;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.Foward):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(4);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 4;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0U5.StructDefine_MQ0U5.MouseKey.FuncTypes.Backward):
-                            aKeyRData[0] = (byte)(4);
-                            aKeyRData[1] = (byte)(3);
-                            aKeyRData[2] = (byte)(0);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 4;
+                            aKeyRData[1] = 3;
+                            aKeyRData[2] = 0;
+                            aKeyRData[3] = 0;
 
                             break;
                     }                    
@@ -1665,25 +1665,25 @@ namespace Framewrok.Hid
                     int macroIndex = macroNamelist_MQ0U5.IndexOf(p.macroName);
 
 
-                    aKeyRData[0] = (byte)(9);
-                    aKeyRData[1] = (byte)(1);
+                    aKeyRData[0] = 9;
+                    aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[3] = 0;
                 }
                 else if (key is Struct_MQ0U5.StructDefine_MQ0U5.DisableKey)
                 {
-                    aKeyRData[0] = (byte)(176);
+                    aKeyRData[0] = 176;
                     aKeyRData[1] = (0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
                 }
 
                 else
                 {
-                    aKeyRData[0] = (byte)(0x88);
-                    aKeyRData[1] = (byte)(0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[0] = 0x88;
+                    aKeyRData[1] = 0;
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
 
                 }
 
@@ -1697,10 +1697,10 @@ namespace Framewrok.Hid
             }
 
             //Unused slot 1 = 0x88000000
-            allKeys[1 * 4] = (byte)(136);
-            allKeys[1 * 4 + 1] = (byte)(0);
-            allKeys[1 * 4 + 2] = (byte)(0);
-            allKeys[1 * 4 + 3] = (byte)(0);
+            allKeys[1 * 4] = 136;
+            allKeys[1 * 4 + 1] = 0;
+            allKeys[1 * 4 + 2] = 0;
+            allKeys[1 * 4 + 3] = 0;
 
             detecHid.m_hidInfo[3].m_UsbDriver.m_fwProfileInfo_MQ0U5.SetData(allKeys);
             //Write to HID
@@ -1780,12 +1780,12 @@ namespace Framewrok.Hid
             }
 
 
-            allMacro[0] = (byte)0;
-            allMacro[1] = (byte)1;
+            allMacro[0] = 0;
+            allMacro[1] = 1;
 
 
             for (int i = 0; i < 6; i++)
-                allMacro[250 + i] = (byte)0;
+                allMacro[250 + i] = 0;
 
             detecHid.m_hidInfo[3].m_UsbDriver.SetMacroKey_MQ0U5(allMacro, (byte)Index);
             return ret;
@@ -1865,7 +1865,7 @@ namespace Framewrok.Hid
             else if (settingData.iLiftOff == 1)
                 lod = 0x03;
 
-            ret |= detecHid.m_hidInfo[3].m_UsbDriver.SetLiftCutOff_MQ0U5((byte)(lod));
+            ret |= detecHid.m_hidInfo[3].m_UsbDriver.SetLiftCutOff_MQ0U5(lod);
 
             return ret;
         }
@@ -1876,7 +1876,7 @@ namespace Framewrok.Hid
             byte power = 1;
             if (lightData.bDisableLed)
                 power = 0;
-            ret |= detecHid.m_hidInfo[3].m_UsbDriver.SetLedPower_MQ0U5((byte)(power));
+            ret |= detecHid.m_hidInfo[3].m_UsbDriver.SetLedPower_MQ0U5(power);
             return ret;
         }
 
@@ -2111,52 +2111,52 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeUp):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(233);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 233;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(234);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 234;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(226);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 226;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(205);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 205;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(182);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 182;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(181);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 181;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(183);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 183;
+                            aKeyRData[3] = 0;
 
                             break;
                     }
@@ -2178,18 +2178,18 @@ namespace Framewrok.Hid
                     int macroIndex = macroNamelist_T99U.IndexOf(p.macroName);
 
 
-                    aKeyRData[0] = (byte)(9);
-                    aKeyRData[1] = (byte)(1);
+                    aKeyRData[0] = 9;
+                    aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[3] = 0;
                 }
 
                 else
                 {
-                    aKeyRData[0] = (byte)(0x88);
-                    aKeyRData[1] = (byte)(0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[0] = 0x88;
+                    aKeyRData[1] = 0;
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
 
                 }
 
@@ -2253,13 +2253,13 @@ namespace Framewrok.Hid
                 }
             }
 
-            allMacro[0] = (byte)0;
-            allMacro[1] = (byte)0x01;
+            allMacro[0] = 0;
+            allMacro[1] = 0x01;
 
 
 
             for (int i = 0; i < 6; i++)
-                allMacro[250 + i] = (byte)0;
+                allMacro[250 + i] = 0;
 
             detecHid.m_hidInfo[1].m_UsbDriver.SetMacroKey_T99U(allMacro, (byte)Index);
 
@@ -2488,52 +2488,52 @@ namespace Framewrok.Hid
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeUp):
                             // On the keyboards, multimedia keys are type 3 with the code in byte 2
                             // and byte 1 left 0, unlike the mice.
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(233);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 233;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(234);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 234;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(226);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 226;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(205);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 205;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(182);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 182;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(181);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 181;
+                            aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = (byte)(3);
-                            aKeyRData[1] = (byte)(0);
-                            aKeyRData[2] = (byte)(183);
-                            aKeyRData[3] = (byte)(0);
+                            aKeyRData[0] = 3;
+                            aKeyRData[1] = 0;
+                            aKeyRData[2] = 183;
+                            aKeyRData[3] = 0;
 
                             break;
                     }
@@ -2556,17 +2556,17 @@ namespace Framewrok.Hid
                     //get the index of macroName
                     int macroIndex = macroNamelist.IndexOf(p.macroName);
 
-                    aKeyRData[0] = (byte)(9);
-                    aKeyRData[1] = (byte)(1);
+                    aKeyRData[0] = 9;
+                    aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[3] = 0;
                 }
                 else
                 {
-                    aKeyRData[0] = (byte)(0x88);
-                    aKeyRData[1] = (byte)(0);
-                    aKeyRData[2] = (byte)(0);
-                    aKeyRData[3] = (byte)(0);
+                    aKeyRData[0] = 0x88;
+                    aKeyRData[1] = 0;
+                    aKeyRData[2] = 0;
+                    aKeyRData[3] = 0;
                 }
 
                 // Every code in fwCodes must occur in FwKeyAssignKey, because IndexOf gives -1
@@ -2637,11 +2637,11 @@ namespace Framewrok.Hid
                 }
             }
 
-            allMacro[0] = (byte)0;
-            allMacro[1] = (byte)0x01;
+            allMacro[0] = 0;
+            allMacro[1] = 0x01;
 
             for (int i = 0; i < 6; i++)
-                allMacro[250 + i] = (byte)0;
+                allMacro[250 + i] = 0;
 
             detecHid.m_hidInfo[0].m_UsbDriver.SetMacroKey(allMacro, (byte)Index);
 
