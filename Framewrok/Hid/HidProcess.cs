@@ -1275,23 +1275,23 @@ namespace Framewrok.Hid
 
             byte count = (byte)list.Count;
             int seq = 0;
-            byte vk_code = 0;
+            byte fw_code = 0;
             foreach (Struct_MQ0G3.MacroStep step in list)
             {
                 // 0xFF marks a key-up step and 0x7F a key-down step.
                 byte updown = step.IsKeyUp ? (byte)0xFF : (byte)0x7F;
 
-                // A step whose map is 0 has no key of its own. vk_code is declared outside the
+                // A step whose map is 0 has no key of its own. fw_code is declared outside the
                 // loop, so such a step repeats the previous step's code, or 0 if none came before.
                 if (step.map != 0)
                 {
-                    byte t = Convert.ToByte(step.map);
+                    byte vk_code = Convert.ToByte(step.map);
                     // Code 253 is sent as 88 directly and never looked up. Every other non-zero
                     // code must be in VKtoFWCode, or the dictionary throws KeyNotFoundException.
-                    if (t == 253)
-                        vk_code = 88;
+                    if (vk_code == 253)
+                        fw_code = 88;
                     else
-                        vk_code = VKtoFWCode[t];
+                        fw_code = VKtoFWCode[vk_code];
                 }
 
                 // Steps with a zero delay are dropped entirely and do not take a slot in the
@@ -1303,7 +1303,7 @@ namespace Framewrok.Hid
                     // here, unlike the DPI values. A delay of 300 is stored as 0x01, 0x2C, and
                     // delays above 65535 keep only their low 16 bits.
                     allMacro[2 + 2 * seq] = updown;
-                    allMacro[2 + 2 * seq + 1] = vk_code;
+                    allMacro[2 + 2 * seq + 1] = fw_code;
                     allMacro[2 + 2 * seq + 2] = HIGHBYTE((ushort)step.wDelay);
                     allMacro[2 + 2 * seq + 3] = LOWBYTE((ushort)step.wDelay);
                     seq++;
@@ -1754,24 +1754,24 @@ namespace Framewrok.Hid
 
             byte count = (byte)list.Count;
             int seq = 0;
-            byte vk_code = 0;
+            byte fw_code = 0;
             foreach (Struct_MQ0U5.MacroStep step in list)
             {
                 byte updown = step.IsKeyUp ? (byte)0xFF : (byte)0x7F;
 
                 if (step.map != 0)
                 {
-                    byte t = Convert.ToByte(step.map);
-                    if (t == 253)
-                        vk_code = 88;
+                    byte vk_code = Convert.ToByte(step.map);
+                    if (vk_code == 253)
+                        fw_code = 88;
                     else
-                        vk_code = VKtoFWCode[t];
+                        fw_code = VKtoFWCode[vk_code];
                 }
 
                 if (step.wDelay != 0)
                 {
                     allMacro[2 + 2 * seq] = updown;
-                    allMacro[2 + 2 * seq + 1] = vk_code;
+                    allMacro[2 + 2 * seq + 1] = fw_code;
                     allMacro[2 + 2 * seq + 2] = HIGHBYTE((ushort)step.wDelay);
                     allMacro[2 + 2 * seq + 3] = LOWBYTE((ushort)step.wDelay);
                     seq++;
@@ -2227,7 +2227,7 @@ namespace Framewrok.Hid
 
             byte count = (byte)list.Count;
             int seq = 0;
-            byte vk_code = 0;
+            byte fw_code = 0;
             foreach (Struct_T99U.MacroStep step in list)
             {
                 byte updown = step.IsKeyUp ? (byte)0xFF : (byte)0x7F;
@@ -2235,17 +2235,17 @@ namespace Framewrok.Hid
                 //map 0 is not a valid key
                 if (step.map != 0)
                 {
-                    byte t = Convert.ToByte(step.map);
-                    if (t == 253)
-                        vk_code = 88;
+                    byte vk_code = Convert.ToByte(step.map);
+                    if (vk_code == 253)
+                        fw_code = 88;
                     else
-                        vk_code = VKtoFWCode[t];
+                        fw_code = VKtoFWCode[vk_code];
                 }
 
                 if (step.wDelay != 0)
                 {
                     allMacro[2 + 2 * seq] = updown;
-                    allMacro[2 + 2 * seq + 1] = vk_code;
+                    allMacro[2 + 2 * seq + 1] = fw_code;
                     allMacro[2 + 2 * seq + 2] = HIGHBYTE((ushort)step.wDelay);
                     allMacro[2 + 2 * seq + 3] = LOWBYTE((ushort)step.wDelay);
                     seq++;
@@ -2605,7 +2605,7 @@ namespace Framewrok.Hid
 
             int seq = 0;
             int version = 0;
-            byte vk_code = 0;
+            byte fw_code = 0;
 
             // Picks the US or 105-key VK table per step, using the same version rule as
             // SetKeyAssign so macros and key assignments agree.
@@ -2617,19 +2617,19 @@ namespace Framewrok.Hid
 
                 if (step.map != 0)
                 {
-                    byte t = Convert.ToByte(step.map);
-                    if (t == 253)
-                        vk_code = 88;
+                    byte vk_code = Convert.ToByte(step.map);
+                    if (vk_code == 253)
+                        fw_code = 88;
                     else if (version >> 8 == 0x33)
-                        vk_code = VKtoFWCode_us[t];
+                        fw_code = VKtoFWCode_us[vk_code];
                     else
-                        vk_code = VKtoFWCode[t];
+                        fw_code = VKtoFWCode[vk_code];
                 }
 
                 if (step.wDelay != 0)
                 {
                     allMacro[2 + 2 * seq] = updown;
-                    allMacro[2 + 2 * seq + 1] = vk_code;
+                    allMacro[2 + 2 * seq + 1] = fw_code;
                     allMacro[2 + 2 * seq + 2] = HIGHBYTE((ushort)step.wDelay);
                     allMacro[2 + 2 * seq + 3] = LOWBYTE((ushort)step.wDelay);
                     seq++;
