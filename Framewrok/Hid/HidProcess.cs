@@ -2194,9 +2194,7 @@ namespace Framewrok.Hid
                 }
 
                 // The button's firmware code from the keyboard XML is the key into FwKeyAssignKey.
-                byte index1_5 = BtnFWCode[i];
-
-                int seq = Array.IndexOf(Struct_T99U.FWDefine_T99U.FwKeyAssignKey, index1_5);
+                int seq = Array.IndexOf(Struct_T99U.FWDefine_T99U.FwKeyAssignKey, BtnFWCode[i]);
 
                 allKeys[seq * 4] = aKeyRData[0];
                 allKeys[seq * 4 + 1] = aKeyRData[1];
