@@ -72,7 +72,7 @@ namespace Framewrok.Hid
             float fVersion = HidDevice.HidDevice_Version(strVersion);
             HidDevice.CAPTURE_HID_DEVICE devDevice = new HidDevice.CAPTURE_HID_DEVICE();
             // Room for 10 interfaces. A UsageDevice_Num above 10 throws in the loop below.
-            devDevice.UsageDevice = new HidDevice.USAGE_DEVICE[10];
+            devDevice.UsageDevice = new HidDevice.USAGE_DEVICE[HidDevice.MAX_USAGE_DEVICE];
 
             int nCHID = Marshal.SizeOf(typeof(HidDevice.CAPTURE_HID_DEVICE));
 
@@ -130,9 +130,9 @@ namespace Framewrok.Hid
             // Pins the delegate before it is handed to native code.
             gch = GCHandle.Alloc(eventCallBack);
             HidDevice.HidDevice_SetReadCallBack(eventCallBack, (UInt32)m_pDevContent.DeviceID);
-            // 0x0502 must match the message number that WndProc checks. Reading Handle also
+            // WM_DEVICEMSG must match the message number that WndProc checks. Reading Handle also
             // creates the window handle if it does not exist yet.
-            int nError = HidDevice.HidDevice_Open(Handle, 0x0502, (UInt32)m_pDevContent.DeviceID);
+            int nError = HidDevice.HidDevice_Open(Handle, HidDevice.WM_DEVICEMSG, (UInt32)m_pDevContent.DeviceID);
 
             // m_bOpen is not set here; it becomes true only when WndProc receives the open
             // notification.
@@ -148,7 +148,7 @@ namespace Framewrok.Hid
         /// </summary>
         private UInt32 GetDeviceID(UInt32 Usage, UInt32 UsagePage, UInt32 Pid, UInt32 Vid)
         {
-            UInt32 locDeviceid = (UInt32)0;
+            UInt32 locDeviceid = 0;
             for (int i = 0; i < m_devList.Count; i++)
             {
                 if (m_devList[i].Usage == Usage &&
@@ -195,7 +195,7 @@ namespace Framewrok.Hid
             }
 
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                            m_pDevContent.UsageDevice[0].UsagePage,
@@ -285,13 +285,13 @@ namespace Framewrok.Hid
         {
             // Native notification registered in OpenUSBDriver. WParam 1 means LParam points to a
             // DEVICE_STATE.
-            if (m.Msg == 0x0502)
+            if (m.Msg == HidDevice.WM_DEVICEMSG)
             {
-                if (m.WParam.ToInt32() == 1)
+                if (m.WParam.ToInt32() == HidDevice.DEVICE_MSG)
                 {
                     HidDevice.DEVICE_STATE devstate = (
                         HidDevice.DEVICE_STATE)Marshal.PtrToStructure(m.LParam, typeof(HidDevice.DEVICE_STATE));
-                    if (devstate.bOpen == 1)
+                    if (devstate.bOpen == HidDevice.MONITOROPEN)
                     {
                         System.Diagnostics.Debug.WriteLine(string.Format(
                             "MONITOROPEN: ID={0} Vid=0x{1:x} Pid=0x{2:x} Usage=0x{3:x} Page=0x{4:x} DevNum={5}",
@@ -315,7 +315,7 @@ namespace Framewrok.Hid
                             }
                         }
                     }
-                    else if (devstate.bOpen == 0)
+                    else if (devstate.bOpen == HidDevice.MONITORCLOSE)
                     {
                         // Drops entries with the same ID, PID and VID as the closed interface.
                         for (int ii = 0; ii < m_devList.Count; ii++)
