@@ -309,7 +309,7 @@ namespace Framewrok.Hid
                             if (m_devList.Count > 0)
                             {
                                 m_bOpen = true;
-                                FormFrame.RunHIDMessage((UInt32)CmdFun_MQ0G3.CmdID_HidToUI.UM_HID_CONTROL_INFO, Convert.ToInt16(m_bOpen), (int)m_pDevContent.DeviceID);
+                                FormFrame.RunHIDMessage((UInt32)CmdFun.CmdID_HidToUI.UM_HID_CONTROL_INFO, Convert.ToInt16(m_bOpen), (int)m_pDevContent.DeviceID);
                                 if (OnDeviceChange != null)
                                     OnDeviceChange(this, null);
                             }
@@ -338,7 +338,7 @@ namespace Framewrok.Hid
                         m_bOpen = false;
 
                         if (m_pDevContent != null)
-                            FormFrame.RunHIDMessage((UInt32)CmdFun_MQ0G3.CmdID_HidToUI.UM_HID_CONTROL_INFO, Convert.ToInt16(m_bOpen), (int)m_pDevContent.DeviceID);
+                            FormFrame.RunHIDMessage((UInt32)CmdFun.CmdID_HidToUI.UM_HID_CONTROL_INFO, Convert.ToInt16(m_bOpen), (int)m_pDevContent.DeviceID);
                         if (OnDeviceChange != null)
                             OnDeviceChange(this, null);
                     }
