@@ -46,7 +46,7 @@ namespace Framewrok.Hid
             /// Marshalled inline as exactly 10 entries; the array must be allocated with 10
             /// elements before passing by ref, or marshalling fails.
             /// </summary>
-            [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 10, ArraySubType = UnmanagedType.Struct)]
+            [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = MAX_USAGE_DEVICE, ArraySubType = UnmanagedType.Struct)]
             internal USAGE_DEVICE[] UsageDevice;
         }
         #endregion
