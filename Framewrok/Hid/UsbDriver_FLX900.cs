@@ -158,7 +158,7 @@ namespace Framewrok.Hid
             m_msgEvent.Reset();
             // 255 minus the sum of bytes 1 to 7, low 8 bits kept; a sum of 300 gives 211.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -194,7 +194,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -231,7 +231,7 @@ namespace Framewrok.Hid
             m_msgEvent.Reset();
             // Six colour bytes can push the sum well past 255; the cast keeps only the low 8 bits.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -266,7 +266,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -300,7 +300,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,

@@ -298,7 +298,7 @@ namespace Framewrok.Hid
             // Checksum is 255 minus the sum of bytes 1 to 7, keeping the low 8 bits. For example,
             // a sum of 300 gives 255 - 300 = -45, which is stored as 211.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])) & 0xFF);
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             // Finds the native id of the first usage interface in the shared list that WndProc
             // fills. It is 0 if that interface has not been announced.
@@ -366,7 +366,7 @@ namespace Framewrok.Hid
             // The byte cast alone keeps the low 8 bits, so this gives the same result as the &
             // 0xFF form used elsewhere.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -416,7 +416,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -468,7 +468,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])) & 0xFF);
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -535,7 +535,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -583,7 +583,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -688,7 +688,7 @@ namespace Framewrok.Hid
             hData[7] = save_flg;  //nonvolatile  1，else 0
 
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])) & 0xFF);
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             // bResult is reset on each attempt, so a failed read-back above does not affect the
             // final result.
@@ -740,7 +740,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -791,7 +791,7 @@ namespace Framewrok.Hid
 
                 m_msgEvent.Reset();
                 Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-                hData[8] = (byte)checkSum;
+                hData[8] = checkSum;
 
                 UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                                  m_pDevContent.UsageDevice[0].UsagePage,
@@ -887,7 +887,7 @@ namespace Framewrok.Hid
 
                 m_msgEvent.Reset();
                 Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-                hData[8] = (byte)checkSum;
+                hData[8] = checkSum;
 
                 UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                                  m_pDevContent.UsageDevice[0].UsagePage,
@@ -972,7 +972,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
@@ -988,7 +988,7 @@ namespace Framewrok.Hid
             hData[7] = 0x00;
 
             checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             // A single send, with no retry and no read-back.
             bResult |= !HidDevice.HidDevice_SetFeature(dwDeviceID                           // Handle
@@ -1024,7 +1024,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])) & 0xFF);
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -1062,7 +1062,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -1197,7 +1197,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -1263,7 +1263,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -1315,7 +1315,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,

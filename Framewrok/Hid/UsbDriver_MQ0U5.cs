@@ -267,7 +267,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -313,7 +313,7 @@ namespace Framewrok.Hid
             m_msgEvent.Reset();
             // 255 minus the sum of bytes 1 to 7, low 8 bits kept; a sum of 300 gives 211.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -352,7 +352,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                            m_pDevContent.UsageDevice[0].UsagePage,
@@ -387,7 +387,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -422,7 +422,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])) & 0xFF);
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -472,7 +472,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -507,7 +507,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -540,7 +540,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -575,7 +575,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -616,7 +616,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -672,7 +672,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -724,7 +724,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                             m_pDevContent.UsageDevice[0].UsagePage,
@@ -773,7 +773,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,

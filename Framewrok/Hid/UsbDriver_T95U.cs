@@ -82,8 +82,8 @@ namespace Framewrok.Hid
                 m_busy_T95U = false;
             }
             else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0x0c)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0x0c)
             {
                 // Game-mode report; any non-zero byte 3 counts as on.
                 Byte bval = tmpData[3];
@@ -100,8 +100,8 @@ namespace Framewrok.Hid
 
             }
             else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0x0b)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0x0b)
             {
                 // Win-lock report; any non-zero byte 3 counts as locked.
                 Byte bval = tmpData[3];
@@ -117,8 +117,8 @@ namespace Framewrok.Hid
 
             }
             else if (tmpData[0] == (Byte)FWDefine_T95U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0xff)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0xff)
             {
                 // Lighting report: bytes 3 to 6 are brightness step, colour index, effect and
                 // tempo.
@@ -291,7 +291,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -332,7 +332,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -369,7 +369,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -404,7 +404,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -439,7 +439,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -486,7 +486,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -520,7 +520,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -555,7 +555,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -594,7 +594,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -651,7 +651,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -709,7 +709,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -765,7 +765,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -822,7 +822,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -869,7 +869,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -918,7 +918,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,

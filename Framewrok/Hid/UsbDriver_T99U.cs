@@ -87,8 +87,8 @@ namespace Framewrok.Hid
                 m_busy_T99U = false;
             }
             else if (tmpData[0] == (Byte)FWDefine_T99U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0x0c)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0x0c)
             {
                 // Game-mode report; any non-zero byte 3 counts as on.
                 Byte bval = tmpData[3];
@@ -105,8 +105,8 @@ namespace Framewrok.Hid
 
             }
             else if (tmpData[0] == (Byte)FWDefine_T99U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0x0b)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0x0b)
             {
                 // Win-lock report; any non-zero byte 3 counts as locked.
                 Byte bval = tmpData[3];
@@ -122,8 +122,8 @@ namespace Framewrok.Hid
 
             }
             else if (tmpData[0] == (Byte)FWDefine_T99U.CmdByte.FW_CMD_BYTE_SET &&
-                tmpData[1] == (Byte)0xff &&
-                tmpData[2] == (Byte)0xff)
+                tmpData[1] == 0xff &&
+                tmpData[2] == 0xff)
             {
                 // Lighting report: bytes 3 to 6 are brightness step, colour index, effect and
                 // tempo.
@@ -297,7 +297,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -338,7 +338,7 @@ namespace Framewrok.Hid
             m_msgEvent.Reset();
             // With several large mode bytes the sum passes 255, and only its low 8 bits count.
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -375,7 +375,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -410,7 +410,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -445,7 +445,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -493,7 +493,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -527,7 +527,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -562,7 +562,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -601,7 +601,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -658,7 +658,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -717,7 +717,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
                                              m_pDevContent.ProductID,
@@ -772,7 +772,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -830,7 +830,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -876,7 +876,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
@@ -925,7 +925,7 @@ namespace Framewrok.Hid
 
             m_msgEvent.Reset();
             Byte checkSum = (byte)((255 - (hData[1] + hData[2] + hData[3] + hData[4] + hData[5] + hData[6] + hData[7])));
-            hData[8] = (byte)checkSum;
+            hData[8] = checkSum;
 
             UInt32 dwDeviceID = GetDeviceID(m_pDevContent.UsageDevice[0].Usage,
                                              m_pDevContent.UsageDevice[0].UsagePage,
