@@ -66,12 +66,10 @@ namespace Framewrok.Hid
 
                 // Stored as 5 minus the device tempo, so 2 gives 3; device values above 5 give
                 // negative tempos.
-                int itemp = 5 - iTempo;
-                m_profileData_FLX900.lightData.iTempo = itemp;
+                m_profileData_FLX900.lightData.iTempo = 5 - iTempo;
 
                 // Steps are scaled by 25, so 4 becomes 100.
-                int ibrightness = iBri * 25;
-                m_profileData_FLX900.lightData.iBrightness = ibrightness;
+                m_profileData_FLX900.lightData.iBrightness = iBri * 25;
 
                 LightingData_FLX900.EffectModeKind ieffMode = LightingData_FLX900.EffectModeKind.Static;
                 LightingData_FLX900.EffectColorType ieffColType = LightingData_FLX900.EffectColorType.OneColor;

@@ -102,8 +102,7 @@ namespace Framewrok.Hid
                 m_profileData_MQ0G3.LoadProfile();
                 
                 // Device brightness steps are scaled by 25, so step 4 becomes 100.
-                int ibrightness = iBri * 25;
-                m_profileData_MQ0G3.lightData.iBrightness = ibrightness;
+                m_profileData_MQ0G3.lightData.iBrightness = iBri * 25;
 
 
                 bool isOneCol = false;
@@ -197,8 +196,7 @@ namespace Framewrok.Hid
 
                 // Tempo is stored inverted. Device tempo 1 becomes 4 and 5 becomes 0; device
                 // values above 5 become negative.
-                int itemp = 5 - iTempo;
-                m_profileData_MQ0G3.lightData.iTempo = itemp;
+                m_profileData_MQ0G3.lightData.iTempo = 5 - iTempo;
 
                 //LEDEnable
                 if (iEffect==(int)FWDefine_MQ0G3.EffectMode.LedOff)

@@ -97,8 +97,7 @@ namespace Framewrok.Hid
                 m_profileData_MQ0U5.LoadProfile();
 
                 // Steps are scaled by 25, so step 4 stores 100.
-                int ibrightness = iBri * 25;
-                m_profileData_MQ0U5.lightData.iBrightness = ibrightness;
+                m_profileData_MQ0U5.lightData.iBrightness = iBri * 25;
 
 
                 bool isOneCol = false;
@@ -189,8 +188,7 @@ namespace Framewrok.Hid
 
                 // Inverted tempo: device 1 becomes 4 and 5 becomes 0, while values above 5 go
                 // negative.
-                int itemp = 5 - iTempo;
-                m_profileData_MQ0U5.lightData.iTempo = itemp;
+                m_profileData_MQ0U5.lightData.iTempo = 5 - iTempo;
 
                 //LEDEnable
                 if (iEffect == (int)FWDefine_MQ0U5.EffectMode.LedOff)

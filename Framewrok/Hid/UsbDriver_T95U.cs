@@ -134,8 +134,7 @@ namespace Framewrok.Hid
                 m_profileData_T95U.LoadProfile();
 
                 // Steps are scaled by 25, so 4 becomes 100.
-                int ibrightness = iBri * 25;
-                m_profileData_T95U.lightData.iBrightness = ibrightness;
+                m_profileData_T95U.lightData.iBrightness = iBri * 25;
 
                 bool isOneCol = false;
                 Color colVal = new Color();
@@ -247,8 +246,7 @@ namespace Framewrok.Hid
                 m_profileData_T95U.lightData.effMode = ieffMode;
 
                 // Inverted tempo: 1 becomes 4 and 5 becomes 0, while values above 5 go negative.
-                int itemp = 5 - iTempo;
-                m_profileData_T95U.lightData.iTempo = itemp;
+                m_profileData_T95U.lightData.iTempo = 5 - iTempo;
 
                 //LEDEnable
                 if (iEffect == (int)FWDefine_T95U.EffectMode.LedOff)

@@ -139,8 +139,7 @@ namespace Framewrok.Hid
                 m_profileData_T99U.LoadProfile();
 
                 // Steps are scaled by 25, so 4 becomes 100.
-                int ibrightness = iBri * 25;
-                m_profileData_T99U.lightData.iBrightness = ibrightness;
+                m_profileData_T99U.lightData.iBrightness = iBri * 25;
 
                 bool isOneCol = false;
                 Color colVal = new Color();
@@ -253,8 +252,7 @@ namespace Framewrok.Hid
                 m_profileData_T99U.lightData.effMode = ieffMode;
 
                 // Inverted tempo: 1 becomes 4 and 5 becomes 0, while values above 5 go negative.
-                int itemp = 5 - iTempo;
-                m_profileData_T99U.lightData.iTempo = itemp;
+                m_profileData_T99U.lightData.iTempo = 5 - iTempo;
 
                 //LEDEnable
                 if (iEffect == (int)FWDefine_T99U.EffectMode.LedOff)
