@@ -113,7 +113,7 @@ namespace Framewrok.Hid
                 }
                 // Effect code 0 is turned into LedOff after the switch, overriding the switch
                 // result. The colour type chosen in the switch is kept.
-                if (iEffect == 0)
+                if (iEffect == (int)FWDefine_FLX900.EffectMode.LedOff)
                 {
                     ieffMode = LightingData_FLX900.EffectModeKind.LedOff;
                 }
