@@ -463,10 +463,10 @@ namespace Framewrok.Hid
 
             hData[1] = (Byte)FWDefine_T95U.ProFunByte.FW_PS_BYTE_LED_SETTING;
             hData[2] = byEffect;
-            // Effect 51 sends 10 in place of the caller's byType.
-            if (byEffect == 51)
+            // The DIY effect (51) sends OneColor (10) in place of the caller's byType.
+            if (byEffect == (int)FWDefine_T95U.EffectMode.DIY)
             {
-                hData[3] = 10;
+                hData[3] = (Byte)FWDefine_T95U.EffectType.OneColor;
             }
             else
             {
@@ -475,8 +475,8 @@ namespace Framewrok.Hid
             }
             hData[4] = byLight;
             hData[5] = bySpeed;
-            // Only effect 12 sets byte 6; all others send 0.
-            if (byEffect == 12)
+            // Only Rotate (12) sets byte 6; all others send 0.
+            if (byEffect == (int)FWDefine_T95U.EffectMode.Rotate)
                 hData[6] = 1;
             else
                 hData[6] = 0;

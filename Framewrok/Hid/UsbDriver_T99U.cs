@@ -469,10 +469,10 @@ namespace Framewrok.Hid
 
             hData[1] = (Byte)FWDefine_T99U.ProFunByte.FW_PS_BYTE_LED_SETTING;
             hData[2] = byEffect;
-            // Effect 51 sends 10 in place of the caller's byType.
-            if (byEffect == 51)
+            // The DIY effect (51) sends OneColor (10) in place of the caller's byType.
+            if (byEffect == (int)FWDefine_T99U.EffectMode.DIY)
             {
-                hData[3] = 10;
+                hData[3] = (Byte)FWDefine_T99U.EffectType.OneColor;
             }
             else
             {
@@ -481,8 +481,8 @@ namespace Framewrok.Hid
             }
             hData[4] = byLight;
             hData[5] = bySpeed;
-            // Only effect 12 sets byte 6; every other effect sends 0 there.
-            if (byEffect == 12)
+            // Only Rotate (12) sets byte 6; every other effect sends 0 there.
+            if (byEffect == (int)FWDefine_T99U.EffectMode.Rotate)
                 hData[6] = 1;
             else
                 hData[6] = 0;
