@@ -1993,9 +1993,9 @@ namespace Framewrok.Hid
             byte effcolorType = 0, effMode = 0, effTempo = 0;
             if (lightData.effColorType == Struct_T99U.LightingData_T99U.EffectColorType.PerKey)
             {
-                // Per-key colour type sends the fixed mode 0x33 with colour type and tempo left 0.
-                // Brightness is still sent.
-                effMode = 0x33;                
+                // Per-key colour type sends the fixed mode DIY (0x33) with colour type and tempo
+                // left 0. Brightness is still sent.
+                effMode = (byte)Struct_T99U.FWDefine_T99U.EffectMode.DIY;                
             }
             else
             {
@@ -2327,8 +2327,8 @@ namespace Framewrok.Hid
             byte effcolorType = 0, effMode = 0, effTempo = 0;
             if (lightData.effColorType == Struct_T95U.LightingData_T95U.EffectColorType.PerKey)
             {
-                // Same per-key rule as T99U: mode 0x33, with colour type and tempo at 0.
-                effMode = 0x33;
+                // Same per-key rule as T99U: mode DIY (0x33), with colour type and tempo at 0.
+                effMode = (byte)Struct_T95U.FWDefine_T95U.EffectMode.DIY;
             }
             else
             {
