@@ -237,9 +237,9 @@ namespace Framewrok.Hid
         /// Builds a signed 16-bit value from low and high bytes: 0x20, 0x03 gives 0x0320 = 800. A
         /// high byte of 0x80 or more gives a negative result.
         /// </summary>
-        public static short MAKEWORD(byte lowa, byte Hib)
+        public static short MAKEWORD(byte low, byte high)
         {
-            return (short)(lowa | (Hib << 8));
+            return (short)(low | (high << 8));
         }
 
 
