@@ -2100,7 +2100,7 @@ namespace Framewrok.Hid
                             fw_code = VKtoFWCode[vk_code];
                     }
 
-                    aKeyRData[0] = 0;
+                    aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.KeyboardKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = fw_code;
                     aKeyRData[3] = 0;
@@ -2111,51 +2111,51 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeUp):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 233;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.VolumeUP;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 234;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.VolumeDown;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 226;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.MuteVolume;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 205;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.PlayPause;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 182;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.PreviousTrack;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 181;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.NextTrack;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T99U.StructDefine_T99U.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 183;
+                            aKeyRData[2] = (byte)Struct_T99U.FWDefine_T99U.BtnKey.Stop;
                             aKeyRData[3] = 0;
 
                             break;
@@ -2178,7 +2178,7 @@ namespace Framewrok.Hid
                     int macroIndex = macroNamelist_T99U.IndexOf(p.macroName);
 
 
-                    aKeyRData[0] = 9;
+                    aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.MacroKey;
                     aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
                     aKeyRData[3] = 0;
@@ -2186,7 +2186,7 @@ namespace Framewrok.Hid
 
                 else
                 {
-                    aKeyRData[0] = 0x88;
+                    aKeyRData[0] = (byte)Struct_T99U.FWDefine_T99U.FunctionKey.DefaultKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = 0;
                     aKeyRData[3] = 0;
@@ -2473,7 +2473,7 @@ namespace Framewrok.Hid
                             fw_code = vkToFw[vk_code];
                     }
 
-                    aKeyRData[0] = 0;
+                    aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.KeyboardKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = fw_code;
                     aKeyRData[3] = 0;
@@ -2486,51 +2486,51 @@ namespace Framewrok.Hid
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeUp):
                             // On the keyboards, multimedia keys are type 3 with the code in byte 2
                             // and byte 1 left 0, unlike the mice.
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 233;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.VolumeUP;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 234;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.VolumeDown;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 226;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.MuteVolume;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 205;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.PlayPause;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 182;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.PreviousTrack;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 181;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.NextTrack;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_T95U.StructDefine_T95U.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = 3;
+                            aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MediaKey;
                             aKeyRData[1] = 0;
-                            aKeyRData[2] = 183;
+                            aKeyRData[2] = (byte)Struct_T95U.FWDefine_T95U.BtnKey.Stop;
                             aKeyRData[3] = 0;
 
                             break;
@@ -2554,14 +2554,14 @@ namespace Framewrok.Hid
                     //get the index of macroName
                     int macroIndex = macroNamelist.IndexOf(p.macroName);
 
-                    aKeyRData[0] = 9;
+                    aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.MacroKey;
                     aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
                     aKeyRData[3] = 0;
                 }
                 else
                 {
-                    aKeyRData[0] = 0x88;
+                    aKeyRData[0] = (byte)Struct_T95U.FWDefine_T95U.FunctionKey.DefaultKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = 0;
                     aKeyRData[3] = 0;
