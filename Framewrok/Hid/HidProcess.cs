@@ -124,8 +124,8 @@ namespace Framewrok.Hid
             // Builds the 105-key lookup from the keyboard XML. BtnFWCode keeps the button order,
             // while VKtoFWCode maps VK to firmware code. A VK code listed twice keeps the last
             // button's code.
-            BtnFWCode = new Byte[105];
-            for (int i = 0; i < 105; i++)
+            BtnFWCode = new Byte[Struct_T95U.StructDefine_T95U.KEY_NUM];
+            for (int i = 0; i < Struct_T95U.StructDefine_T95U.KEY_NUM; i++)
             {
                 string xbtn = string.Format("root/KEYBOARD/BUTTON_{0}/VK_CODE", i.ToString());
                 int keyVal = PublicObj.GetXmlValueInt(xbtn, doc);
@@ -140,8 +140,8 @@ namespace Framewrok.Hid
             // The US table has 104 buttons and fills separate maps, used only when the T95U
             // reports the US version.
             doc = FormFrame.ca_Setting.xmlKb_us;
-            BtnFWCode_us = new Byte[104];
-            for (int i = 0; i < 104; i++)
+            BtnFWCode_us = new Byte[Struct_T95U.StructDefine_T95U.KEY_NUM_US];
+            for (int i = 0; i < Struct_T95U.StructDefine_T95U.KEY_NUM_US; i++)
             {
                 string xbtn = string.Format("root/KEYBOARD/BUTTON_{0}/VK_CODE", i.ToString());
                 int keyVal = PublicObj.GetXmlValueInt(xbtn, doc);
@@ -991,7 +991,7 @@ namespace Framewrok.Hid
 
             // 8 firmware slots of 4 bytes each. The 7 UI buttons land in slots 0 and 2 to 7
             // through UItoFWkey_MQ0G3, and slot 1 is filled after the loop.
-            byte[] allKeys = new byte[32];
+            byte[] allKeys = new byte[Struct_MQ0G3.FWProfileInfo_MQ0G3.SIZE];
 
             Struct_MQ0G3.StructDefine_MQ0G3.BtnKey key = null;            
             int totalMacro = 0;
@@ -1001,7 +1001,7 @@ namespace Framewrok.Hid
             macroNamelist_MQ0G3 = new List<string>();
 
             // Reads btnKeys[0] to btnKeys[6], so the array must hold at least 7 entries.
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Struct_MQ0G3.StructDefine_MQ0G3.KEY_NUM; i++)
             {
                 byte[] aKeyRData = new byte[4];
                 key = btnKeys[i];
@@ -1270,7 +1270,7 @@ namespace Framewrok.Hid
             // already be loaded, which LoadProfile does before every key-assign message.
             doc.FullFilePathName = Struct_MQ0G3.StructDefine_MQ0G3.MacroPath + useData_MQ0G3.CurProfileName + "\\" + macroName + ".xml";
 
-            byte[] allMacro = new byte[256];
+            byte[] allMacro = new byte[Struct_MQ0G3.FWDefine_MQ0G3.MACRO_MAX_CONTENT];
             ArrayList list = doc.OutputToArrayList();
 
             byte count = (byte)list.Count;
@@ -1354,10 +1354,10 @@ namespace Framewrok.Hid
             // The current stage and stage count are cast straight to bytes, so values above 255
             // keep only their low byte.
             byte dpiIndex = (byte)(settingData.iCurDPI), dpiMaxStage = (byte)(settingData.iMaxStage);
-            byte[] dpiStage = new byte[7];
+            byte[] dpiStage = new byte[Struct_MQ0G3.StructDefine_MQ0G3.DPI_NUM];
             // Each DPI stage is sent as an index into the firmware DPI table: 1600 / 100 - 1 = 15.
             // Stages must be non-zero multiples of 100 within the table, or the lookup throws.
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Struct_MQ0G3.StructDefine_MQ0G3.DPI_NUM; i++)
                 dpiStage[i] = Struct_MQ0G3.FWDefine_MQ0G3.DPIValue[settingData.iDPIStage[i] / 100 - 1];
 
             if(FormFrame.bConnectDevice[4])
@@ -1498,13 +1498,13 @@ namespace Framewrok.Hid
         {
             bool ret = false;
 
-            byte[] allKeys = new byte[32];
+            byte[] allKeys = new byte[Struct_MQ0U5.FWProfileInfo_MQ0U5.SIZE];
 
             Struct_MQ0U5.StructDefine_MQ0U5.BtnKey key = null;            
             int totalMacro = 0;
 
             macroNamelist_MQ0U5 = new List<string>();
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Struct_MQ0U5.StructDefine_MQ0U5.KEY_NUM; i++)
             {
                 byte[] aKeyRData = new byte[4];
                 key = btnKeys[i];
@@ -1749,7 +1749,7 @@ namespace Framewrok.Hid
             Struct_MQ0U5.MacroDocument_MQ0U5 doc = new Struct_MQ0U5.MacroDocument_MQ0U5();
             doc.FullFilePathName = Struct_MQ0U5.StructDefine_MQ0U5.MacroPath + useData_MQ0U5.CurProfileName + "\\" + macroName + ".xml";
 
-            byte[] allMacro = new byte[256];
+            byte[] allMacro = new byte[Struct_MQ0U5.FWDefine_MQ0U5.MACRO_MAX_CONTENT];
             ArrayList list = doc.OutputToArrayList();
 
             byte count = (byte)list.Count;
@@ -1806,10 +1806,10 @@ namespace Framewrok.Hid
             // 28 bytes: seven X values in bytes 0 to 13, then seven Y values in bytes 14 to 27.
             // Each value takes 2 bytes, low byte first, so X = 800 in stage 0 gives 0x20, 0x03 at
             // bytes 0 and 1.
-            byte[] dpiStage = new byte[4 * 7];
+            byte[] dpiStage = new byte[Struct_MQ0U5.FWDefine_MQ0U5.DPI_MAX_CONTENT];
 
             int idx = 0;
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Struct_MQ0U5.StructDefine_MQ0U5.DPI_NUM; i++)
             {
                 //x-axis
                 dpiStage[idx + 0] = LOWBYTE((ushort)(settingData.iDPIStage_X[i]));                
@@ -2026,10 +2026,10 @@ namespace Framewrok.Hid
 
             // 126 slots of 4 bytes: a zero byte, then R, G and B. A slot no key maps to stays all
             // zero.
-            byte[] allLEDColors = new byte[504];
+            byte[] allLEDColors = new byte[Struct_T99U.FWPerKeyInfo_T99U.SIZE];
 
             // T99U always uses the 105-key table and never the US one.
-            for (int i = 0; i < 105; i++)
+            for (int i = 0; i < Struct_T99U.StructDefine_T99U.KEY_NUM; i++)
             {                
                 Color colorButton = lightData.btnKeyColor[i];
 
@@ -2076,14 +2076,14 @@ namespace Framewrok.Hid
         {
             bool ret = false;
 
-            byte[] allKeys = new byte[504];
+            byte[] allKeys = new byte[Struct_T99U.FWProfileInfo_T99U.SIZE];
 
             Struct_T99U.StructDefine_T99U.BtnKey key = null;
             int totalMacro = 0;
 
             macroNamelist_T99U = new List<string>();
 
-            for (int i = 0; i < 105; i++)
+            for (int i = 0; i < Struct_T99U.StructDefine_T99U.KEY_NUM; i++)
             {
                 byte[] aKeyRData = new byte[4];
                 key = btnKeys[i];
@@ -2220,7 +2220,7 @@ namespace Framewrok.Hid
             Struct_T99U.MacroDocument_T99U doc = new Struct_T99U.MacroDocument_T99U();
             doc.FullFilePathName = Struct_T99U.StructDefine_T99U.MacroPath + useData_T99U.CurProfileName + "\\" + macroName + ".xml";
 
-            byte[] allMacro = new byte[256];
+            byte[] allMacro = new byte[Struct_T99U.FWDefine_T99U.MACRO_MAX_CONTENT];
             ArrayList list = doc.OutputToArrayList();
 
             byte count = (byte)list.Count;
@@ -2357,7 +2357,7 @@ namespace Framewrok.Hid
         {
             bool ret = false;
 
-            byte[] allLEDColors = new byte[504];
+            byte[] allLEDColors = new byte[Struct_T95U.FWPerKeyInfo_T95U.SIZE];
             int version = 0;
             bool isUsLayout = false;
 
@@ -2374,12 +2374,12 @@ namespace Framewrok.Hid
             byte[] fwCodes;
             if (isUsLayout)
             {
-                numOfKeys = 104;
+                numOfKeys = Struct_T95U.StructDefine_T95U.KEY_NUM_US;
                 fwCodes = BtnFWCode_us;
             }
             else
             {
-                numOfKeys = 105;
+                numOfKeys = Struct_T95U.StructDefine_T95U.KEY_NUM;
                 fwCodes = BtnFWCode;
             }
 
@@ -2433,7 +2433,7 @@ namespace Framewrok.Hid
             int numOfKeys;
             // 126 slots of 4 bytes. Each button's slot is the position of its firmware code in
             // FwKeyAssignKey, not the button's UI index.
-            byte[] allKeys = new byte[504];
+            byte[] allKeys = new byte[Struct_T95U.FWProfileInfo_T95U.SIZE];
             byte[] aKeyRData = new byte[4];
 
             macroNamelist = new List<string>();
@@ -2446,13 +2446,13 @@ namespace Framewrok.Hid
             Dictionary<Int32, Byte> vkToFw;
             if (version >> 8 == 0x33)
             {
-                numOfKeys = 104;
+                numOfKeys = Struct_T95U.StructDefine_T95U.KEY_NUM_US;
                 vkToFw = VKtoFWCode_us;
                 fwCodes = BtnFWCode_us;
             }
             else
             {
-                numOfKeys = 105;
+                numOfKeys = Struct_T95U.StructDefine_T95U.KEY_NUM;
                 vkToFw = VKtoFWCode;
                 fwCodes = BtnFWCode;
             }
@@ -2598,7 +2598,7 @@ namespace Framewrok.Hid
             Struct_T95U.MacroDocument_T95U doc = new Struct_T95U.MacroDocument_T95U();
             doc.FullFilePathName = Struct_T95U.StructDefine_T95U.MacroPath + useData_T95U.CurProfileName + "\\" + macroName + ".xml";
 
-            byte[] allMacro = new byte[256];
+            byte[] allMacro = new byte[Struct_T95U.FWDefine_T95U.MACRO_MAX_CONTENT];
             ArrayList list = doc.OutputToArrayList();
 
             int seq = 0;
