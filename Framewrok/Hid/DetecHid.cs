@@ -6,7 +6,7 @@ namespace Framewrok.Hid
         /// Indexed by (int)DeviceID, so the size 7 must match the number of models; a DeviceID
         /// value of 7 or more throws IndexOutOfRangeException here.
         /// </summary>
-        public HidInfo[] m_hidInfo = new HidInfo[7];
+        public HidInfo[] m_hidInfo = new HidInfo[Commdefines.DEVICE_NUM];
 
         HidDeviceInfo g_deviceInfo = new HidDeviceInfo();
 
@@ -175,7 +175,7 @@ namespace Framewrok.Hid
         /// Same size and indexing rule as m_hidInfo in DetecHid; both arrays must grow together
         /// when a model is added.
         /// </summary>
-        DeviceContent[] m_device = new DeviceContent[7];
+        DeviceContent[] m_device = new DeviceContent[Commdefines.DEVICE_NUM];
 
         public DeviceContent GetDeviceContent(DeviceID deviceID)
         {

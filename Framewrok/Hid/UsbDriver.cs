@@ -20,7 +20,7 @@ namespace Framewrok.Hid
 
         /* Drive */
 
-        private UsbDriver[] g_pUSBDriver = new UsbDriver[7];
+        private UsbDriver[] g_pUSBDriver = new UsbDriver[Commdefines.DEVICE_NUM];
         /// <summary>
         /// Delegate handed to native code. gch keeps it from being collected while the native side
         /// may still call it.
