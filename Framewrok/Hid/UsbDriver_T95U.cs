@@ -789,7 +789,7 @@ namespace Framewrok.Hid
                 // The field is public, so it may have been set to null elsewhere.
                 if (m_fwProfileInfo_T95U == null) m_fwProfileInfo_T95U = new FWProfileInfo_T95U();
 
-                byte[] tmpData = new byte[504];
+                byte[] tmpData = new byte[FWProfileInfo_T95U.SIZE];
                 // Skips the first 8 bytes; the copy reaches index 511, so hData must hold at least
                 // 512 bytes.
                 Array.Copy(hData, 8, tmpData, 0, tmpData.Length);

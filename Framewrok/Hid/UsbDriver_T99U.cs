@@ -796,7 +796,7 @@ namespace Framewrok.Hid
                 // The field is public, so it may have been set to null elsewhere.
                 if (m_fwProfileInfo_T99U == null) m_fwProfileInfo_T99U = new FWProfileInfo_T99U();
 
-                byte[] tmpData = new byte[504];
+                byte[] tmpData = new byte[FWProfileInfo_T99U.SIZE];
                 // Skips the first 8 bytes of the buffer. The copy reads up to index 511, so hData
                 // must hold at least 512 bytes.
                 Array.Copy(hData, 8, tmpData, 0, tmpData.Length);
