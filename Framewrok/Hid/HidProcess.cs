@@ -1020,7 +1020,7 @@ namespace Framewrok.Hid
 
                     // On this device a remapped keyboard key is type 2 with the firmware code in
                     // byte 2. The other devices use type 0.
-                    aKeyRData[0] = 2;
+                    aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.KeyboardKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = fw_code;
                     aKeyRData[3] = 0;
@@ -1033,50 +1033,50 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeUp):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 233;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.VolumeUP;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeDown):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 234;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.VolumeDown;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.VolumeMute):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 226;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.MuteVolume;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.PlayPause):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 205;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.PlayPause;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.PreviosTrack):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 182;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.PreviousTrack;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.NextTrack):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 181;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.NextTrack;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MultimediaKey.FuncTypes.Stop):
-                            aKeyRData[0] = 4;
-                            aKeyRData[1] = 183;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MediaKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.BtnKey.Stop;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
@@ -1086,7 +1086,7 @@ namespace Framewrok.Hid
                 else if (key is Struct_MQ0G3.StructDefine_MQ0G3.SniperKey)
                 {                    
                     Struct_MQ0G3.StructDefine_MQ0G3.SniperKey p = key as Struct_MQ0G3.StructDefine_MQ0G3.SniperKey;
-                    aKeyRData[0] = 5;
+                    aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.DPIChange;
                     aKeyRData[1] = 5;
                     // The sniper DPI is sent as an index into the firmware DPI table: isniper /
                     // 100 - 1, so 800 → entry 7. isniper must be at least 100 and within the
@@ -1101,43 +1101,43 @@ namespace Framewrok.Hid
                     switch (p.func)
                     {
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.LeftClick):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 1;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.Left;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.RightClick):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 2;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.Right;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.ScrollClick):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 0;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.Middle;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.DPIKey):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 5;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.DPIKey;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.Foward):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 4;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.Forward;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
                             break;
                         case ((int)Struct_MQ0G3.StructDefine_MQ0G3.MouseKey.FuncTypes.Backward):
-                            aKeyRData[0] = 1;
-                            aKeyRData[1] = 3;
+                            aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MouseKey;
+                            aKeyRData[1] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.MouseKeyCode.Back;
                             aKeyRData[2] = 0;
                             aKeyRData[3] = 0;
 
@@ -1170,14 +1170,14 @@ namespace Framewrok.Hid
                     int macroIndex = macroNamelist_MQ0G3.IndexOf(p.macroName);
 
 
-                    aKeyRData[0] = 8;
+                    aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.MacroKey;
                     aKeyRData[1] = 1;
                     aKeyRData[2] = (byte)macroIndex;
                     aKeyRData[3] = 0;
                 }
                 else if (key is Struct_MQ0G3.StructDefine_MQ0G3.DisableKey)
                 {
-                    aKeyRData[0] = 176;
+                    aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.DisableKey;
                     aKeyRData[1] = (0);
                     aKeyRData[2] = 0;
                     aKeyRData[3] = 0;
@@ -1186,7 +1186,7 @@ namespace Framewrok.Hid
                 {
                     // Any other key kind is written as 0x88, the same marker used for the unused
                     // slot.
-                    aKeyRData[0] = 0x88;
+                    aKeyRData[0] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.DefaultKey;
                     aKeyRData[1] = 0;
                     aKeyRData[2] = 0;
                     aKeyRData[3] = 0;
@@ -1204,7 +1204,7 @@ namespace Framewrok.Hid
             }
 
             //Unused slot 1 = 0x88000000
-            allKeys[1 * 4] = 136;
+            allKeys[1 * 4] = (byte)Struct_MQ0G3.FWDefine_MQ0G3.FunctionKey.DefaultKey;
             allKeys[1 * 4 + 1] = 0;
             allKeys[1 * 4 + 2] = 0;
             allKeys[1 * 4 + 3] = 0;
