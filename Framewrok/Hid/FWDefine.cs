@@ -1,8 +1,8 @@
 namespace Framewrok.Hid
 {
     /// <summary>
-    /// The protocol numbering every model's FWDefine_* shares, and the device stand-in too: each
-    /// command byte is distinct and none is 0xFF, which marks a report the device sends by itself.
+    /// The protocol numbering every model's FWDefine_* shares: each command byte is distinct and
+    /// none is 0xFF, which marks a report the device sends by itself.
     /// </summary>
     public class FWDefine
     {
