@@ -28,10 +28,10 @@ namespace Framewrok.Hid
         /// </summary>
         HidInfo CreateDeviceHid(DeviceID deviceID)
         {
-            var adDeviceContent = g_deviceInfo.GetDeviceContent(deviceID);
+            var deviceContent = g_deviceInfo.GetDeviceContent(deviceID);
             // Stores the entry itself as well as returning it, so the constructor's own assignment
             // writes the same object a second time.
-            m_hidInfo[(int)deviceID] = new HidInfo(adDeviceContent);
+            m_hidInfo[(int)deviceID] = new HidInfo(deviceContent);
             return m_hidInfo[(int)deviceID];
         }
     }
