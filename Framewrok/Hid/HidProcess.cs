@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using Framewrok.Tools;
-using Framewrok.Hid;
 
 
 namespace Framewrok.Hid
