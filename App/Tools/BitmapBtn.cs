@@ -456,7 +456,6 @@ namespace App.Tools
             // offsetPicPos, a button at (10,120) is cut from (10,7).
             XmlNode xmlnode = btnInfo.xmlNode.SelectSingleNode(btnInfo.btnStr);
             Rectangle rect = StringToPos(xmlnode.InnerText);
-            XmlElement xmlelement = (XmlElement)xmlnode;
             return new Point(-rect.Left, -rect.Top);
         }
 

@@ -189,8 +189,6 @@ namespace App.Tools
 
             Rectangle rect = StringToPos(xn.InnerText);
 
-            XmlElement xe = (XmlElement)xn;
-
             return new Point(rect.Left * -1, rect.Top * -1);
         }
 
