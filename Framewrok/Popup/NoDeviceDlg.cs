@@ -41,7 +41,7 @@ namespace Framewrok.Popup
             // missing.
             this.Icon = new Icon(Framewrok.Commdefines.CurrentFolder + "QPad.ico");
             LoadSkin();
-            this.MouseMove += new MouseEventHandler(NoDeviceDlg_MouseMove);
+            this.MouseMove += new MouseEventHandler(Control_MouseMove);
         }
 
         private void LoadSkin()
@@ -80,7 +80,7 @@ namespace Framewrok.Popup
             }
         }
 
-        private void NoDeviceDlg_MouseMove( object sender, MouseEventArgs e )
+        private void Control_MouseMove( object sender, MouseEventArgs e )
         {
             // Drags only with the left button inside the top 60 pixels. Anything else resets
             // isFirst, so the next drag re-anchors.
