@@ -2100,7 +2100,7 @@ namespace App
             {
                 // Only this message is handled here, and only while IsRecordKeys is set.
                 // Everything else goes to the base ListBox handling.
-                if (m.Msg == 0x040A && IsRecordKeys) //WM_USER_KBREC
+                if (m.Msg == KBHook.WM_USER_KBREC && IsRecordKeys)
                 {
                     ProcessKBHookKey(m.WParam, m.LParam);
                 }

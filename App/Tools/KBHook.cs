@@ -51,7 +51,7 @@ namespace App.Tools
         private const int WM_KEYUP = 0x0101;
         private const int WM_SYSKEYDOWN = 0x0104;
         private const int WM_SYSKEYUP = 0x0105;
-        private const uint WM_USER_KBREC = 0x040A;
+        public const uint WM_USER_KBREC = 0x040A;
         private const int LLKHF_EXTENDED = 0x01;
         private const int LLKHF_UP = 0x80;
 
