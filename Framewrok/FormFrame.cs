@@ -1742,11 +1742,9 @@ namespace Framewrok
 
         protected override void WndProc(ref Message m)
         {
-            const int WM_OPEN_UI = 0x1400;
-
             // This message reopens the UI the way startup does, then still falls through to the
             // handling below.
-            if (m.Msg == WM_OPEN_UI)
+            if (m.Msg == Commdefines.WM_OPEN_UI)
             {
                 m_MainHID.bCheckupdate = true;//啟動檢查剩餘更新時間倒數
                 m_MainHID.bShowUI = true;
