@@ -41,8 +41,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         /// </summary>
         public MacroStep Clone()
         {
-            MacroStep obj = (MacroStep)this.MemberwiseClone();
-            return obj;
+            return (MacroStep)this.MemberwiseClone();
         }
 
         /// <summary>

@@ -40,8 +40,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
         public MacroStep Clone()
         {
-            MacroStep step = (MacroStep)this.MemberwiseClone();
-            return step;
+            return (MacroStep)this.MemberwiseClone();
         }
         // return true -  if input struct is same
 

@@ -35,8 +35,7 @@ namespace Framewrok.Hid.Struct_T95U
 
         public MacroStep Clone()
         {
-            MacroStep Copy = (MacroStep)MemberwiseClone();
-            return Copy;
+            return (MacroStep)MemberwiseClone();
         }
 
         //比較

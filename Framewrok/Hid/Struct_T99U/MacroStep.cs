@@ -40,8 +40,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// </summary>
         public MacroStep Clone()
         {
-            MacroStep copyobj = (MacroStep)this.MemberwiseClone();
-            return copyobj;
+            return (MacroStep)this.MemberwiseClone();
         }
         /// <summary>
         /// Comparing Macro Step in the variables of IsKeyUp, map, wDelay and command.
