@@ -423,7 +423,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.ScrollDown;
             }
             else
-                scrollCode = (int)KBHook.VKToFWCode(map);
+                scrollCode = KBHook.VKToFWCode(map);
             return scrollCode;
         }
         #endregion

@@ -61,7 +61,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             if (rootMacro != null)
             {
                 XmlNode rootNode = GetRoot();
-                rootNode.RemoveChild((XmlNode)rootMacro);
+                rootNode.RemoveChild(rootMacro);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 XmlElement rootMacro = GetMacroRoot();
                 if (rootMacro != null)
                 {
-                    GetRoot().RemoveChild((XmlNode)rootMacro);
+                    GetRoot().RemoveChild(rootMacro);
                 }
             }
             //Get root node
@@ -85,7 +85,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             {
                 XmlNode macrosParentNode = GetRoot();
                 subNode = this.CreateElement(DocTab);
-                macrosParentNode.AppendChild((XmlNode)subNode);
+                macrosParentNode.AppendChild(subNode);
                 // The XML declaration belongs only at document level, ahead of the new document
                 // element.
                 if (macrosParentNode is XmlDocument)
@@ -106,7 +106,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
         {
             XmlNode ret;
             if (string.IsNullOrEmpty(SubNameInMode))
-                ret = (XmlNode)this;
+                ret = this;
             else
             {
                 // A Mode element must already be the document element. Macros below it is created
@@ -116,8 +116,8 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 if (ret == null)
                 {
                     XmlElement element = this.CreateElement("Macros");
-                    modesNode.AppendChild((XmlNode)element);
-                    ret = (XmlNode)element;
+                    modesNode.AppendChild(element);
+                    ret = element;
                 }
             }
             return ret;
@@ -141,7 +141,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 {
                     if (ele.GetAttribute("NAME") == this.SubNameInMode)
                     {
-                        ret = (XmlElement)ele;
+                        ret = ele;
                         break;
                     }
                 }

@@ -513,7 +513,7 @@ namespace Framewrok.Hid.Struct_T95U
         public int KBHookTurnFwkey(byte map, bool IsKeyup)
         {
             int vkmap = 0;
-            vkmap = Framewrok.Tools.KBHook.VKToFWCode((int)map);
+            vkmap = Framewrok.Tools.KBHook.VKToFWCode(map);
             return vkmap;
         }
     }

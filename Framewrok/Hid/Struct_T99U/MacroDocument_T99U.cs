@@ -364,7 +364,7 @@ namespace Framewrok.Hid.Struct_T99U
                     li.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(ActionEm, "IsKeyUp");
                     if (li.map != 0)
                     {
-                        check = (Int32)li.map;
+                        check = li.map;
                         // The key-up flag does not reach the conversion, so the press and the
                         // release of one key give the same byte.
                         check = KBHookTurnFwkey(li.map, li.IsKeyUp);
