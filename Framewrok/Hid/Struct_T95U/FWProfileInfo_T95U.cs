@@ -496,8 +496,7 @@ namespace Framewrok.Hid.Struct_T95U
         public byte FwkeyTurnKBHook(int fwmap)
         {
             fwmap = Framewrok.Tools.KBHook.FWCodeToVK(fwmap);
-            byte mapj = (byte)(fwmap);
-            return mapj;
+            return (byte)fwmap;
         }
         public bool FwkeyTurnKBHook_IsKeyup(byte fwmap, byte mapj)
         {
@@ -512,9 +511,7 @@ namespace Framewrok.Hid.Struct_T95U
         }
         public int KBHookTurnFwkey(byte map, bool IsKeyup)
         {
-            int vkmap = 0;
-            vkmap = Framewrok.Tools.KBHook.VKToFWCode(map);
-            return vkmap;
+            return Framewrok.Tools.KBHook.VKToFWCode(map);
         }
     }
 }

@@ -383,8 +383,7 @@ namespace Framewrok.Hid.Struct_T99U
         public byte FwkeyTurnKBHook(int fwmap)
         {
             fwmap = Framewrok.Tools.KBHook.FWCodeToVK(fwmap);
-            Byte fwMap = (Byte)fwmap;
-            return fwMap;
+            return (Byte)fwmap;
         }
         /// <summary>
         /// True when fwmap is mapj plus 0x80 or 0x81. For example, fwmap 0x85 matches mapj 0x05 and
@@ -401,9 +400,7 @@ namespace Framewrok.Hid.Struct_T99U
         }
         public int KBHookTurnFwkey(byte map, Boolean IsKeyup)
         {
-            int fwmap = 0;
-            fwmap = Framewrok.Tools.KBHook.VKToFWCode(map);
-            return fwmap;
+            return Framewrok.Tools.KBHook.VKToFWCode(map);
         }
         #endregion
 
