@@ -376,7 +376,6 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 step.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(node, "IsKeyUp");
                 if (step.map != 0)
                 {
-                    fwKeyMap = step.map;
                     fwKeyMap = KBHookTurnFwkey(step.map, step.IsKeyUp);
                     content[idx] = (byte)fwKeyMap;
                     if (step.IsKeyUp && fwKeyMap != (int)FWMacroKeyCode.ScrollDown)
@@ -397,34 +396,34 @@ namespace Framewrok.Hid.Struct_MQ0G3
         /// </summary>
         public int KBHookTurnFwkey(byte map, bool IsKeyup)
         {
-            int scrollCode = 0;
+            int fwKey = 0;
             if (map == 0xF0)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.LeftClick_Down;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.LeftClick_Down;
             }
             else if (map == 0xF1)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.RightClick_Down;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.RightClick_Down;
             }
             else if (map == 0xF2)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.ScrollClick_Down;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.ScrollClick_Down;
             }
             else if (map == 0xF4)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.Back_Down;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.Back_Down;
             }
             else if (map == 0xF5)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.Foward_Down;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.Foward_Down;
             }
             else if (map == 0xF3)
             {
-                if (!IsKeyup) scrollCode = (int)FWMacroKeyCode.ScrollDown;
+                if (!IsKeyup) fwKey = (int)FWMacroKeyCode.ScrollDown;
             }
             else
-                scrollCode = KBHook.VKToFWCode(map);
-            return scrollCode;
+                fwKey = KBHook.VKToFWCode(map);
+            return fwKey;
         }
         #endregion
 

@@ -465,7 +465,7 @@ namespace Framewrok.Hid.Struct_T95U
             if (MacroRootNode == null)
                 return macrolength = 0;
             MacroStep step;
-            int macrokeyup=0;
+            int fwKey=0;
             int j=0;
             foreach (System.Xml.XmlElement element in MacroRootNode.ChildNodes)
             {
@@ -474,11 +474,10 @@ namespace Framewrok.Hid.Struct_T95U
                 step.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(element, "IsKeyUp");
                 if (step.map != 0 )//過濾 ,bit text mode ,mouse
                 {
-                    macrokeyup = step.map;
                     // The byte depends only on the key code, so press and release of a key give
                     // the same value.
-                    macrokeyup = KBHookTurnFwkey(step.map, step.IsKeyUp);
-                    content[j] = (byte)macrokeyup;
+                    fwKey = KBHookTurnFwkey(step.map, step.IsKeyUp);
+                    content[j] = (byte)fwKey;
                     j = j + 1;
                 }
                 if (step.map == 0)//delay time 是 0

@@ -352,7 +352,7 @@ namespace Framewrok.Hid.Struct_T99U
             XmlElement root = this.GetMacroRoot();
 
             MacroStep li;
-            Int32 check = 0;
+            Int32 fwKey = 0;
             int j = 0;
             if (root != null)
             {
@@ -364,11 +364,10 @@ namespace Framewrok.Hid.Struct_T99U
                     li.IsKeyUp = PublicObj.GetXmlChildNodeValueBool(ActionEm, "IsKeyUp");
                     if (li.map != 0)
                     {
-                        check = li.map;
                         // The key-up flag does not reach the conversion, so the press and the
                         // release of one key give the same byte.
-                        check = KBHookTurnFwkey(li.map, li.IsKeyUp);
-                        content[j] = (Byte)check;
+                        fwKey = KBHookTurnFwkey(li.map, li.IsKeyUp);
+                        content[j] = (Byte)fwKey;
                         j++;
                     }
                     if (li.map == 0)
