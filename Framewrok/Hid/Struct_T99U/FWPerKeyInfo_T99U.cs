@@ -11,7 +11,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// <summary>
         /// Member Variable
         /// </summary>
-        public readonly byte[] FWData = new byte[504];
+        public readonly byte[] FWData = new byte[SIZE];
 
         /// <summary>
         /// SIZE is KEY_MATRIX_NUM times 4 (126 × 4 = 504), the length of FWData.

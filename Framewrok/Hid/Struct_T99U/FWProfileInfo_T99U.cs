@@ -11,7 +11,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// <summary>
         /// Member Variable
         /// </summary>
-        public readonly byte[] FWData = new byte[504];
+        public readonly byte[] FWData = new byte[SIZE];
 
         public const int SIZE = 504;
         private const int KEY_MATRIX_NUM = 126;
