@@ -118,10 +118,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
             public BtnKey Clone()
             {
                 // Shallow copy: reference fields such as strings are shared with the original.
-                object obj = this.MemberwiseClone();
-                BtnKey key = (BtnKey)obj;
-
-                return key;
+                return (BtnKey)this.MemberwiseClone();
             }
 
             /// <summary>

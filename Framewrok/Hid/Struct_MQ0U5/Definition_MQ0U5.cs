@@ -122,8 +122,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             /// </summary>
             public BtnKey Clone()
             {
-                BtnKey obj = (BtnKey)this.MemberwiseClone();
-                return obj;
+                return (BtnKey)this.MemberwiseClone();
             }
 
             /// <summary>

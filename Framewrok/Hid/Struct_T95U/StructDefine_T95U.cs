@@ -123,8 +123,7 @@ namespace Framewrok.Hid.Struct_T95U
             /// </summary>
             public BtnKey Clone()
             {
-                BtnKey ckone = (BtnKey)this.MemberwiseClone();
-                return ckone;
+                return (BtnKey)this.MemberwiseClone();
             }
 
             /// <summary>

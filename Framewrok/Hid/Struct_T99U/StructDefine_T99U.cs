@@ -641,8 +641,7 @@ namespace Framewrok.Hid.Struct_T99U
             {
                 // Copies fields one by one without running a constructor. Reference fields are
                 // shared with the source, not duplicated.
-                BtnKey b = (BtnKey)this.MemberwiseClone();
-                return b;
+                return (BtnKey)this.MemberwiseClone();
             }
 
 
