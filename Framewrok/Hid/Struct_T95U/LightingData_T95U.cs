@@ -22,7 +22,7 @@ namespace Framewrok.Hid.Struct_T95U
         public Color[] CircleColor = new Color[10];
         public bool[] ShowCircleColor = new bool[10];
         public bool bDisableLed = false;
-        public Color[] btnKeyColor = new Color[105];
+        public Color[] btnKeyColor = new Color[StructDefine_T95U.KEY_NUM];
 
         public LightingData_T95U()
         {

@@ -80,7 +80,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// <summary>
         /// Button Keys
         /// </summary>
-        public StructDefine_T99U.BtnKey[] btnKeys = new StructDefine_T99U.BtnKey[105];
+        public StructDefine_T99U.BtnKey[] btnKeys = new StructDefine_T99U.BtnKey[StructDefine_T99U.KEY_NUM];
 
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Framewrok.Hid.Struct_T99U
                         PublicObj.SetDataNode(lightingRoot, "CircleColor_" + i, ColorTranslator.ToWin32(lightData.CircleColor[i]).ToString(), rootXml);             // 声音灯效的颜色
                         PublicObj.SetDataNode(lightingRoot, "ShowCircleColor_" + i, lightData.ShowCircleColor[i].ToString(), rootXml);                 //灯光是否跟随声音变化
                     }
-                    for (int i = 0; i < 105; i++)                                //按键灯光颜色
+                    for (int i = 0; i < StructDefine_T99U.KEY_NUM; i++)                                //按键灯光颜色
                     {
                         PublicObj.SetDataNode(lightingRoot, "BtnKeyColor_" + i, ColorTranslator.ToWin32(lightData.btnKeyColor[i]).ToString(), rootXml);
                     }
@@ -319,7 +319,7 @@ namespace Framewrok.Hid.Struct_T99U
                         lightData.CircleColor[i] = ColorTranslator.FromWin32(PublicObj.GetXmlChildNodeValueInt(lightingRoot, "CircleColor_" + i));    //声音灯效的颜色
                         lightData.ShowCircleColor[i] = PublicObj.GetXmlChildNodeValueBool(lightingRoot, "ShowCircleColor_" + i);           //灯光是否跟随声音变化
                     }
-                    for (int i = 0; i < 105; i++)                                                            //按键灯光颜色
+                    for (int i = 0; i < StructDefine_T99U.KEY_NUM; i++)                                                            //按键灯光颜色
                     {
                         lightData.btnKeyColor[i] = ColorTranslator.FromWin32(PublicObj.GetXmlChildNodeValueInt(lightingRoot, "BtnKeyColor_" + i));
                     }
@@ -440,7 +440,7 @@ namespace Framewrok.Hid.Struct_T99U
                 // Default key colours by index: 1 to 4 green, 5 to 8 purple, 9 to 12 orange, and
                 // some fixed indices white, cyan, yellow or red. Every other index, including 0,
                 // is black.
-                for (int i = 0; i < 105; i++)
+                for (int i = 0; i < StructDefine_T99U.KEY_NUM; i++)
                 {
                     if (i > 0 && i < 5)                                         //第一行1-4
                     {
@@ -490,7 +490,7 @@ namespace Framewrok.Hid.Struct_T99U
                 #region 按键设置
                 // Every key starts unassigned. LoadBtnInfo replaces only the slots whose saved
                 // code is recognised.
-                for (int i = 0; i < 105; i++)
+                for (int i = 0; i < StructDefine_T99U.KEY_NUM; i++)
                 {
                     btnKeys[i] = new StructDefine_T99U.DefaultKey();
                 }

@@ -43,7 +43,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// Holds 105 entries, fewer than the 126 positions in the key tables, so a table index is
         /// not a direct index here.
         /// </summary>
-        public Color[] btnKeyColor = new Color[105];
+        public Color[] btnKeyColor = new Color[StructDefine_T99U.KEY_NUM];
     }
     public class SettingData_T99U
     {
