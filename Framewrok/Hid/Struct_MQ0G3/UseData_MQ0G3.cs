@@ -45,7 +45,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         /// </summary>
         public void SetTotalProfileName(string[] newName)
         {
-            for (int i = 0; i < 10; ++i)
+            for (int i = 0; i < StructDefine_MQ0G3.PROFILE_NUM; ++i)
             {
                 totalProfileName[i] = newName[i];
             }
@@ -73,7 +73,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         }
 
 
-        private string[] totalProfileName = new string[10];
+        private string[] totalProfileName = new string[StructDefine_MQ0G3.PROFILE_NUM];
 
         private System.Xml.XmlDocument rootXml = new XmlDocument();
 

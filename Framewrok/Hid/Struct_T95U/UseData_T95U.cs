@@ -50,7 +50,7 @@ namespace Framewrok.Hid.Struct_T95U
         /// </summary>
         public void SetTotalProfileName(string[] newName)
         {
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < StructDefine_T95U.PROFILE_NUM; i++)
             {
                 totalProfileName[i] = newName[i];
             }
@@ -76,7 +76,7 @@ namespace Framewrok.Hid.Struct_T95U
             }
         }
 
-        private string[] totalProfileName = new string[10];
+        private string[] totalProfileName = new string[StructDefine_T95U.PROFILE_NUM];
         private XmlDocument rootXml = new XmlDocument();
 
         // From xml data

@@ -858,7 +858,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// </summary>
         public void SetTotalProfileName(string[] newName)
         {
-            for (int i = 0; i < 10; i++)                    //总的Profile为10个
+            for (int i = 0; i < StructDefine_T99U.PROFILE_NUM; i++)                    //总的Profile为10个
             {
                 totalProfileName[i] = newName[i];
             }
@@ -889,7 +889,7 @@ namespace Framewrok.Hid.Struct_T99U
         /// <summary>
         /// 总配置名
         /// </summary>
-        private string[] totalProfileName = new string[10];
+        private string[] totalProfileName = new string[StructDefine_T99U.PROFILE_NUM];
         /// <summary>
         /// 原始数据
         /// </summary>
