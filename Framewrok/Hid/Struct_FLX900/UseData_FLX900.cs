@@ -104,7 +104,7 @@ namespace Framewrok.Hid.Struct_FLX900
             XmlElement documentRoot = (XmlElement)rootXml.SelectSingleNode("USE");
             if (documentRoot != null)
             {
-                XmlNode node = documentRoot as XmlNode;
+                XmlNode node = documentRoot;
                 bFWUpdate = PublicObj.GetXmlChildNodeValueBool(node, "FWUpdate");
                 bSWUpdate = PublicObj.GetXmlChildNodeValueBool(node, "SWUpdate");
                 curProfileName = PublicObj.GetXmlChildNodeValueStr(node, "CurrentProfileName");
@@ -124,7 +124,7 @@ namespace Framewrok.Hid.Struct_FLX900
             XmlElement documentRoot = (XmlElement)rootXml.SelectSingleNode("USE");
             if (documentRoot != null)
             {
-                XmlNode node = documentRoot as XmlNode;
+                XmlNode node = documentRoot;
 
                 PublicObj.SetDataNode(node, "FWUpdate", bFWUpdate.ToString(), rootXml);
                 PublicObj.SetDataNode(node, "SWUpdate", bSWUpdate.ToString(), rootXml);

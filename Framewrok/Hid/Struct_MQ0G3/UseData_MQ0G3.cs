@@ -124,20 +124,20 @@ namespace Framewrok.Hid.Struct_MQ0G3
             XmlElement root = (XmlElement)rootXml.SelectSingleNode("USE");
             if (root != null)
             {
-                XmlNode login = (XmlNode)root;
+                XmlNode useNode = root;
 
-                bFWUpdate = PublicObj.GetXmlChildNodeValueBool(login, "FWUpdate");
-                bSWUpdate = PublicObj.GetXmlChildNodeValueBool(login, "SWUpdate");
+                bFWUpdate = PublicObj.GetXmlChildNodeValueBool(useNode, "FWUpdate");
+                bSWUpdate = PublicObj.GetXmlChildNodeValueBool(useNode, "SWUpdate");
 
-                curProfileName = PublicObj.GetXmlChildNodeValueStr(login, "CurrentProfileName");
-                bBootMode = PublicObj.GetXmlChildNodeValueBool(login, "BootMode");
+                curProfileName = PublicObj.GetXmlChildNodeValueStr(useNode, "CurrentProfileName");
+                bBootMode = PublicObj.GetXmlChildNodeValueBool(useNode, "BootMode");
 
                 // TotalProfileName builds a new array for every check of the loop condition; the
                 // length is always ten.
                 for (int i = 0; i < TotalProfileName.Length; i++)
                 {
                     string strName = string.Format("TotalProfileName{0}", i);
-                    totalProfileName[i] = PublicObj.GetXmlChildNodeValueStr(login, strName);
+                    totalProfileName[i] = PublicObj.GetXmlChildNodeValueStr(useNode, strName);
                 }
 
                 Commdefines.CreatePath(StructDefine_MQ0G3.ProfilePath);
@@ -151,18 +151,18 @@ namespace Framewrok.Hid.Struct_MQ0G3
             {
                 //参数1：节点名
                 //参数2：节点的值
-                XmlNode login = (XmlNode)root;
+                XmlNode useNode = root;
 
-                PublicObj.SetDataNode(login, "FWUpdate", bFWUpdate.ToString(), rootXml);
-                PublicObj.SetDataNode(login, "SWUpdate", bSWUpdate.ToString(), rootXml);
+                PublicObj.SetDataNode(useNode, "FWUpdate", bFWUpdate.ToString(), rootXml);
+                PublicObj.SetDataNode(useNode, "SWUpdate", bSWUpdate.ToString(), rootXml);
 
-                PublicObj.SetDataNode(login, "CurrentProfileName", curProfileName, rootXml);
-                PublicObj.SetDataNode(login, "BootMode", bBootMode.ToString(), rootXml);
+                PublicObj.SetDataNode(useNode, "CurrentProfileName", curProfileName, rootXml);
+                PublicObj.SetDataNode(useNode, "BootMode", bBootMode.ToString(), rootXml);
 
                 for (int i = 0; i < TotalProfileName.Length; i++)
                 {
                     string strName = string.Format("TotalProfileName{0}", i);
-                    PublicObj.SetDataNode(login, strName, TotalProfileName[i], rootXml);
+                    PublicObj.SetDataNode(useNode, strName, TotalProfileName[i], rootXml);
                 }
             }
             // Writes even when the "USE" root is missing, saving the document unchanged.

@@ -476,7 +476,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
             if (root != null)
             {
-                System.Xml.XmlNode rootNode = root as System.Xml.XmlNode;
+                System.Xml.XmlNode rootNode = root;
 
                 bFWUpdate = PublicObj.GetXmlChildNodeValueBool(rootNode, "FWUpdate");
 
@@ -506,7 +506,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
             if (root != null)
             {
-                System.Xml.XmlNode rootNode = root as System.Xml.XmlNode;
+                System.Xml.XmlNode rootNode = root;
 
                 PublicObj.SetDataNode(rootNode, "FWUpdate", bFWUpdate.ToString(), rootXml);
 
