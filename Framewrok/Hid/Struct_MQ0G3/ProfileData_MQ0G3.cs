@@ -64,7 +64,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         /// Seven slots, one per button; Save and LoadBtnInfo walk this array's length, so its size
         /// fixes the BtnKey_0..BtnKey_6 element names.
         /// </summary>
-        public StructDefine_MQ0G3.BtnKey[] btnKeys = new StructDefine_MQ0G3.BtnKey[7];
+        public StructDefine_MQ0G3.BtnKey[] btnKeys = new StructDefine_MQ0G3.BtnKey[StructDefine_MQ0G3.KEY_NUM];
 
         /// <summary>
         /// Writes the path straight to the field to skip the reload in the setter, then fills
@@ -148,7 +148,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 PublicObj.SetDataNode(xmlNode_Setting, "CurDPI", (settingData.iCurDPI).ToString(), rootXml);
                 PublicObj.SetDataNode(xmlNode_Setting, "Pair", (settingData.bPair).ToString(), rootXml);
 
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < StructDefine_MQ0G3.DPI_NUM; i++)
                 {
                     string str = string.Format("DPI_{0}", i.ToString());
                     PublicObj.SetDataNode(xmlNode_Setting, str, (settingData.iDPIStage[i]).ToString(), rootXml);
@@ -286,7 +286,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                     settingData.bPair = PublicObj.GetXmlChildNodeValueBool(xmlNode_Setting, "Pair");
                     // Alert is read here but Save never writes it.
                     settingData.iAlert = PublicObj.GetXmlChildNodeValueInt(xmlNode_Setting, "Alert");
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < StructDefine_MQ0G3.DPI_NUM; i++)
                     {
                         string str = string.Format("DPI_{0}", i.ToString());
                         settingData.iDPIStage[i] = PublicObj.GetXmlChildNodeValueInt(xmlNode_Setting, str);
@@ -395,7 +395,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 // All seven stages are enabled by default.
                 settingData.iMaxStage = 7;
                 //btnKeys
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < StructDefine_MQ0G3.KEY_NUM; i++)
                 {
                     btnKeys[i] = new StructDefine_MQ0G3.DefaultKey();
                 }

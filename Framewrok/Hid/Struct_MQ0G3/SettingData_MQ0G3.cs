@@ -20,7 +20,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
         /// <summary>
         /// Seven stages, the same count as DPI_NUM.
         /// </summary>
-        public Int32[] iDPIStage = new Int32[7];
+        public Int32[] iDPIStage = new Int32[StructDefine_MQ0G3.DPI_NUM];
         public Int32 iCurDPI;
         public int iLiftOff;
         public int iAlert;

@@ -65,7 +65,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
         /// <summary>
         /// Seven button slots, written as BtnKey_0 to BtnKey_6.
         /// </summary>
-        public StructDefine_MQ0U5.BtnKey[] btnKeys = new StructDefine_MQ0U5.BtnKey[7];
+        public StructDefine_MQ0U5.BtnKey[] btnKeys = new StructDefine_MQ0U5.BtnKey[StructDefine_MQ0U5.KEY_NUM];
 
         public ProfileData_MQ0U5(int NewID,string basePath)
         {
@@ -133,7 +133,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 PublicObj.SetDataNode(ndSetting, "LiftOff", settingData.iLiftOff.ToString(), rootXml);
                 PublicObj.SetDataNode(ndSetting, "CurDPI", settingData.iCurDPI.ToString(), rootXml);
                 PublicObj.SetDataNode(ndSetting, "EnableXY", settingData.bEnableXY.ToString(), rootXml);
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < StructDefine_MQ0U5.DPI_NUM; i++)
                 {
                     string caption = string.Format("DPI_X_{0}", i.ToString());
                     PublicObj.SetDataNode(ndSetting, caption, settingData.iDPIStage_X[i].ToString(), rootXml);
@@ -286,7 +286,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                     settingData.iLiftOff = PublicObj.GetXmlChildNodeValueInt(ndSetting, "LiftOff");
                     settingData.iCurDPI = PublicObj.GetXmlChildNodeValueInt(ndSetting, "CurDPI");
                     settingData.bEnableXY = PublicObj.GetXmlChildNodeValueBool(ndSetting, "EnableXY");
-                    for (int i = 0; i < 7; i++)
+                    for (int i = 0; i < StructDefine_MQ0U5.DPI_NUM; i++)
                     {
                         string caption = string.Format("DPI_X_{0}", i.ToString());
                         settingData.iDPIStage_X[i] = PublicObj.GetXmlChildNodeValueInt(ndSetting, caption);
@@ -414,7 +414,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
 
                 // All seven stages active.
                 settingData.iMaxStage = 7;                
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < StructDefine_MQ0U5.KEY_NUM; i++)
                 {                    
                     btnKeys[i] = new StructDefine_MQ0U5.DefaultKey();
                 }

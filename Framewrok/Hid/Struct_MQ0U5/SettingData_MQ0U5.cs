@@ -19,8 +19,8 @@ namespace Framewrok.Hid.Struct_MQ0U5
         /// <summary>
         /// Seven stages, matching the 0-6 loops in ProfileData and the DEFAULT_DPI fill in Verify.
         /// </summary>
-        public int[] iDPIStage_X = new int[7];
-        public int[] iDPIStage_Y = new int[7];
+        public int[] iDPIStage_X = new int[StructDefine_MQ0U5.DPI_NUM];
+        public int[] iDPIStage_Y = new int[StructDefine_MQ0U5.DPI_NUM];
 
         public int iLiftOff;
         public int iCurDPI;
