@@ -330,8 +330,8 @@ namespace Framewrok.Hid.Struct_MQ0G3
                         StructDefine_MQ0G3.KeyboardKey key = (StructDefine_MQ0G3.KeyboardKey)btnKeys[i];
                         key.KeyassignName = (PublicObj.GetXmlChildNodeValueStr(btnEle, "KeyassignName"));
                         // Values above 255 wrap when cast to a byte, in the same way as on save.
-                        byte imap = (byte)(PublicObj.GetXmlChildNodeValueInt(btnEle, "MAP"));
-                        key.map = (Keys)imap;
+                        byte mapValue = (byte)(PublicObj.GetXmlChildNodeValueInt(btnEle, "MAP"));
+                        key.map = (Keys)mapValue;
                     }
                     if (btnKeys[i] is StructDefine_MQ0G3.MacroKey)
                     {

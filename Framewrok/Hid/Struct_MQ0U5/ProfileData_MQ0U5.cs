@@ -18,8 +18,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             get
             {
                 // Empty when no path is set, which lets LoadProfile and Save skip the file.
-                string ret = Path.GetFileNameWithoutExtension(FullFilePathName);
-                return ret;
+                return Path.GetFileNameWithoutExtension(FullFilePathName);
             }
         }
 
@@ -158,9 +157,9 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 SaveBtnInfo(btnKeys, "BtnKey_", ndButtons, rootXml);
             }
 
-            string strIsDevDefault = Path.GetFileNameWithoutExtension(FullFilePathName);
+            string name = Path.GetFileNameWithoutExtension(FullFilePathName);
             // Without a file name the profile stays in memory only.
-            if (FullFilePathName != null && FullFilePathName != "" && strIsDevDefault.Length>0)
+            if (FullFilePathName != null && FullFilePathName != "" && name.Length>0)
             {
                 rootXml.Save(FullFilePathName);
             }
@@ -177,8 +176,8 @@ namespace Framewrok.Hid.Struct_MQ0U5
             int length = btnKey.Length;
             for (int i = 0; i < length; i++)
             {
-                string chkInx = string.Format("{0}{1}", caption, i);
-                XmlElement btnNode = doc.CreateElement(chkInx);
+                string strBtnKey = string.Format("{0}{1}", caption, i);
+                XmlElement btnNode = doc.CreateElement(strBtnKey);
                 node.AppendChild(btnNode);
                 Type type = btnKey[i].GetType();
                 btnNode.SetAttribute("Type", type.Name);
@@ -315,10 +314,10 @@ namespace Framewrok.Hid.Struct_MQ0U5
             int length = btnKeys.Length;
             for (int i = 0; i < length; i++)
             {
-                string chkInx = string.Format("{0}{1}", caption, i);
-                XmlElement myBtnNodes = (XmlElement)btnNodes.SelectSingleNode(chkInx);
-                string Type = myBtnNodes.GetAttribute("Type");
-                int funcInx = PublicObj.GetXmlChildNodeAttributeInt(myBtnNodes, "Function");
+                string strBtnKey = string.Format("{0}{1}", caption, i);
+                XmlElement btnEle = (XmlElement)btnNodes.SelectSingleNode(strBtnKey);
+                string Type = btnEle.GetAttribute("Type");
+                int funcInx = PublicObj.GetXmlChildNodeAttributeInt(btnEle, "Function");
                 StructDefine_MQ0U5.BtnKey btnData = StructDefine_MQ0U5.BtnKey.GetDeriveObj((byte)funcInx);
                 if (btnData != null)
                 {
@@ -332,16 +331,16 @@ namespace Framewrok.Hid.Struct_MQ0U5
                     else if (btnKeys[i] is StructDefine_MQ0U5.KeyboardKey)
                     {
                         StructDefine_MQ0U5.KeyboardKey kb = (StructDefine_MQ0U5.KeyboardKey)btnKeys[i];
-                        kb.KeyassignName = PublicObj.GetXmlChildNodeValueStr(myBtnNodes, "KeyassignName");
+                        kb.KeyassignName = PublicObj.GetXmlChildNodeValueStr(btnEle, "KeyassignName");
                         // MAP was written as a byte, so only Keys 0-255 come back.
-                        byte v = (byte)PublicObj.GetXmlChildNodeValueInt(myBtnNodes, "MAP");                       
-                        kb.map = (Keys)v;
+                        byte mapValue = (byte)PublicObj.GetXmlChildNodeValueInt(btnEle, "MAP");                       
+                        kb.map = (Keys)mapValue;
                     }
                     else if (btnKeys[i] is StructDefine_MQ0U5.MacroKey)
                     {
                         StructDefine_MQ0U5.MacroKey mk = (StructDefine_MQ0U5.MacroKey)btnKeys[i];
-                        mk.macroName = PublicObj.GetXmlChildNodeValueStr(myBtnNodes, "MacroName");
-                        mk.iID = PublicObj.GetXmlChildNodeValueInt(myBtnNodes, "ID");
+                        mk.macroName = PublicObj.GetXmlChildNodeValueStr(btnEle, "MacroName");
+                        mk.iID = PublicObj.GetXmlChildNodeValueInt(btnEle, "ID");
                     }
                     else if (btnKeys[i] is StructDefine_MQ0U5.MultimediaKey)
                     {
@@ -350,7 +349,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
                     else if (btnKeys[i] is StructDefine_MQ0U5.SniperKey)
                     {
                         StructDefine_MQ0U5.SniperKey sk = (StructDefine_MQ0U5.SniperKey)btnKeys[i];
-                        sk.isniper = PublicObj.GetXmlChildNodeValueInt(myBtnNodes, "SniperDPI");
+                        sk.isniper = PublicObj.GetXmlChildNodeValueInt(btnEle, "SniperDPI");
                     }
                     else if (btnKeys[i] is StructDefine_MQ0U5.MouseKey)
                     {
@@ -400,15 +399,15 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 settingData.pollingRate = SettingData_MQ0U5.POLLING_RATE.RATE_1000HZ;
                 settingData.iCurDPI = 1;
                 settingData.bEnableXY = true;
-                int i0 = 0;
+                int index = 0;
                 // Enum.GetValues returns the DEFAULT_DPI members sorted by value, filling X and Y
                 // alike from stage 0. More than seven members would overrun the arrays; fewer
                 // leave the later stages unchanged.
                 foreach (int dpiValue in Enum.GetValues(typeof(StructDefine_MQ0U5.DEFAULT_DPI)))
                 {
-                    settingData.iDPIStage_X[i0] = dpiValue;
-                    settingData.iDPIStage_Y[i0] = dpiValue;
-                    i0++;
+                    settingData.iDPIStage_X[index] = dpiValue;
+                    settingData.iDPIStage_Y[index] = dpiValue;
+                    index++;
                 }
                 
 

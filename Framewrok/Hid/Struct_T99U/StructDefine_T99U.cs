@@ -388,9 +388,9 @@ namespace Framewrok.Hid.Struct_T99U
                         keyboardKey.KeyassignName = PublicObj.GetXmlChildNodeValueStr(btn, "KeyassignName");
                         // MAP is cut to a byte before becoming Keys, matching the byte written by
                         // SaveBtnInfo.
-                        byte key1 = (byte)PublicObj.GetXmlChildNodeValueInt(btn, "MAP");//按键键盘值
+                        byte mapValue = (byte)PublicObj.GetXmlChildNodeValueInt(btn, "MAP");//按键键盘值
 
-                        keyboardKey.map = (Keys)key1;
+                        keyboardKey.map = (Keys)mapValue;
                     }
                     else if (btnKeys[i] is StructDefine_T99U.MacroKey)           //是宏
                     {
