@@ -117,7 +117,7 @@ namespace Framewrok.Hid.Struct_MQ0U5
             }
 
             /// <summary>
-            /// Shallow copy. The fields in the derived classes shown are value types or strings, so
+            /// Shallow copy. The fields in the derived classes are value types or strings, so
             /// the copy shares no mutable state.
             /// </summary>
             public BtnKey Clone()

@@ -321,7 +321,7 @@ namespace Framewrok.Hid.Struct_T95U
                     LoadBtnInfo(btnKeys, NumofKeys, "BtnKey_", btnNodes);
                 }
 
-                // Verify(false) changes nothing in the shown code.
+                // Verify(false) changes nothing.
                 Verify(false);
             }
         }
