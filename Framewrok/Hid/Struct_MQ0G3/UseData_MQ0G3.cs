@@ -106,9 +106,9 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 XmlDeclaration xmldecl = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 rootXml.InsertBefore(xmldecl, rootUse);
 
-                XmlElement rootProf = rootXml.CreateElement("CurrentProfileName");
-                rootProf.InnerText = "Profile1";
-                rootUse.AppendChild(rootProf);
+                XmlElement curProfileNameNode = rootXml.CreateElement("CurrentProfileName");
+                curProfileNameNode.InnerText = "Profile1";
+                rootUse.AppendChild(curProfileNameNode);
 
                 rootXml.Save(FullFilePathName);
             }

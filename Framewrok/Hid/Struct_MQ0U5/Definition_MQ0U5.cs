@@ -457,9 +457,9 @@ namespace Framewrok.Hid.Struct_MQ0U5
                 // file.
                 rootXml.InsertBefore(xmldecl, createElem);
 
-                System.Xml.XmlElement xml = rootXml.CreateElement("CurrentProfileName");
-                xml.InnerText = "Profile1";
-                createElem.AppendChild(xml);
+                System.Xml.XmlElement curProfileNameNode = rootXml.CreateElement("CurrentProfileName");
+                curProfileNameNode.InnerText = "Profile1";
+                createElem.AppendChild(curProfileNameNode);
 
                 rootXml.Save(FullFilePathName);
             }

@@ -104,9 +104,9 @@ namespace Framewrok.Hid.Struct_T95U
                 XmlDeclaration declaration = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 rootXml.InsertBefore(declaration, root);
 
-                XmlElement temp = rootXml.CreateElement("CurrentProfileName");
-                temp.InnerText = "Profile1";
-                root.AppendChild(temp);
+                XmlElement curProfileNameNode = rootXml.CreateElement("CurrentProfileName");
+                curProfileNameNode.InnerText = "Profile1";
+                root.AppendChild(curProfileNameNode);
 
                 rootXml.Save(FullFilePathName);
             }

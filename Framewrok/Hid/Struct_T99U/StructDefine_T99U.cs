@@ -916,9 +916,9 @@ namespace Framewrok.Hid.Struct_T99U
                 rootXml.AppendChild(root);
                 XmlDeclaration declaration = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");    //编码
                 rootXml.InsertBefore(declaration, root);
-                XmlElement ele = rootXml.CreateElement("CurrentProfileName");          //创建子节点
-                ele.InnerText = "Profile1";                                               //子节点包含的字符写入Profile1
-                root.AppendChild(ele);
+                XmlElement curProfileNameNode = rootXml.CreateElement("CurrentProfileName");          //创建子节点
+                curProfileNameNode.InnerText = "Profile1";                                               //子节点包含的字符写入Profile1
+                root.AppendChild(curProfileNameNode);
 
                 rootXml.Save(FullFilePathName);
             }
