@@ -214,8 +214,8 @@ namespace Framewrok.Hid.Struct_T95U
             }
             else
             {
-                System.Xml.XmlNodeList modeList = root.SelectNodes(DocTab);
-                foreach (System.Xml.XmlElement element in modeList)
+                System.Xml.XmlNodeList macroList = root.SelectNodes(DocTab);
+                foreach (System.Xml.XmlElement element in macroList)
                 {
                     if (element.GetAttribute("NAME") == this.SubNameInMode)
                     {

@@ -326,10 +326,10 @@ namespace Framewrok.Hid.Struct_T99U
             {
                 for (int i = 0; i < srcList.Count; i++)
                 {
-                    MacroStep st2 = (MacroStep)srcList[i];
-                    MacroStep st1 = (MacroStep)stepList[i];
+                    MacroStep srcStep = (MacroStep)srcList[i];
+                    MacroStep refStep = (MacroStep)stepList[i];
 
-                    if (st2.map != st1.map || st2.wDelay != st1.wDelay || st2.IsKeyUp != st1.IsKeyUp)
+                    if (srcStep.map != refStep.map || srcStep.wDelay != refStep.wDelay || srcStep.IsKeyUp != refStep.IsKeyUp)
                     {
                         bRes = false;
                         break;
