@@ -212,7 +212,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 {
                     XmlElement mactionNode = CreateElement("Action");
                     mactionNode.SetAttribute("KeyCode", Convert.ToString(step.map));
-                    mactionNode.SetAttribute("Delay", Convert.ToInt32(step.wDelay).ToString());
+                    mactionNode.SetAttribute("Delay", step.wDelay.ToString());
                     mactionNode.SetAttribute("IsKeyUp", Convert.ToString(step.IsKeyUp));
                     mRootNode.AppendChild(mactionNode);
                 }
@@ -323,7 +323,7 @@ namespace Framewrok.Hid.Struct_MQ0G3
                 {
                     XmlElement mactionNode = CreateElement("Action");
                     mactionNode.SetAttribute("KeyCode", Convert.ToString(step.map));
-                    mactionNode.SetAttribute("Delay", Convert.ToInt32(step.wDelay).ToString());
+                    mactionNode.SetAttribute("Delay", step.wDelay.ToString());
                     mactionNode.SetAttribute("IsKeyUp", Convert.ToString(step.IsKeyUp));
                     mRootNode.AppendChild(mactionNode);
                 }
