@@ -99,8 +99,8 @@ namespace Framewrok.Hid.Struct_MQ0U5
             /// </summary>
             public String GetBaseName()
             {
-                Type obj = this.GetType();
-                BtnKey btn = (BtnKey)System.Activator.CreateInstance(obj);
+                Type type = this.GetType();
+                BtnKey btn = (BtnKey)System.Activator.CreateInstance(type);
                 return btn.GetName();
             }
             /// <summary>
