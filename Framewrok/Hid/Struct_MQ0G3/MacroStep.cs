@@ -1,5 +1,4 @@
 using System;
-using Framewrok.Tools;
 
 namespace Framewrok.Hid.Struct_MQ0G3
 {

@@ -3,7 +3,6 @@ using System.Xml;
 using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
-using Framewrok.Hid.Struct_MQ0G3;
 
 namespace Framewrok.Hid.Struct_MQ0G3
 {

@@ -1,7 +1,6 @@
 using System.Xml;
 using System.IO;
 using System.Windows.Forms;
-using Framewrok.Hid.Struct_MQ0G3;
 
 namespace Framewrok.Hid.Struct_MQ0G3
 {

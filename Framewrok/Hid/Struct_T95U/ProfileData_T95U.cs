@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using System.IO;
-using Framewrok.Hid.Struct_T95U;
 
 namespace Framewrok.Hid.Struct_T95U
 {

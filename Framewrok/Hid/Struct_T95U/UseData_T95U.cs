@@ -1,5 +1,4 @@
 using System.Collections;
-using Framewrok.Hid.Struct_T95U;
 using System.Xml;
 using System.IO;
 
