@@ -67,24 +67,24 @@ namespace Framewrok.Hid.Struct_T99U
                     GetRoot().RemoveChild(root);
                 }
             }
-            XmlElement root2 = this.GetMacroRoot();
-            if (root2 == null)
+            XmlElement macroRoot = this.GetMacroRoot();
+            if (macroRoot == null)
             {
                 XmlNode nd = this.GetRoot();
-                root2 = CreateElement(MacroDocument_T99U.DocTab);
-                nd.AppendChild(root2);
+                macroRoot = CreateElement(MacroDocument_T99U.DocTab);
+                nd.AppendChild(macroRoot);
 
                 if (nd is XmlDocument)
                 {
                     XmlDeclaration xmldecl = CreateXmlDeclaration("1.0", "UTF-8", "yes");
-                    this.InsertBefore(xmldecl, root2);
+                    this.InsertBefore(xmldecl, macroRoot);
                 }
                 if (!string.IsNullOrEmpty(SubNameInMode))
-                    root2.SetAttribute("NAME", SubNameInMode);
+                    macroRoot.SetAttribute("NAME", SubNameInMode);
                 this.SetCreateID();
             }
             else
-                root2.RemoveAll();
+                macroRoot.RemoveAll();
         }
         /// <summary>
         /// With SubNameInMode empty, the document itself is the parent of Macro. Otherwise the
@@ -207,17 +207,17 @@ namespace Framewrok.Hid.Struct_T99U
             if (lb != null)
             {
                 lb.Items.Clear();
-                MacroStep li = new MacroStep();
-                li.map = bymap;
-                li.wDelay = 0;
-                li.IsKeyUp = false;
-                lb.Items.Add(li);
+                MacroStep keydown = new MacroStep();
+                keydown.map = bymap;
+                keydown.wDelay = 0;
+                keydown.IsKeyUp = false;
+                lb.Items.Add(keydown);
 
-                MacroStep li2 = new MacroStep();
-                li2.map = bymap;
-                li2.wDelay = 0;
-                li2.IsKeyUp = true;
-                lb.Items.Add(li2);
+                MacroStep keyup = new MacroStep();
+                keyup.map = bymap;
+                keyup.wDelay = 0;
+                keyup.IsKeyUp = true;
+                lb.Items.Add(keyup);
             }
 
         }
