@@ -448,18 +448,18 @@ namespace Framewrok.Hid.Struct_MQ0U5
             {
                 rootXml.RemoveAll();
 
-                System.Xml.XmlElement createElem = rootXml.CreateElement("USE");
-                rootXml.AppendChild(createElem);
+                System.Xml.XmlElement root = rootXml.CreateElement("USE");
+                rootXml.AppendChild(root);
 
                 System.Xml.XmlDeclaration xmldecl;
                 xmldecl = rootXml.CreateXmlDeclaration("1.0", "UTF-8", "yes");
                 // Inserted before the root element so the declaration is the first node in the
                 // file.
-                rootXml.InsertBefore(xmldecl, createElem);
+                rootXml.InsertBefore(xmldecl, root);
 
                 System.Xml.XmlElement curProfileNameNode = rootXml.CreateElement("CurrentProfileName");
                 curProfileNameNode.InnerText = "Profile1";
-                createElem.AppendChild(curProfileNameNode);
+                root.AppendChild(curProfileNameNode);
 
                 rootXml.Save(FullFilePathName);
             }

@@ -552,13 +552,13 @@ namespace Framewrok.Hid.Struct_T99U
                 // INI_PATH starts with a separator because the folder path returned here has none
                 // at the end. INI_PATH and the subfolder constants also end with one, so names can
                 // be appended directly.
-                string str = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);  //获取特殊文件夹的路径
-                str += INI_PATH; //程序的存档路径
+                string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);  //获取特殊文件夹的路径
+                path += INI_PATH; //程序的存档路径
 
                 // The folder is created if needed on every read of IniPath, ProfilePath and
                 // MacroPath.
-                CreatePath(str);
-                return str;
+                CreatePath(path);
+                return path;
             }
         }        //存档路径  提前预定的路径
         /// <summary>
