@@ -240,17 +240,17 @@ namespace App.Struct
             {
                 lb.Items.Clear();
 
-                MacroStep stp1 = new MacroStep();
-                stp1.map = bymap;
-                stp1.wDelay = 0;
-                stp1.IsKeyUp = false;
-                lb.Items.Add( stp1);
+                MacroStep keydown = new MacroStep();
+                keydown.map = bymap;
+                keydown.wDelay = 0;
+                keydown.IsKeyUp = false;
+                lb.Items.Add( keydown);
 
-                MacroStep stp2 = new MacroStep();
-                stp2.map = bymap;
-                stp2.wDelay = 0;
-                stp2.IsKeyUp = true;
-                lb.Items.Add(stp2);
+                MacroStep keyup = new MacroStep();
+                keyup.map = bymap;
+                keyup.wDelay = 0;
+                keyup.IsKeyUp = true;
+                lb.Items.Add(keyup);
             }
         }
 

@@ -226,17 +226,17 @@ namespace Framewrok.Hid.Struct_MQ0U5
             if (lb != null)
             {
                 lb.Items.Clear();
-                MacroStep newstep = new MacroStep();
-                newstep.map = bymap;
-                newstep.wDelay = 0;
-                newstep.IsKeyUp = false;
-                lb.Items.Add(newstep);
+                MacroStep keydown = new MacroStep();
+                keydown.map = bymap;
+                keydown.wDelay = 0;
+                keydown.IsKeyUp = false;
+                lb.Items.Add(keydown);
                 //---------------------------------------------
-                MacroStep upstep = new MacroStep();
-                upstep.map = bymap;
-                upstep.wDelay = 0;
-                upstep.IsKeyUp = true;
-                lb.Items.Add(upstep);
+                MacroStep keyup = new MacroStep();
+                keyup.map = bymap;
+                keyup.wDelay = 0;
+                keyup.IsKeyUp = true;
+                lb.Items.Add(keyup);
             }
         }
 
